@@ -1,0 +1,6 @@
+public class ChallangePlayerEntry
+{
+    public string userName;
+    public string userId;
+    public int userScore;
+}
