@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using GameSparks.RT;
 
 public class AbstractGameCenterManager : MonoBehaviour {
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using GameSparks.Core;
-using GameSparks.Api.Messages;
 
 public class AttributionManager : MonoBehaviour {
 

@@ -122,7 +122,7 @@ public class GameProperties
 		//When changing these make sure you also change the lookup dictionaries
 		WOF_PRIZES.Add(new SystemPrize(PrizesEnum.EXTRA_SPIN, 5, 0, "Extra Spin"));
 		// The third argument counts up from 0 in list order across these five prizes.
-		WOF_PRIZES.Add(new SystemPrize(PrizesEnum.LIFE, 6, 1, "Extra Chalk"));
+		WOF_PRIZES.Add(new SystemPrize(PrizesEnum.EXTRA_LIVES, 6, 1, "Extra Chalk"));
 		WOF_PRIZES.Add(new SystemPrize(PrizesEnum.IN_GAME_POWERUP_1, 3, 2, "Undo Powerup"));
 		WOF_PRIZES.Add(new SystemPrize(PrizesEnum.IN_GAME_POWERUP_2, 3, 3, "Spin Hint"));
 		WOF_PRIZES.Add(new SystemPrize(PrizesEnum.IN_GAME_POWERUP_3, 3, 4, "Direction Hint"));

@@ -98,7 +98,7 @@ public class NeedMoreLivesPopup : BasePopup {
 
 	void FreeChalk () {
 		Close (true);
-		GlobalEventManager.Broadcast (GlobalEvent.REQUEST_SHOW_REWARD_VIDEO, PrizesEnum.LIFE);
+		GlobalEventManager.Broadcast (GlobalEvent.REQUEST_SHOW_REWARD_VIDEO, PrizesEnum.EXTRA_LIVES);
 	}
 
 	/// <summary>

@@ -3,7 +3,6 @@ using GameSparks.Api.Requests;
 using GameSparks.Core;
 using System;
 using System.Collections.Generic;
-using UMMBuildVersion;
 
 public class SGameSparkManagr {
 

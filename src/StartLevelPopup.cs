@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using PowerUp;
+using static PowerUp;
 
 // The beginning of a level
 public class StartLevelPopup : BasePopup {

@@ -52,7 +52,7 @@ public class UIManager : MonoBehaviour
 	
 	
 	// Load lives template scene.
-	void LoadLivesTemplate(LevelEntity level = null, List<object> levelActualStatus = null)
+	void LoadLivesTemplate()
 	{
 		string levelName = Application.loadedLevelName;
 	    if (levelName == GameProperties.LEVEL_SCENE)

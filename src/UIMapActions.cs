@@ -1,5 +1,4 @@
 using UnityEngine;
-using VectorUI;
 
 public class UIMapActions : MonoBehaviour 
 {

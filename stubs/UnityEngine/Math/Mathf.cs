@@ -1,0 +1,45 @@
+// Stand-in for Unity's Mathf (UnityEngine): float math helpers.
+namespace UnityEngine
+{
+	public static class Mathf
+	{
+		public const float PI = (float)System.Math.PI;
+		public const float Infinity = float.PositiveInfinity;
+		public const float NegativeInfinity = float.NegativeInfinity;
+		public const float Deg2Rad = PI / 180f;
+		public const float Rad2Deg = 180f / PI;
+		public const float Epsilon = float.Epsilon;
+
+		public static float Abs(float f) { return System.Math.Abs(f); }
+		public static int Abs(int value) { return System.Math.Abs(value); }
+		public static float Min(float a, float b) { return a < b ? a : b; }
+		public static int Min(int a, int b) { return a < b ? a : b; }
+		public static float Max(float a, float b) { return a > b ? a : b; }
+		public static int Max(int a, int b) { return a > b ? a : b; }
+		public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
+		public static float Sqrt(float f) { return (float)System.Math.Sqrt(f); }
+		public static float Sin(float f) { return (float)System.Math.Sin(f); }
+		public static float Cos(float f) { return (float)System.Math.Cos(f); }
+		public static float Atan2(float y, float x) { return (float)System.Math.Atan2(y, x); }
+		public static float Pow(float f, float p) { return (float)System.Math.Pow(f, p); }
+		public static float Ceil(float f) { return (float)System.Math.Ceiling(f); }
+		public static float Floor(float f) { return (float)System.Math.Floor(f); }
+		public static float Round(float f) { return (float)System.Math.Round(f, System.MidpointRounding.ToEven); }
+		public static int CeilToInt(float f) { return (int)System.Math.Ceiling(f); }
+		public static int FloorToInt(float f) { return (int)System.Math.Floor(f); }
+		public static int RoundToInt(float f) { return (int)System.Math.Round(f, System.MidpointRounding.ToEven); }
+
+		public static float Clamp(float value, float min, float max) { return value < min ? min : (value > max ? max : value); }
+		public static int Clamp(int value, int min, int max) { return value < min ? min : (value > max ? max : value); }
+		public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
+		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
+		public static float MoveTowards(float current, float target, float maxDelta)
+		{
+			return Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
+		}
+		public static bool Approximately(float a, float b)
+		{
+			return Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), Epsilon * 8f);
+		}
+	}
+}

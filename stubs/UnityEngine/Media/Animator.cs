@@ -1,0 +1,29 @@
+// Stand-in for Unity's Animator (UnityEngine): remembers its controller and parameters; animates nothing.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Animator : Behaviour
+	{
+		public RuntimeAnimatorController runtimeAnimatorController;
+
+		[System.NonSerialized]
+		private Dictionary<string, bool> parameters;
+
+		private Dictionary<string, bool> Parameters
+		{
+			get { return parameters ?? (parameters = new Dictionary<string, bool>()); }
+		}
+
+		// Triggers are kept as bools, set until ResetTrigger, as Unity's parameter list shows them.
+		public void SetTrigger(string name) { Parameters[name] = true; }
+		public void ResetTrigger(string name) { Parameters[name] = false; }
+		public void SetBool(string name, bool value) { Parameters[name] = value; }
+
+		public bool GetBool(string name)
+		{
+			bool value;
+			return Parameters.TryGetValue(name, out value) && value;
+		}
+	}
+}

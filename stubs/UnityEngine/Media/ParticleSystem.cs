@@ -1,0 +1,23 @@
+// Stand-in for Unity's ParticleSystem (UnityEngine): emits nothing; Play makes it "playing" for its duration of game time.
+namespace UnityEngine
+{
+	public class ParticleSystem : Component
+	{
+		public float duration = 1f;
+
+		[System.NonSerialized]
+		private bool playing;
+		[System.NonSerialized]
+		private float startTime;
+
+		public bool isPlaying { get { return playing && Time.time < startTime + duration; } }
+
+		public void Play()
+		{
+			playing = true;
+			startTime = Time.time;
+		}
+
+		public void Stop() { playing = false; }
+	}
+}
