@@ -1,0 +1,40 @@
+// Host scene LevelScene: the table (LevelGameObject lays out the balls), pockets, in-level and challenge popups, timer.
+using UnityEngine;
+using UnityEngine.UI;
+
+public static partial class GameSetup
+{
+	static void BuildLevelScene()
+	{
+		Camera3D();
+		Obj("LevelGameObject").AddComponent<LevelGameObject>();
+		// Pockets: a ball the physics engine drops into one gets OnTriggerEnter with its collider.
+		for (int i = 0; i < 6; i++)
+		{
+			GameObject pocket = Obj("Pocket" + i);
+			pocket.transform.position = new Vector3(i % 2 == 0 ? -45 : 45, 0, (i / 2 - 1) * 95);
+			pocket.AddComponent<SphereCollider>();
+		}
+
+		Transform root = UI<Canvas>(null, "LevelCanvas", 720, 1280).transform;
+		Transform c = Popup<LevelFinishedPopup>(root, "LevelFinishedPopup").transform.Find("Container");
+		StarsPanelWithEffects stars = Stars<StarsPanelWithEffects>(c);
+		for (int i = 0; i < 3; i++)
+			stars.FX.Add(Effect(stars.transform, "FX_Star" + i));
+		stars.anim = stars.gameObject.AddComponent<Animator>();
+		UI<Text>(c, "LevelNumber");
+		UI<Text>(c, "UserProfilePanel/SimpleProfilePanel/Text");
+
+		UI<Text>(Popup<LevelFailedPopup>(root, "LevelFailedPopup").transform, "Container/LevelNumber");
+		SoundAndMusicToggles(Popup<PausedPopup>(root, "PausedPopup").transform.Find("Container"));
+
+		UI<Text>(Popup<ChallangeWaitPopup>(root, "ChallangeWaitPopup").transform, "Container/RemainingTimeLabel");
+		UI<Text>(Popup<ChallangeWonPopup>(root, "ChallangeWonPopup").transform, "Container/ScoreValueLabel");
+		Popup<ChallangeLostPopup>(root, "ChallangeLostPopup");
+		UI<Text>(Popup<TieChallange>(root, "TieChallange").transform, "Container/ScoreValueLabel");
+
+		GameObject timer = UI(root, "ChallangeTimer", 200, 80);
+		UI<Text>(timer.transform, "TimerView/Timer/Text");
+		timer.AddComponent<ChallangeTimeUIPanel>();
+	}
+}

@@ -1,0 +1,70 @@
+// Host tool scenes: the level editor, the physics test (sliders sx, sy, RSlider, PowerSlider) and the list test.
+using UnityEngine;
+using UnityEngine.UI;
+
+public static partial class GameSetup
+{
+	static void BuildEditorScene()
+	{
+		Camera3D();
+		Transform root = UI<Canvas>(null, "Canvas", 720, 1280).transform;
+		EditorSpinPanel spin = UI<EditorSpinPanel>(root, "SpinPanel", 200, 200);
+		UI<Image>(spin.transform, "SpinDot", 30, 30);
+
+		EditorLevelGameObject editor = Obj("EditorLevelGameObject").AddComponent<EditorLevelGameObject>();
+		editor.cue = BallObject("Cue", true).GetComponent<CueBall>();
+		editor.pkgNumLabel = UI<Text>(root, "PackageNumber");
+		editor.lvlNumLabel = UI<Text>(root, "LevelNumber");
+		editor.powerSlider = UI<Slider>(root, "PowerSlider");
+		editor.spinPanel = spin;
+		UI<InputField>(root, "LevelInput");
+	}
+
+	static void BuildPhysicsScene()
+	{
+		Camera3D();
+		Transform root = UI<Canvas>(null, "Canvas", 720, 1280).transform;
+		foreach (string name in new[] { "sx", "sy", "PowerSlider" })
+			UI<Slider>(root, name);
+		Slider angle = UI<Slider>(root, "RSlider");
+		angle.maxValue = 360;
+		UI<Image>(root, "SpinPanel/SpinDot", 30, 30);
+		Obj("Reloader").AddComponent<RelaodScene>();
+
+		GameObject cue = Obj("Cue", null, "Cue");
+		cue.transform.localScale = Vector3.one * 5;
+		cue.AddComponent<Rigidbody>();
+		cue.AddComponent<SphereCollider>();
+		Obj("StoppedMarker", cue.transform);
+		cue.AddComponent<CueHitter>();
+		cue.AddComponent<AVelcityStopper>();
+		Obj("Aim").AddComponent<rotatror>().slidr = angle.transform;
+
+		GameObject ball = Obj("Ball", null, "Ball");
+		ball.transform.localScale = Vector3.one * 5;
+		ball.transform.position = new Vector3(0, 0, 30);
+		ball.AddComponent<Rigidbody>();
+		ball.AddComponent<SphereCollider>();
+		ball.AddComponent<TransferSpin>();
+		ball.AddComponent<AVelcityStopper>();
+
+		GameObject pocket = Obj("Hole");
+		pocket.transform.position = new Vector3(0, 0, 95);
+		pocket.AddComponent<SphereCollider>();
+		pocket.AddComponent<hole>();
+	}
+
+	static void BuildListScene()
+	{
+		Camera3D();
+		Transform root = UI<Canvas>(null, "Canvas", 720, 1280).transform;
+		GameObject listObject = UI(root, "List", 400, 800);
+		RectTransform content;
+		ScrollArea(listObject, out content);
+		ScrollListTest list = listObject.AddComponent<ScrollListTest>();
+		list.container = content;
+		list.cellHeight = 80;
+		list.numCellsInput = UI<InputField>(root, "NumCells");
+		SetField(list, "cellPrefab", Prefab<ScrollCellTest>(ScrollCellPrefab));
+	}
+}

@@ -1,0 +1,49 @@
+// Test helpers: each test starts the game as a new launch of the app, on its own device data.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class Launch
+{
+	// A new launch on the device whose data is in dataPath (a fresh device when null); returns the data folder.
+	public static string Game(string scene = GameSetup.EntryScene, float seconds = 3, string dataPath = null, Action beforeLoad = null)
+	{
+		dataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "billiards-test-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dataPath);
+		GameSetup.Setup(dataPath);
+		beforeLoad?.Invoke();
+		Application.LoadLevel(scene);
+		Engine.RunSeconds(seconds);
+		return dataPath;
+	}
+
+	// The first active text under an object found by path from the root objects, e.g. "Canvas/LevelHud/Hits/Value".
+	public static string Text(string path)
+	{
+		return Find(path).GetComponent<Text>().text;
+	}
+
+	public static GameObject Find(string path)
+	{
+		GameObject found = GameObject.Find(path);
+		Assert.True(found != null, "no object at " + path);
+		return found;
+	}
+
+	public static T One<T>() where T : UnityEngine.Object
+	{
+		T found = UnityEngine.Object.FindObjectOfType<T>();
+		Assert.True(found != null, "no " + typeof(T).Name);
+		return found;
+	}
+
+	public static void NoErrors()
+	{
+		Assert.True(Debug.ErrorCount == 0, string.Join("\n", Debug.Lines.Where(l => l.StartsWith("[Error]") || l.StartsWith("[Exception]"))));
+	}
+}
