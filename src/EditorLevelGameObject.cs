@@ -74,6 +74,7 @@ public class EditorLevelGameObject : MonoBehaviour {
 		print("Level " + Level);
 		JSONNode lvlMD = Level.Metadata ;
 		print("Level MD" + lvlMD.ToString());
+		cue.SetNeededPushValues(new Vector3(lvlMD["dirx"].AsFloat, 0, lvlMD["dirz"].AsFloat), new Vector3(lvlMD["spinx"].AsFloat, lvlMD["spiny"].AsFloat, 0), lvlMD["power"].AsFloat);
 		loadBalls(lvlMD["balls"].AsArray, lvlMD["sticks"].AsArray, lvlMD["racks"].AsArray);
 		
 	}

@@ -26,6 +26,7 @@ public class ScrollListTest : UIList<ScrollCellTest>
 
     public void OnCreateList()
     {
+        Init();
         int numCells;
         int.TryParse(numCellsInput.text, out numCells);
 

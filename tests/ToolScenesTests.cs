@@ -1,0 +1,205 @@
+// Jobs 25-27: the level editor, the physics test scene and the scroll list test.
+using System;
+using System.IO;
+using System.Linq;
+using SimpleJSON;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class ToolScenesTests
+{
+	[Fact]
+	public void EditorLaysOutHitsRestoresAndSavesALevelTheGameThenPlays()
+	{
+		Launch.Game(GameSetup.EditorScene, 1);
+		EditorLevelGameObject editor = Launch.One<EditorLevelGameObject>();
+		editor.setLvlNum("18");
+		editor.loadLvl();
+		Engine.Step();
+		Assert.Equal(new[] { 4, 1, 1 }, new[] { "Ball", "Stick", "Rack" }.Select(t => GameObject.FindGameObjectsWithTag(t).Length));
+		editor.setLvlNum("0");
+		editor.loadLvl();
+		Engine.Step();
+		Assert.Equal(new[] { 1, 0, 0 }, new[] { "Ball", "Stick", "Rack" }.Select(t => GameObject.FindGameObjectsWithTag(t).Length));
+		Transform cue = editor.cue.transform;
+		Assert.Equal(new Vector3(-10, 0, -20), cue.position);
+
+		GameObject.FindGameObjectWithTag("Ball").transform.position = new Vector3(-30, 0, 50);
+		Input.SetMouse(new Vector3(50, 30, 0));
+		editor.spinPanel.OnDrag();
+		editor.powerSlider.value = 0.9f;
+		editor.hitNow();
+		Assert.Equal(40 + 0.9f * 860, editor.cue.GetComponent<Rigidbody>().velocity.z, 1);
+		Engine.RunSeconds(1);
+		Assert.True(cue.position.z > 100);
+		editor.loadState();
+		Engine.Step();
+		Assert.Equal(new Vector3(-10, 0, -20), cue.position);
+		Assert.Equal(new Vector3(-30, 0, 50), GameObject.FindGameObjectWithTag("Ball").transform.position);
+
+		// The editor writes Assets/Resources/Configs/LevelsMetadata.txt under the working directory: a temp one here.
+		string work = Path.Combine(Path.GetTempPath(), "billiards-editor-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(Path.Combine(work, "Assets/Resources/Configs"));
+		string cwd = Directory.GetCurrentDirectory();
+		string gameData = Path.Combine(AppContext.BaseDirectory, "Assets/Resources/Configs/LevelsMetadata.txt");
+		string original = File.ReadAllText(gameData);
+		try
+		{
+			Directory.SetCurrentDirectory(work);
+			editor.saveLvl();
+			Directory.SetCurrentDirectory(cwd);
+			string saved = File.ReadAllText(Path.Combine(work, "Assets/Resources/Configs/LevelsMetadata.txt"));
+			JSONArray levels = JSONNode.Parse(saved).AsArray;
+			Assert.Equal(60, levels.Count);
+			Assert.Equal(new[] { 0f, 1f, 0.5f, 0.3f, 0.9f, -30f, 50f }, new[] { "dirx", "dirz", "spinx", "spiny", "power" }
+				.Select(k => levels[0][k].AsFloat).Concat(new[] { levels[0]["balls"][1]["x"].AsFloat, levels[0]["balls"][1]["z"].AsFloat }));
+			Assert.Equal(JSONNode.Parse(original)[17].ToString(), levels[17].ToString());
+
+			// The edited data as a rebuild would copy it next to the game: a first start plays the edited level 1.
+			File.WriteAllText(gameData, saved);
+			Launch.Game();
+			Ball ball = UnityEngine.Object.FindObjectsOfType<Ball>().Single(b => b.BallNumber == 1);
+			Assert.Equal(new Vector3(-30, 0, 50), ball.transform.position);
+			Assert.Equal(0.9f, LevelGameObject.Level.Metadata["power"].AsFloat);
+			Launch.NoErrors();
+		}
+		finally
+		{
+			Directory.SetCurrentDirectory(cwd);
+			File.WriteAllText(gameData, original);
+			Directory.Delete(work, true);
+		}
+	}
+
+	[Fact]
+	public void LevelInputThatIsNoNumberFallsBackToLevelZeroWithAWarning()
+	{
+		Launch.Game(GameSetup.EditorScene, 1);
+		EditorLevelGameObject editor = Launch.One<EditorLevelGameObject>();
+		editor.setLvlNum("18");
+		Assert.Equal(new[] { "1", "3" }, new[] { editor.pkgNumLabel.text, editor.lvlNumLabel.text });
+		editor.setLvlNum("x");
+		Assert.Equal(new[] { "0", "0" }, new[] { editor.pkgNumLabel.text, editor.lvlNumLabel.text });
+		Assert.Equal(1, Debug.WarningCount);
+		editor.loadLvl();
+		Engine.Step();
+		Assert.Single(GameObject.FindGameObjectsWithTag("Ball"));
+		Launch.NoErrors();
+	}
+
+	[Fact]
+	public void PhysicsTestPushesFromTheSlidersAndRunsItsTableRules()
+	{
+		Launch.Game(GameSetup.PhysicsScene, 1);
+		RelaodScene reloader = Launch.One<RelaodScene>();
+		GameObject spinPanel = Launch.Find("Canvas").transform.Find("SpinPanel").gameObject;
+		Assert.False(spinPanel.activeSelf);
+		reloader.showSpin();
+		Assert.True(spinPanel.activeSelf);
+		reloader.hideSpin();
+		Assert.False(spinPanel.activeSelf);
+
+		Slider("sx").value = 0.4f;
+		Slider("sy").value = 0;
+		Slider("RSlider").value = 90;
+		Slider("PowerSlider").value = 0.5f;
+		Launch.One<rotatror>().UpdateRot();
+		Assert.Equal(90, Launch.Find("Aim").transform.eulerAngles.y, 2);
+		GameObject cue = Launch.Find("Cue");
+		Rigidbody cueBody = cue.GetComponent<Rigidbody>();
+		cue.GetComponent<CueHitter>().push();
+		Assert.Equal(new[] { 470f, 0f, -24f }, new[] { cueBody.velocity.x, cueBody.velocity.z, cueBody.angularVelocity.y }.Select(v => (float)Math.Round(v, 2)));
+		Assert.False(cue.transform.GetChild(0).gameObject.activeSelf);
+
+		GameObject ball = Launch.Find("Ball");
+		Rigidbody ballBody = ball.GetComponent<Rigidbody>();
+		ball.SendMessage("OnCollisionEnter", Hit(cue));
+		Assert.Equal(24, ballBody.angularVelocity.y, 2);
+		Engine.RunSeconds(12);
+		Assert.True(cue.transform.GetChild(0).gameObject.activeSelf);
+		Assert.True(cue.transform.position.x > 100);
+
+		ballBody.angularVelocity = new Vector3(0, 0.6f, 0);
+		Engine.Step();
+		Assert.NotEqual(0, ballBody.angularVelocity.y);
+		ballBody.angularVelocity = new Vector3(0, 0.3f, 0);
+		Engine.Step();
+		Assert.Equal(Vector3.zero, ballBody.angularVelocity);
+
+		GameObject pocket = Launch.Find("Hole");
+		pocket.SendMessage("OnCollisionEnter", Hit(cue));
+		pocket.SendMessage("OnCollisionEnter", Hit(ball));
+		Assert.True(cue.activeSelf);
+		Assert.False(ball.activeSelf);
+
+		reloader.reloadScene();
+		Engine.Step(2);
+		Assert.Equal(new Vector3(0, 0, 30), Launch.Find("Ball").transform.position);
+		Launch.NoErrors();
+	}
+
+	[Fact]
+	public void ListTestBuildsTheNumberOfCellsTyped()
+	{
+		Launch.Game(GameSetup.ListScene, 1);
+		ScrollListTest list = Launch.One<ScrollListTest>();
+		Create(list, "5");
+		Assert.Equal(Enumerable.Range(0, 5).Select(i => "Cell: " + i), Cells(list).Select(c => c.cellLabel.text));
+		Launch.NoErrors();
+	}
+
+	[Fact]
+	public void ListInputThatIsNoNumberOrZeroLeavesTheList()
+	{
+		Launch.Game(GameSetup.ListScene, 1);
+		ScrollListTest list = Launch.One<ScrollListTest>();
+		Create(list, "3");
+		ScrollCellTest[] before = Cells(list);
+		Create(list, "x");
+		Assert.Equal(before, Cells(list));
+		Create(list, "0");
+		Assert.Equal(before, Cells(list));
+		Launch.NoErrors();
+	}
+
+	[Fact]
+	public void ListReusesPooledCells()
+	{
+		Launch.Game(GameSetup.ListScene, 1);
+		ScrollListTest list = Launch.One<ScrollListTest>();
+		Create(list, "5");
+		ScrollCellTest[] first = Cells(list);
+		list.numCellsInput.text = "2";
+		list.Refresh();
+		Assert.Equal(2, Cells(list).Length);
+		list.numCellsInput.text = "4";
+		list.Refresh();
+		ScrollCellTest[] now = Cells(list);
+		Assert.Equal(Enumerable.Range(0, 4).Select(i => "Cell: " + i), now.Select(c => c.cellLabel.text));
+		Assert.Subset(first.ToHashSet(), now.ToHashSet());
+		Launch.NoErrors();
+	}
+
+	static void Create(ScrollListTest list, string input)
+	{
+		list.numCellsInput.text = input;
+		list.OnCreateList();
+		Engine.Step();
+	}
+
+	static ScrollCellTest[] Cells(ScrollListTest list)
+	{
+		return list.container.GetComponentsInChildren<ScrollCellTest>();
+	}
+
+	static Slider Slider(string name)
+	{
+		return Launch.Find("Canvas/" + name).GetComponent<Slider>();
+	}
+
+	static Collision Hit(GameObject other)
+	{
+		return new Collision { collider = other.GetComponent<Collider>() };
+	}
+}
