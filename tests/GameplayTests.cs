@@ -1,0 +1,268 @@
+// Jobs 2-5: aim and shoot, pocketing and score, winning and losing a level; then the rules they rest on.
+using System.Collections.Generic;
+using System.Linq;
+using SimpleJSON;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class GameplayTests
+{
+	const string Hits = "Canvas/LevelHud/UpperPanel/Hits/Value", Score = "Canvas/LevelHud/UpperPanel/ScoreValue";
+
+	int status = -9;
+	LevelStatus finished;
+
+	// A returning player whose levels before id are finished (no tutorial past id 2) starts level id from the map.
+	void PlayLevel(int id)
+	{
+		Launch.Game(beforeLoad: () =>
+		{
+			PlayerPrefs.SetInt(PersistanceConstants.LEVELS_PLAYED_COUNT, 1);
+			JSONClass packages = new JSONClass();
+			for (int i = 0; i < id; i++)
+			{
+				packages["0"][i.ToString()]["status"].AsBool = true;
+				packages["0"][i.ToString()]["score"].AsInt = 1000;
+			}
+			SPersistanceManager.Instance.Persist(PersistanceConstants.LEVELS_PACKAGES, (JSONNode)packages);
+		});
+		Object.FindObjectsOfType<MapPoint>().First(p => p.LevelToPlay.Id == id).ButtonClicked();
+		Launch.One<StartLevelPopup>().StartLevelClicked();
+		Engine.RunSeconds(3);
+		Assert.Equal(id, LevelGameObject.Level.Id);
+		GlobalEventManager.AddListener<int>(GlobalEvent.PLAYING_STATUS_CHANGED, s => status = s);
+		GlobalEventManager.AddListener<LevelEntity, LevelStatus>(GlobalEvent.LEVEL_FINISHED, (l, s) => finished = s);
+	}
+
+	// Drags the power stick down by a share of its full travel and lets it go.
+	static void Shoot(float share)
+	{
+		PowerController stick = Launch.One<PowerController>();
+		float travel = stick.transform.parent.GetComponent<RectTransform>().rect.height * 0.85f;
+		Input.SetMouse(new Vector3(600, 1000, 0));
+		stick.OnStartDrag();
+		Input.SetMouse(new Vector3(600, 1000 - share * travel, 0));
+		stick.OnDrag();
+		stick.OnRelease();
+	}
+
+	// Presses on the table and turns the pointer around the cue ball until the cue points along dir.
+	static void Aim(Vector3 dir)
+	{
+		CueBall cue = Launch.One<CueBall>();
+		Vector3 d = cue.GetCurrentDirection();
+		float angle = Mathf.Atan2(d.x, d.z) * Mathf.Rad2Deg;
+		Input.SetMouse(Pointer(cue, angle), pressed: true);
+		Engine.Step();
+		for (int i = 0; i < 3000 && Vector3.Angle(cue.GetCurrentDirection(), dir) > 0.3f; i++)
+		{
+			angle += Mathf.Sign(Vector3.Cross(cue.GetCurrentDirection(), dir).y) * 0.5f;
+			Input.SetMouse(Pointer(cue, angle));
+			Engine.Step();
+		}
+		Input.SetMouse(Input.mousePosition, released: true);
+		Engine.Step();
+	}
+
+	static Vector3 Pointer(CueBall cue, float angle)
+	{
+		return Camera.main.WorldToScreenPoint(cue.transform.position + Quaternion.Euler(0, angle, 0) * Vector3.forward * 40);
+	}
+
+	// As the physics engine would: the ball with that number is knocked on, then a pocket's trigger takes it.
+	static void Pocket(int number)
+	{
+		Ball ball = Object.FindObjectsOfType<Ball>().First(b => b.BallNumber == number);
+		ball.GetComponent<Rigidbody>().velocity = Vector3.forward * 100;
+		Engine.Step();
+		ball.SendMessage("OnTriggerEnter", GameObject.Find("Pocket0").GetComponent<Collider>());
+		Engine.Step();
+	}
+
+	static void Until(System.Func<bool> done, float seconds = 30)
+	{
+		for (float t = 0; t < seconds && !done(); t += 0.02f)
+			Engine.Step();
+		Assert.True(done(), "timed out");
+	}
+
+	static Vector3 NeededDirection()
+	{
+		JSONNode data = LevelGameObject.Level.Metadata;
+		return new Vector3(data["dirx"].AsFloat, 0, data["dirz"].AsFloat);
+	}
+
+	[Fact]
+	public void ShotPushesTheCueBallAndUsesAHit()
+	{
+		PlayLevel(4);
+		float power = -1;
+		GlobalEventManager.AddListener<float>(GlobalEvent.POWER_CONTROL, p => power = p);
+		Aim(NeededDirection());
+		Shoot(0.55f);
+		Assert.Equal(0.55f, power, 2);
+		// Close to the level's power 0.45 and direction on the first hit: both snap to them.
+		Rigidbody body = Launch.One<CueBall>().GetComponent<Rigidbody>();
+		Assert.Equal(40 + 0.45f * 860, body.velocity.magnitude, 1);
+		Assert.True(Vector3.Angle(body.velocity, NeededDirection()) < 0.01f);
+		Assert.Equal(LevelGameObject.PLAYING_STATUS_BALLS_MOVING, status);
+		Assert.Equal("2", Launch.Text(Hits));
+		Until(() => status == LevelGameObject.PLAYING_STATUS_WAITING_PLAYER);
+		Assert.Equal(Vector3.zero, body.velocity);
+		Launch.NoErrors();
+	}
+
+	[Fact]
+	public void PocketedBallsScoreWithAGrowingMultiplierAndTheCueBallFails()
+	{
+		PlayLevel(4);
+		Shoot(0.5f);
+		Pocket(1);
+		Pocket(2);
+		Engine.RunSeconds(0.5f);
+		Assert.InRange(int.Parse(Launch.Text(Score)), 1, 2999);
+		Engine.RunSeconds(2);
+		Assert.Equal("3000", Launch.Text(Score));
+		// The cue ball in a pocket fails the level, even with all the other balls down.
+		Pocket(0);
+		Until(() => finished != null);
+		Assert.False(finished.Status);
+		Assert.Equal("Cue ball fell", finished.FailReason);
+		Assert.Equal("Level 5", Launch.One<LevelFailedPopup>().transform.Find("Container/LevelNumber").GetComponent<Text>().text);
+		Launch.NoErrors();
+	}
+
+	[Fact]
+	public void LastBallWinsWithExtrasStarsAndNextLevel()
+	{
+		PlayLevel(4);
+		Shoot(0.5f);
+		Pocket(1);
+		Pocket(2);
+		HashSet<string> hits = new HashSet<string>();
+		Until(() => { hits.Add(Launch.Text(Hits)); return finished != null; });
+		Assert.Equal(new[] { "2", "1", "0" }, hits.OrderByDescending(h => h));
+		// 1000 + 2000 for the balls, 1000 for each hit left, 5 for each of the 180 seconds left.
+		Assert.True(finished.Status);
+		int extra = finished.Score - 5000;
+		Assert.True(extra % 5 == 0 && extra / 5 > 150 && extra / 5 < 180, "score " + finished.Score);
+		LevelFinishedPopup popup = Launch.One<LevelFinishedPopup>();
+		Assert.Equal("Level 5", popup.transform.Find("Container/LevelNumber").GetComponent<Text>().text);
+		Assert.Equal("Score " + finished.Score, popup.transform.Find("Container/UserProfilePanel/SimpleProfilePanel/Text").GetComponent<Text>().text);
+		Assert.True(popup.transform.Find("Container/StarsPanel/Star2").gameObject.activeSelf);
+		JSONNode saved = SPersistanceManager.Instance.GetPersistedJSONValue(PersistanceConstants.LEVELS_PACKAGES, null);
+		Assert.Equal(finished.Score, saved["0"]["4"]["score"].AsInt);
+		Assert.True(saved["0"]["4"]["status"].AsBool);
+		Assert.Equal(GameProperties.MAX_LIVES, PlayerPrefs.GetInt(PersistanceConstants.LIVES_NUMBER_KEY));
+
+		popup.RequestNextLevel();
+		Launch.One<StartLevelPopup>().StartLevelClicked();
+		Engine.RunSeconds(3);
+		Assert.Equal(5, LevelGameObject.Level.Id);
+		Launch.NoErrors();
+	}
+
+	[Fact]
+	public void OutOfHitsFailsAndRestartsTheLevel()
+	{
+		PlayLevel(4);
+		for (int i = 0; i < 3; i++)
+		{
+			Shoot(0.3f);
+			Until(() => status != LevelGameObject.PLAYING_STATUS_BALLS_MOVING);
+		}
+		Assert.Equal("Out Of Hits", finished.FailReason);
+		LevelFailedPopup popup = Launch.One<LevelFailedPopup>();
+		Assert.Equal("Level 5", popup.transform.Find("Container/LevelNumber").GetComponent<Text>().text);
+		popup.RestartLevel();
+		Launch.One<StartLevelPopup>().StartLevelClicked();
+		Engine.RunSeconds(3);
+		Assert.Equal(4, LevelGameObject.Level.Id);
+		Assert.Equal("3", Launch.Text(Hits));
+		Launch.NoErrors();
+	}
+
+	[Fact]
+	public void PowerSnapsOnlyWhenCloseOnTheFirstHit()
+	{
+		PlayLevel(4);
+		Rigidbody body = Launch.One<CueBall>().GetComponent<Rigidbody>();
+		Shoot(0.05f);
+		Assert.Equal(Vector3.zero, body.velocity);
+		Assert.Equal("3", Launch.Text(Hits));
+		// 0.8 is not close to the level's 0.45, nor the cue's start direction to the level's.
+		Shoot(0.8f);
+		Assert.Equal(40 + 0.8f * 860, body.velocity.magnitude, 1);
+		Assert.True(Vector3.Angle(body.velocity, Vector3.forward) < 0.01f);
+		Until(() => status == LevelGameObject.PLAYING_STATUS_WAITING_PLAYER);
+		Shoot(0.5f);
+		Assert.Equal(40 + 0.5f * 860, body.velocity.magnitude, 1);
+		Launch.NoErrors();
+	}
+
+	[Fact]
+	public void MultiplierStartsAgainEachShot()
+	{
+		PlayLevel(10);
+		Shoot(0.5f);
+		Pocket(1);
+		Until(() => status == LevelGameObject.PLAYING_STATUS_WAITING_PLAYER);
+		Shoot(0.5f);
+		Pocket(2);
+		Until(() => status == LevelGameObject.PLAYING_STATUS_WAITING_PLAYER);
+		Assert.Equal("2000", Launch.Text(Score));
+		Launch.NoErrors();
+	}
+
+	[Fact]
+	public void StarsFollowTheTargetsAndRestartPlaysTheLevelAgain()
+	{
+		PlayLevel(4);
+		Engine.RunSeconds(180);
+		Shoot(0.5f);
+		Until(() => status == LevelGameObject.PLAYING_STATUS_WAITING_PLAYER);
+		Shoot(0.5f);
+		Until(() => status == LevelGameObject.PLAYING_STATUS_WAITING_PLAYER);
+		// The last hit pockets both, after the time ran out: 3000, one star (targets 2000, 3100, 4700).
+		Shoot(0.5f);
+		Pocket(1);
+		Pocket(2);
+		Until(() => finished != null);
+		Assert.True(finished.Status);
+		Assert.Equal(3000, finished.Score);
+		LevelFinishedPopup popup = Launch.One<LevelFinishedPopup>();
+		Assert.True(popup.transform.Find("Container/StarsPanel/Star0").gameObject.activeSelf);
+		Assert.False(popup.transform.Find("Container/StarsPanel/Star1").gameObject.activeSelf);
+		Assert.Equal(1, LevelGameObject.Level.Stars);
+
+		popup.RestartLevel();
+		StartLevelPopup start = Launch.One<StartLevelPopup>();
+		Assert.Equal("Target 3100", start.transform.Find("Container/UserProfilePanel/SimpleProfilePanel/Text").GetComponent<Text>().text);
+		start.StartLevelClicked();
+		Engine.RunSeconds(3);
+		Assert.Equal(4, LevelGameObject.Level.Id);
+		Launch.NoErrors();
+	}
+
+	[Fact]
+	public void LeavingBeforeTheFirstHitGoesBackAfterItFails()
+	{
+		PlayLevel(4);
+		Launch.One<LevelHudBehavior>().PauseClicked();
+		Launch.One<PausedPopup>().CloseRemotely(false);
+		Engine.RunSeconds(2);
+		Assert.Equal(GameSetup.HomeScene, Application.loadedLevelName);
+		Assert.Null(finished);
+
+		PlayLevel(4);
+		Shoot(0.5f);
+		Launch.One<LevelHudBehavior>().PauseClicked();
+		Launch.One<PausedPopup>().CloseRemotely(false);
+		Engine.RunSeconds(2);
+		Assert.Equal("Leave level", finished.FailReason);
+		Launch.One<LevelFailedPopup>();
+		Assert.Equal(GameSetup.LevelScene, Application.loadedLevelName);
+		Launch.NoErrors();
+	}
+}
