@@ -233,6 +233,7 @@ public class LevelsManager : MonoBehaviour {
 					if(score < level.Score)
 					{
 						GlobalEventManager.Broadcast<LevelEntity>(GlobalEvent.SYNC_LEVEL_TO_SOCIAL, level);
+						SocialGlobalData.Player.AddLevelData(level.Id, level.Score);
 					}
 					
 					changed = true;
