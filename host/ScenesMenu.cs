@@ -13,6 +13,10 @@ public static partial class GameSetup
 		// The canvas UIManager, TextMover and the popups use for the whole run: no script keeps it, the scene did.
 		Canvas canvas = UI<Canvas>(null, "Canvas", 720, 1280);
 		canvas.gameObject.AddComponent<CanvasUtils>().canvas = canvas;
+		// A camera canvas: faces the top-down camera on the table plane, its 1280 units filling the view's 200.
+		canvas.renderMode = RenderMode.ScreenSpaceCamera;
+		canvas.transform.rotation = Quaternion.Euler(90, 0, 0);
+		canvas.transform.localScale = Vector3.one * (200f / 1280);
 		Object.DontDestroyOnLoad(canvas.gameObject);
 		Transform root = canvas.transform;
 

@@ -424,7 +424,7 @@ public class LevelGameObject : MonoBehaviour
                 break;
             case PowerUp.PowerUpTypes.IP2:
                 spinHintUsed = true;
-                if (levelsUsedSpinHint[Level.Id] == null)
+                if (levelsUsedSpinHint[Level.Id.ToString()] == null)
                 {
                     levelsUsedSpinHint[Level.Id.ToString()].AsBool = true;
 
@@ -436,7 +436,7 @@ public class LevelGameObject : MonoBehaviour
                 break;
             case PowerUp.PowerUpTypes.IP3:
                 directionHintUsed = true;
-                if (levelsUsedDirectionHint[Level.Id] == null)
+                if (levelsUsedDirectionHint[Level.Id.ToString()] == null)
                 {
                     levelsUsedDirectionHint[Level.Id.ToString()].AsBool = true;
 
