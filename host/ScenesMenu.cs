@@ -9,6 +9,8 @@ public static partial class GameSetup
 	{
 		Camera3D();
 		Obj("MainEntryPoint").AddComponent<MainEntryPoint>();
+		// The receipt validator SPurchaseManager finds by name; its URL is a setting (VALIDATION_URL), pointing at this machine.
+		Obj("AndroidValidator").AddComponent<AndroidValidator>().VALIDATION_URL = System.Environment.GetEnvironmentVariable("VALIDATION_URL");
 
 		// The canvas UIManager, TextMover and the popups use for the whole run: no script keeps it, the scene did.
 		Canvas canvas = UI<Canvas>(null, "Canvas", 720, 1280);
