@@ -291,11 +291,11 @@ public class AndroidGameCenterManager : AbstractGameCenterManager
         bool tieChallange = challangeManager.IsTieChallange(GooglePlayManager.instance.player.playerId);
         if (!tieChallange)
         {
-            if (!challangeWinner || !currentMatchingLevel.Status)
+            if (!challangeWinner || !levelFinishedStatus.Status)
             {
                 BroadCastChallangeLostToMe();
             }
-            else if (challangeWinner && currentMatchingLevel.Status)
+            else if (challangeWinner && levelFinishedStatus.Status)
             {
                 BroadCastChallangeWonToMe(GooglePlayManager.instance.player.name,
                                    actualScore, GooglePlayManager.instance.player.playerId);

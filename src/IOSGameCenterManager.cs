@@ -431,9 +431,9 @@ public class IOSGameCenterManager : AbstractGameCenterManager
 		bool tie = challangeManager.IsTieChallange(GetPlayerId());
 		Debug.Log ("IS winner " + winner + " Status is : " + currentMatchingLevel.Status + " Is Tie " + tie);
 		if (!tie) {
-			if (!winner || !currentMatchingLevel.Status) {
+			if (!winner || !levelFinishedStatus.Status) {
 				BroadCastChallangeLostToMe();
-			} else if (winner && currentMatchingLevel.Status) {
+			} else if (winner && levelFinishedStatus.Status) {
 				BroadCastChallangeWonToMe(GetPlayerName(), scoreValue, GetPlayerId());
 			}
 		} else {

@@ -12,6 +12,13 @@ public class SGameCenterManager
     }
 
 	public void Init(GameObject gameObjectParent) {
+		if (Application.platform == RuntimePlatform.IPhonePlayer)
+		{
+			GameCenterManager.Init();
+			leaderbdID = (string)GameProperties.GameConfiguration[GameProperties.IOS_LEADERBOARD_ID];
+			abstractManager = gameObjectParent.AddComponent<IOSGameCenterManager>();
+			return;
+		}
 		SA_Singleton<GooglePlayConnection>.instance.connect();
 		leaderbdID = (string)GameProperties.GameConfiguration[GameProperties.ANDROID_LEADERBOARD_ID];
 		leaderbdName = (string)GameProperties.GameConfiguration[GameProperties.ANDROID_LEADERBOARD_NAME];
