@@ -53,8 +53,8 @@ public class WOFPopup : BasePopup
     {
         if (currentNumberOfSpins == 0)
         {
-            GlobalEventManager.Broadcast(GlobalEvent.NEED_SPINS);
             Close(false);
+            GlobalEventManager.Broadcast(GlobalEvent.NEED_SPINS);
             return;
         }
 
