@@ -34,12 +34,7 @@ public class ChallengeAchievementsTests
 	// A shot with the power stick; a miss stops the cue ball, its push spent as physics would have it.
 	static void Shoot(bool miss = false)
 	{
-		PowerController stick = Launch.One<PowerController>();
-		Input.SetMouse(new Vector3(360, 600));
-		stick.OnStartDrag();
-		Input.SetMouse(new Vector3(360, 200));
-		stick.OnDrag();
-		stick.OnRelease();
+		Launch.Shoot(0.8f);
 		Engine.Step();
 		if (miss)
 		{

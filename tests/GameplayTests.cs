@@ -35,18 +35,6 @@ public class GameplayTests
 		GlobalEventManager.AddListener<LevelEntity, LevelStatus>(GlobalEvent.LEVEL_FINISHED, (l, s) => finished = s);
 	}
 
-	// Drags the power stick down by a share of its full travel and lets it go.
-	static void Shoot(float share)
-	{
-		PowerController stick = Launch.One<PowerController>();
-		float travel = stick.transform.parent.GetComponent<RectTransform>().rect.height * 0.85f;
-		Input.SetMouse(new Vector3(600, 1000, 0));
-		stick.OnStartDrag();
-		Input.SetMouse(new Vector3(600, 1000 - share * travel, 0));
-		stick.OnDrag();
-		stick.OnRelease();
-	}
-
 	// Presses on the table and turns the pointer around the cue ball until the cue points along dir.
 	static void Aim(Vector3 dir)
 	{
@@ -100,7 +88,7 @@ public class GameplayTests
 		float power = -1;
 		GlobalEventManager.AddListener<float>(GlobalEvent.POWER_CONTROL, p => power = p);
 		Aim(NeededDirection());
-		Shoot(0.55f);
+		Launch.Shoot(0.55f);
 		Assert.Equal(0.55f, power, 2);
 		// Close to the level's power 0.45 and direction on the first hit: both snap to them.
 		Rigidbody body = Launch.One<CueBall>().GetComponent<Rigidbody>();
@@ -117,7 +105,7 @@ public class GameplayTests
 	public void PocketedBallsScoreWithAGrowingMultiplierAndTheCueBallFails()
 	{
 		PlayLevel(4);
-		Shoot(0.5f);
+		Launch.Shoot(0.5f);
 		Pocket(1);
 		Pocket(2);
 		Engine.RunSeconds(0.5f);
@@ -137,7 +125,7 @@ public class GameplayTests
 	public void LastBallWinsWithExtrasStarsAndNextLevel()
 	{
 		PlayLevel(4);
-		Shoot(0.5f);
+		Launch.Shoot(0.5f);
 		Pocket(1);
 		Pocket(2);
 		HashSet<string> hits = new HashSet<string>();
@@ -169,7 +157,7 @@ public class GameplayTests
 		PlayLevel(4);
 		for (int i = 0; i < 3; i++)
 		{
-			Shoot(0.3f);
+			Launch.Shoot(0.3f);
 			Until(() => status != LevelGameObject.PLAYING_STATUS_BALLS_MOVING);
 		}
 		Assert.Equal("Out Of Hits", finished.FailReason);
@@ -188,15 +176,15 @@ public class GameplayTests
 	{
 		PlayLevel(4);
 		Rigidbody body = Launch.One<CueBall>().GetComponent<Rigidbody>();
-		Shoot(0.05f);
+		Launch.Shoot(0.05f);
 		Assert.Equal(Vector3.zero, body.velocity);
 		Assert.Equal("3", Launch.Text(Hits));
 		// 0.8 is not close to the level's 0.45, nor the cue's start direction to the level's.
-		Shoot(0.8f);
+		Launch.Shoot(0.8f);
 		Assert.Equal(40 + 0.8f * 860, body.velocity.magnitude, 1);
 		Assert.True(Vector3.Angle(body.velocity, Vector3.forward) < 0.01f);
 		Until(() => status == LevelGameObject.PLAYING_STATUS_WAITING_PLAYER);
-		Shoot(0.5f);
+		Launch.Shoot(0.5f);
 		Assert.Equal(40 + 0.5f * 860, body.velocity.magnitude, 1);
 		Launch.NoErrors();
 	}
@@ -205,10 +193,10 @@ public class GameplayTests
 	public void MultiplierStartsAgainEachShot()
 	{
 		PlayLevel(10);
-		Shoot(0.5f);
+		Launch.Shoot(0.5f);
 		Pocket(1);
 		Until(() => status == LevelGameObject.PLAYING_STATUS_WAITING_PLAYER);
-		Shoot(0.5f);
+		Launch.Shoot(0.5f);
 		Pocket(2);
 		Until(() => status == LevelGameObject.PLAYING_STATUS_WAITING_PLAYER);
 		Assert.Equal("2000", Launch.Text(Score));
@@ -220,12 +208,12 @@ public class GameplayTests
 	{
 		PlayLevel(4);
 		Engine.RunSeconds(180);
-		Shoot(0.5f);
+		Launch.Shoot(0.5f);
 		Until(() => status == LevelGameObject.PLAYING_STATUS_WAITING_PLAYER);
-		Shoot(0.5f);
+		Launch.Shoot(0.5f);
 		Until(() => status == LevelGameObject.PLAYING_STATUS_WAITING_PLAYER);
 		// The last hit pockets both, after the time ran out: 3000, one star (targets 2000, 3100, 4700).
-		Shoot(0.5f);
+		Launch.Shoot(0.5f);
 		Pocket(1);
 		Pocket(2);
 		Until(() => finished != null);
@@ -256,7 +244,7 @@ public class GameplayTests
 		Assert.Null(finished);
 
 		PlayLevel(4);
-		Shoot(0.5f);
+		Launch.Shoot(0.5f);
 		Launch.One<LevelHudBehavior>().PauseClicked();
 		Launch.One<PausedPopup>().CloseRemotely(false);
 		Engine.RunSeconds(2);

@@ -42,6 +42,18 @@ public static class Launch
 		return found;
 	}
 
+	// Drags the power stick down by a share of its full travel and lets it go, as the EventSystem's drag events would.
+	public static void Shoot(float share)
+	{
+		PowerController stick = One<PowerController>();
+		float travel = stick.transform.parent.GetComponent<RectTransform>().rect.height * 0.85f;
+		Input.SetMouse(new Vector3(600, 1000, 0));
+		stick.OnStartDrag();
+		Input.SetMouse(new Vector3(600, 1000 - share * travel, 0));
+		stick.OnDrag();
+		stick.OnRelease();
+	}
+
 	public static void NoErrors()
 	{
 		Assert.True(Debug.ErrorCount == 0, string.Join("\n", Debug.Lines.Where(l => l.StartsWith("[Error]") || l.StartsWith("[Exception]"))));

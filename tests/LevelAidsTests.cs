@@ -39,18 +39,6 @@ public class LevelAidsTests
 		return counter.gameObject.activeSelf ? counter.Find("Text").GetComponent<Text>().text : "free";
 	}
 
-	// Drags the power stick down by a share of its full track and lets go.
-	static void Shoot(float share)
-	{
-		PowerController stick = Launch.One<PowerController>();
-		Input.SetMouse(new Vector3(900, 600));
-		stick.OnStartDrag();
-		Input.SetMouse(new Vector3(900, 600 - share * 510));
-		stick.OnDrag();
-		stick.OnRelease();
-		Engine.Step();
-	}
-
 	// Drags on the table as a player watching the cue line does, until the cue points along the level's direction.
 	static void Aim()
 	{
@@ -140,7 +128,7 @@ public class LevelAidsTests
 	{
 		Launch.Game();
 		Assert.True(Shown("PowerupDirectionHint"));
-		Shoot(0.5f);
+		Launch.Shoot(0.5f);
 		Assert.Equal("3", Hits());
 
 		Click(Aids.IP3);
@@ -151,10 +139,10 @@ public class LevelAidsTests
 		Assert.True(Shown("PowerHint"));
 		Assert.Equal("Drag down to shoot", Hud.Find("PowerHint/MessagePanel/Text").GetComponent<Text>().text);
 
-		Shoot(0.1f);
+		Launch.Shoot(0.1f);
 		Assert.Equal("Try to drag more", Hud.Find("PowerHint/MessagePanel/Text").GetComponent<Text>().text);
 		Assert.Equal("3", Hits());
-		Shoot(0.5f);
+		Launch.Shoot(0.5f);
 		Assert.Equal("2", Hits());
 		Assert.False(Shown("PowerHint"));
 		Launch.NoErrors();
@@ -181,7 +169,7 @@ public class LevelAidsTests
 
 		Ball ball = Ball(1);
 		Vector3 at = ball.transform.position;
-		Shoot(0.5f);
+		Launch.Shoot(0.5f);
 		Pocket(1);
 		Engine.RunSeconds(15);
 		Assert.Equal("2", Hits());
@@ -265,7 +253,7 @@ public class LevelAidsTests
 		Play(1);
 		Click(Aids.IP3);
 		Aim();
-		Shoot(0.6f);
+		Launch.Shoot(0.6f);
 		Engine.RunSeconds(15);
 		Assert.True(Shown("PowerupUndoHint"));
 		Click(Aids.IP1);
@@ -291,7 +279,7 @@ public class LevelAidsTests
 		Launch.Game();
 		Play(3);
 		Assert.True(Played("ambient_music"));
-		Shoot(0.5f);
+		Launch.Shoot(0.5f);
 		Assert.StartsWith("sx_ball_impact_ball_mediums", Ball(0).GetComponent<AudioSource>().clip.name);
 		Assert.Equal(1, Effects("FX_Cue_Stick_Hit"));
 		Pocket(1);
@@ -317,7 +305,7 @@ public class LevelAidsTests
 	{
 		Launch.Game();
 		Play(3);
-		Shoot(0.5f);
+		Launch.Shoot(0.5f);
 		Launch.One<LevelHudBehavior>().PauseClicked();
 		PausedPopup paused = Launch.One<PausedPopup>();
 		paused.ChangeSoundSettings();

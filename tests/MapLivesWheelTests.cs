@@ -88,12 +88,7 @@ public class MapLivesWheelTests
 		Point(id).ButtonClicked();
 		Launch.One<StartLevelPopup>().StartLevelClicked();
 		Engine.RunSeconds(5);
-		PowerController stick = Launch.One<PowerController>();
-		Input.SetMouse(new Vector3(300, 600), true);
-		stick.OnStartDrag();
-		Input.SetMouse(new Vector3(300, 300));
-		stick.OnDrag();
-		stick.OnRelease();
+		Launch.Shoot(0.6f);
 		Engine.Step();
 	}
 
