@@ -123,7 +123,9 @@ public static partial class GameSetup
 			Button button = MakeButton(t, "SidePanel/Container/PowerUp" + type);
 			UI<Image>(button.transform, "Counter");
 			UI<Text>(button.transform, "Counter/Text");
-			button.gameObject.AddComponent<PowerUp>().PowerUpType = type;
+			PowerUp powerUp = button.gameObject.AddComponent<PowerUp>();
+			powerUp.PowerUpType = type;
+			button.onClick.AddListener(powerUp.OnClick);
 		}
 
 		// The stick drags down within its track: the track's height sets the full power.
