@@ -1,4 +1,5 @@
 // Stand-in for Unity's UI graphics (UnityEngine.UI): Graphic, Text and Image keep what they show; nothing is drawn.
+// Also TextGenerator (UnityEngine), the size that Text's best fit used.
 namespace UnityEngine.UI
 {
 	public class Graphic : MonoBehaviour

@@ -63,7 +63,7 @@ namespace UnityEngine
 			if (routine == null) throw new System.NullReferenceException("routine is null");
 			if (!owner.gameObject.activeInHierarchy)
 			{
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
+				Debug.LogError("StartCoroutine: " + owner.name + " is inactive, so the coroutine does not start");
 				return null;
 			}
 			Coroutine co = new Coroutine { owner = owner, routine = routine };
@@ -151,7 +151,7 @@ namespace UnityEngine
 					if (e.repeat > 0f) e.time += e.repeat;
 					else invokes.Remove(e);
 					MethodInfo m = FindMethod(e.owner.GetType(), e.name, 0);
-					if (m == null) Debug.LogError("Trying to Invoke method: " + e.owner.GetType().Name + "." + e.name + " couldn't be called.");
+					if (m == null) Debug.LogError("Invoke: " + e.owner.GetType().Name + " has no method " + e.name);
 					else Call(e.owner, m, null);
 				}
 			}

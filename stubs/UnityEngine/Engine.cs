@@ -207,7 +207,7 @@ namespace UnityEngine
 				Transform p = go.transform.parent;
 				if ((object)p != null) p.children.Remove(go.transform);
 			}
-			else if (o is Transform) Debug.LogError("Destroying the transform component is not allowed.");
+			else if (o is Transform) Debug.LogError("Destroy: a Transform goes only with its GameObject");
 			else if (o is Component c)
 			{
 				DestroyComponent(c);
@@ -245,7 +245,7 @@ namespace UnityEngine
 			if (name == null) name = scenes.FirstOrDefault(s => s.Value.Key == index).Key;
 			if (name == null || !scenes.ContainsKey(name))
 			{
-				Debug.LogError("Level '" + (name ?? index.ToString()) + "' couldn't be loaded because it has not been added to the build settings.");
+				Debug.LogError("LoadLevel: no scene registered as " + (name ?? index.ToString()));
 				return null;
 			}
 			AsyncOperation op = new AsyncOperation();

@@ -72,8 +72,7 @@ namespace UnityEngine
 				return transform;
 			}
 			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-					if (t != null && GetComponent(t) == null) AddComponent(t);
+				if (GetComponent(req.required) == null) AddComponent(req.required);
 			Component c = (Component)Activator.CreateInstance(type, true);
 			Attach(c);
 			Engine.Added(c);
@@ -132,7 +131,7 @@ namespace UnityEngine
 			bool received = false;
 			foreach (Component c in components.ToArray())
 				received |= Engine.Send(c, methodName, value, value != null);
-			if (!received) Debug.LogError("SendMessage " + methodName + " has no receiver!");
+			if (!received) Debug.LogError("SendMessage: nothing on " + name + " receives " + methodName);
 		}
 
 		public static GameObject Find(string name)

@@ -41,17 +41,12 @@ namespace UnityEngine
 
 	public enum AndroidActivityIndicatorStyle
 	{
-		DontShow = -1,
-		Large = 0,
-		InversedLarge = 1,
-		Small = 2,
-		InversedSmall = 3
+		Large
 	}
 
 	public static class Handheld
 	{
-		public static AndroidActivityIndicatorStyle activityIndicatorStyle { get; private set; }
-		public static void SetActivityIndicatorStyle(AndroidActivityIndicatorStyle style) { activityIndicatorStyle = style; }
+		public static void SetActivityIndicatorStyle(AndroidActivityIndicatorStyle style) { }
 	}
 
 	// A plain orthographic camera: orthographicSize is half the view's height in world units, the width follows the screen.
@@ -160,8 +155,7 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public Type m_Type0, m_Type1, m_Type2;
-		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
+		public readonly Type required;
+		public RequireComponent(Type required) { this.required = required; }
 	}
 }

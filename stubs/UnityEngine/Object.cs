@@ -71,7 +71,7 @@ namespace UnityEngine
 		// serialized fields, references into the cloned hierarchy pointing at the clones; the clones then wake.
 		private static Object Clone(Object original)
 		{
-			if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
+			if (IsNull(original)) throw new ArgumentException("Instantiate: the original is null");
 			GameObject source = original is Component comp ? comp.gameObject : original as GameObject;
 			if (source == null)
 			{
