@@ -49,7 +49,6 @@ namespace SimpleJSON
 			set { Set(new JSONData(value ? "true" : "false", JSONData.Kind.Bool)); }
 		}
 		public JSONArray AsArray { get { return this as JSONArray; } }
-		public JSONClass AsObject { get { return this as JSONClass; } }
 
 		void SetNumber(string s) { Set(new JSONData(s, JSONData.Kind.Number)); }
 		// Replaces this value with a typed one: a value node copies it in place, a lazy node joins its parent.

@@ -29,15 +29,12 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; private set; }
-		public float progress { get { return isDone ? 1f : 0f; } }
-		public bool allowSceneActivation { get; set; } = true;
 		internal void Finish() { isDone = true; }
 	}
 
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour owner;
-		internal IEnumerator routine;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal bool done;
 		internal object wait;
@@ -66,17 +63,17 @@ namespace UnityEngine
 				Debug.LogError("StartCoroutine: " + owner.name + " is inactive, so the coroutine does not start");
 				return null;
 			}
-			Coroutine co = new Coroutine { owner = owner, routine = routine };
+			Coroutine co = new Coroutine { owner = owner };
 			co.stack.Push(routine);
 			coroutines.Add(co);
 			Advance(co);
 			return co;
 		}
 
-		internal static void StopCoroutines(MonoBehaviour owner, IEnumerator routine)
+		internal static void StopCoroutines(MonoBehaviour owner)
 		{
 			foreach (Coroutine co in coroutines)
-				if (ReferenceEquals(co.owner, owner) && (routine == null || co.routine == routine)) co.done = true;
+				if (ReferenceEquals(co.owner, owner)) co.done = true;
 		}
 
 		// Runs the routine to its next wait; a yielded IEnumerator runs nested, its caller resumes when it ends.
@@ -133,11 +130,6 @@ namespace UnityEngine
 		internal static void CancelInvoke(MonoBehaviour owner, string name)
 		{
 			invokes.RemoveAll(e => ReferenceEquals(e.owner, owner) && (name == null || e.name == name));
-		}
-
-		internal static bool IsInvoking(MonoBehaviour owner, string name)
-		{
-			return invokes.Any(e => ReferenceEquals(e.owner, owner) && e.name == name);
 		}
 
 		// Due invokes in time order; a repeating one faster than a frame catches up within the frame.

@@ -183,7 +183,7 @@ namespace UnityEngine
 				if (c.destroyed) continue;
 				if (active && !c.awoken) Wake(c);
 				else if (c.awoken && c.Enabled) Send(c, active ? "OnEnable" : "OnDisable", null, false);
-				if (!active && c is MonoBehaviour mb) StopCoroutines(mb, null);
+				if (!active && c is MonoBehaviour mb) StopCoroutines(mb);
 			}
 			foreach (Transform child in go.transform.children.ToArray())
 				if (child.gameObject.activeSelf) ActiveChanged(child.gameObject, active);

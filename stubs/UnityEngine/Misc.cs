@@ -1,6 +1,5 @@
 // Stand-in for smaller Unity types (UnityEngine): Time, Screen, Handheld, Camera, Renderer, WWW, attributes, UnityException.
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Net.Http;
 using System.Text;
@@ -14,16 +13,14 @@ namespace UnityEngine
 		internal const float FrameTime = 0.02f;
 		internal static double now;
 		private static int frames;
-		private static readonly Stopwatch clock = Stopwatch.StartNew();
 
 		public static float time { get { return (float)now; } }
 		public static float deltaTime { get { return FrameTime; } }
 		public static float fixedDeltaTime { get { return FrameTime; } }
 		public static int frameCount { get { return frames; } }
-		public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
 
 		internal static void Advance() { frames++; now = frames * (double)FrameTime; }
-		internal static void Reset() { frames = 0; now = 0; clock.Restart(); }
+		internal static void Reset() { frames = 0; now = 0; }
 	}
 
 	public static class Screen

@@ -35,8 +35,5 @@ namespace UnityEngine
 				return min;
 			return Rng.Next(min, max);
 		}
-
-		// Both ends inclusive.
-		public static float Range(float min, float max) { return min + (max - min) * value; }
 	}
 }

@@ -17,7 +17,6 @@ namespace UnityEngine
 
 		// Triggers are kept as bools, set until ResetTrigger, as Unity's parameter list shows them.
 		public void SetTrigger(string name) { Parameters[name] = true; }
-		public void ResetTrigger(string name) { Parameters[name] = false; }
 		public void SetBool(string name, bool value) { Parameters[name] = value; }
 
 		public bool GetBool(string name)
