@@ -15,14 +15,8 @@ namespace UnityEngine
 			get { return parameters ?? (parameters = new Dictionary<string, bool>()); }
 		}
 
-		// Triggers are kept as bools, set until ResetTrigger, as Unity's parameter list shows them.
+		// Triggers are kept as bools, as Unity's parameter list shows them.
 		public void SetTrigger(string name) { Parameters[name] = true; }
 		public void SetBool(string name, bool value) { Parameters[name] = value; }
-
-		public bool GetBool(string name)
-		{
-			bool value;
-			return Parameters.TryGetValue(name, out value) && value;
-		}
 	}
 }
