@@ -38,10 +38,10 @@ public static partial class GameSetup
 		{
 			GameObject go = UI(null, "MapBridge", 120, 120);
 			go.AddComponent<Image>();
-			go.AddComponent<Button>();
+			Button button = go.AddComponent<Button>();
 			UI<Image>(go.transform, "CurrentLevelIndicator");
 			UI<Image>(go.transform, "LockImage");
-			go.AddComponent<BridgePoint>();
+			button.onClick.AddListener(go.AddComponent<BridgePoint>().ButtonClicked);
 			return go;
 		});
 		Engine.RegisterPrefab(FriendMapCellPrefab, () =>
@@ -71,6 +71,7 @@ public static partial class GameSetup
 			cell.CellLabel = UI<Text>(go.transform, "Label");
 			cell.CheckMark = UI<Image>(go.transform, "CheckMark");
 			cell.FriendImage = Picture(go.transform);
+			cell.button.onClick.AddListener(cell.ToggleButton);
 			cell.giftColor = Color.green;
 			cell.requestColor = Color.yellow;
 			return go;
@@ -145,12 +146,12 @@ public static partial class GameSetup
 	{
 		GameObject go = UI(null, "MapLevelButton", 100, 100);
 		UI<MapUsersContainer>(go.transform, "UsersContainer").cellPrefab = Prefab<FriendMapCell>(FriendMapCellPrefab);
-		MakeButton(go.transform, "EnabledState/Button");
+		Button button = MakeButton(go.transform, "EnabledState/Button");
 		UI<Image>(go.transform, "EnabledState/CurrentLevelIndicator");
 		Stars<StarsPanel>(go.transform.Find("EnabledState"));
 		UI<Image>(go.transform, "DisabledState");
 		UI<Text>(go.transform, "LevelNumber");
-		go.AddComponent<MapPoint>();
+		button.onClick.AddListener(go.AddComponent<MapPoint>().ButtonClicked);
 		return go;
 	}
 }

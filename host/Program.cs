@@ -3,6 +3,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
@@ -44,7 +45,8 @@ public static class Program
 		return Debug.ErrorCount == 0 ? 0 : 1;
 	}
 
-	// One command per frame (README, Commands): wait, mouse (a move slides over a second), key, click a button, drag the power stick.
+	// One command per frame (README, Commands): wait, mouse (a move slides over a second), key, click a button or toggle,
+	// drag a drag area, type into a field, set a slider, background/foreground, show.
 	static void ApplyInput()
 	{
 		string line;
@@ -80,21 +82,37 @@ public static class Program
 				Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), a[1]));
 			else if (a[0] == "click")
 			{
-				// A tap on the button: its onClick, as the EventSystem sends it, while it takes clicks.
-				Button button = GameObject.Find(a[1]).GetComponent<Button>();
-				if (button.interactable)
-					button.onClick.Invoke();
+				// A tap: a button's onClick or a toggle's flip, as the EventSystem sends them, while it takes clicks.
+				Selectable control = Named(a[1], a.Length > 2 ? int.Parse(a[2]) : 0).GetComponent<Selectable>();
+				if (!control.interactable)
+					Debug.Log("Host: " + a[1] + " takes no tap now");
+				else if (control is Toggle toggle)
+					toggle.isOn = !toggle.isOn;
+				else
+					((Button)control).onClick.Invoke();
 			}
 			else if (a[0] == "drag")
 			{
-				// What the stick's EventTrigger calls on begin-drag, drag and end-drag.
-				PowerController stick = GameObject.Find(a[1]).GetComponent<PowerController>();
-				Vector3 start = Input.mousePosition;
-				stick.OnStartDrag();
-				Input.SetMouse(start + new Vector3(0, Number(a[2])));
-				stick.OnDrag();
-				stick.OnRelease();
+				// What the drag area's event trigger calls: begin, drag to the point (or by DY from the pointer), end.
+				DragArea area = Named(a[1], 0).GetComponent<DragArea>();
+				Vector3 to = a.Length > 3 ? new Vector3(Number(a[2]), Number(a[3])) : Input.mousePosition + new Vector3(0, Number(a[2]));
+				area.begin.Invoke();
+				Input.SetMouse(to);
+				area.drag.Invoke();
+				area.end.Invoke();
 			}
+			else if (a[0] == "type")
+			{
+				InputField field = Named(a[1], 0).GetComponent<InputField>();
+				field.text = string.Join(" ", a, 2, a.Length - 2);
+				field.onEndEdit.Invoke(field.text);
+			}
+			else if (a[0] == "slider")
+				Named(a[1], 0).GetComponent<Slider>().value = Number(a[2]);
+			else if (a[0] == "background" || a[0] == "foreground")
+				Engine.Pause(a[0] == "background");
+			else if (a[0] == "show")
+				Show(a.Length > 1 ? a[1] : null);
 			else
 				Debug.LogWarning("Host: unknown input " + line);
 		}
@@ -102,6 +120,38 @@ public static class Program
 		{
 			Debug.LogWarning("Host: cannot apply " + line + ": " + e.Message);
 		}
+	}
+
+	// The index-th (from 0) active object called name, or whose path ends with name ("StartLevelPopup/Container/PlayLevel");
+	// those on the open popup, which covers the screen, first.
+	static GameObject Named(string name, int index)
+	{
+		string popup = BasePopup.OpenedPopup != null ? PathOf(BasePopup.OpenedPopup.transform) + "/" : "/";
+		GameObject[] found = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(go => ("/" + PathOf(go.transform)).EndsWith("/" + name))
+			.OrderBy(go => PathOf(go.transform).StartsWith(popup) ? 0 : 1).ToArray();
+		if (index >= found.Length)
+			throw new ArgumentException("no " + (index + 1) + (index > 0 ? "th " : " ") + name + " on the screen");
+		return found[index];
+	}
+
+	static string PathOf(Transform t)
+	{
+		return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+	}
+
+	// What the screen holds: the open popup and the pictures on it, then the texts shown (under name, or in the open
+	// popup, or all), those at one path on one line.
+	static void Show(string name)
+	{
+		BasePopup popup = BasePopup.OpenedPopup;
+		bool open = popup != null;
+		string under = name ?? (open ? PathOf(popup.transform) + "/" : "");
+		string pictures = !open ? "" : string.Join(" ", popup.GetComponentsInChildren<Image>()
+			.Where(i => i.enabled && i.GetComponent<Selectable>() == null).Select(i => i.name));
+		Debug.Log("Host: screen " + Application.loadedLevelName + ", " + (!open ? "no popup open" : popup.name + " open" + (pictures.Length > 0 ? ", pictures: " + pictures : "")));
+		foreach (IGrouping<string, Text> texts in UnityEngine.Object.FindObjectsOfType<Text>()
+			.Where(t => t.enabled && t.text.Length > 0 && PathOf(t.transform).Contains(under)).GroupBy(t => PathOf(t.transform)))
+			Debug.Log("Host:   " + texts.Key + ": " + string.Join(", ", texts.Select(t => t.text)));
 	}
 
 	static float Number(string text)

@@ -17,7 +17,10 @@ public static partial class GameSetup
 		}
 
 		Transform root = UI<Canvas>(null, "LevelCanvas", 720, 1280).transform;
-		Transform c = Popup<LevelFinishedPopup>(root, "LevelFinishedPopup").transform.Find("Container");
+		LevelFinishedPopup finished = Popup<LevelFinishedPopup>(root, "LevelFinishedPopup");
+		Transform c = finished.transform.Find("Container");
+		MakeButton(c, "Restart", finished.RestartLevel);
+		MakeButton(c, "Next", finished.RequestNextLevel);
 		StarsPanelWithEffects stars = Stars<StarsPanelWithEffects>(c);
 		for (int i = 0; i < 3; i++)
 			stars.FX.Add(Effect(stars.transform, "FX_Star" + i));
@@ -25,8 +28,11 @@ public static partial class GameSetup
 		UI<Text>(c, "LevelNumber");
 		UI<Text>(c, "UserProfilePanel/SimpleProfilePanel/Text");
 
-		UI<Text>(Popup<LevelFailedPopup>(root, "LevelFailedPopup").transform, "Container/LevelNumber");
-		SoundAndMusicToggles(Popup<PausedPopup>(root, "PausedPopup").transform.Find("Container"));
+		LevelFailedPopup failed = Popup<LevelFailedPopup>(root, "LevelFailedPopup");
+		UI<Text>(failed.transform, "Container/LevelNumber");
+		MakeButton(failed.transform, "Container/Restart", failed.RestartLevel);
+		PausedPopup paused = Popup<PausedPopup>(root, "PausedPopup");
+		SoundAndMusicToggles(paused.transform.Find("Container"), paused.ChangeSoundSettings, paused.ChangeMusicSettings);
 
 		UI<Text>(Popup<ChallangeWaitPopup>(root, "ChallangeWaitPopup").transform, "Container/RemainingTimeLabel");
 		UI<Text>(Popup<ChallangeWonPopup>(root, "ChallangeWonPopup").transform, "Container/ScoreValueLabel");

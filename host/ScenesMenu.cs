@@ -42,23 +42,31 @@ public static partial class GameSetup
 
 		GameObject lives = UI(hud.transform, "LivesPanel", 200, 80);
 		lives.AddComponent<Image>();
-		lives.AddComponent<Button>();
 		UI<Text>(lives.transform, "Timer/Text");
 		UI<Text>(lives.transform, "Count/Text");
-		lives.AddComponent<LivesUIPanel>();
+		Button livesButton = lives.AddComponent<Button>();
+		livesButton.onClick.AddListener(lives.AddComponent<LivesUIPanel>().ShowAddLives);
 
 		GameObject buttons = UI(hud.transform, "MapButtons", 720, 120);
-		foreach (string name in new[] { "GiftsButton", "WOFButton" })
-			UI<Text>(MakeButton(buttons.transform, name).transform, "Text");
-		MakeButton(buttons.transform, "RemoveAdsButton");
+		UIMapActions actions = buttons.AddComponent<UIMapActions>();
+		UI<Text>(MakeButton(buttons.transform, "GiftsButton", actions.ShowGiftsAction).transform, "Text");
+		UI<Text>(MakeButton(buttons.transform, "WOFButton", actions.ShowWOFAction).transform, "Text");
+		MakeButton(buttons.transform, "RemoveAdsButton", actions.RemoveAds);
+		MakeButton(buttons.transform, "SettingsButton", actions.ShowSettingsPanel);
+		MakeButton(buttons.transform, "LeaderboardButton", actions.ShowLeaderBoard);
+		MakeButton(buttons.transform, "AchievementsButton", actions.ShowAchievements);
+		MakeButton(buttons.transform, "ChallengeButton", actions.StartMultiplayerMode);
+		MakeButton(buttons.transform, "RestoreButton", actions.RestorePurchases);
+		MakeButton(lives.transform, "AddLifeButton", actions.AddLife);
 		buttons.AddComponent<MapUIManager>();
-		buttons.AddComponent<UIMapActions>();
 
 		GameObject landing = UI(hud.transform, "LandingView", 720, 1280);
 		landing.tag = "LandingView";
 		UILandingView landingView = landing.AddComponent<UILandingView>();
 		landingView.socialPanel = UI(landing.transform, "SocialPanel", 300, 100);
-		landingView.playButtonRect = MakeButton(landing.transform, "PlayButton").GetComponent<RectTransform>();
+		MakeButton(landingView.socialPanel.transform, "ConnectButton", landingView.ConnectToSocial);
+		landingView.playButtonRect = MakeButton(landing.transform, "PlayButton", landingView.PlayGame).GetComponent<RectTransform>();
+		MakeButton(landing.transform, "CreditsButton", landingView.ShowCreditsPopup);
 
 		GameObject map = UI(hud.transform, "MapView", 720, 1280);
 		map.tag = "MapView";
@@ -115,7 +123,9 @@ public static partial class GameSetup
 		foreach (string name in new[] { "PowerupDirectionHint", "PowerupSpinHint", "PowerupUndoHint", "DirectionHint", "SpinHint", "OneShotHint" })
 			UI<Image>(t, name);
 		UI<Text>(t, "PowerHint/MessagePanel/Text");
-		hud.AddComponent<LevelHudBehavior>();
+		LevelHudBehavior behavior = hud.AddComponent<LevelHudBehavior>();
+		spinButton.onClick.AddListener(behavior.SpinButtonClicked);
+		MakeButton(t, "UpperPanel/PauseButton", behavior.PauseClicked);
 
 		PowerUp.PowerUpTypes[] types = { PowerUp.PowerUpTypes.IP1, PowerUp.PowerUpTypes.IP2, PowerUp.PowerUpTypes.IP3 };
 		foreach (PowerUp.PowerUpTypes type in types)
@@ -131,16 +141,18 @@ public static partial class GameSetup
 		// The stick drags down within its track: the track's height sets the full power.
 		GameObject stick = UI(t, "PowerStick/Stick", 120, 200);
 		stick.transform.parent.GetComponent<RectTransform>().sizeDelta = new Vector2(120, 600);
-		stick.AddComponent<PowerController>().PowerIndicator = UI<Image>(t, "PowerStick/PowerIndicator", 40, 600);
+		PowerController power = stick.AddComponent<PowerController>();
+		power.PowerIndicator = UI<Image>(t, "PowerStick/PowerIndicator", 40, 600);
+		Drag(stick, power.OnStartDrag, power.OnDrag, power.OnRelease);
 	}
 
 	static void BuildSpinPanel(Transform root)
 	{
 		SpinPanel panel = Popup<SpinPanel>(root, "SpinPanel");
 		Transform cue = UI(panel.transform, "Container/CueBG", 200, 200).transform;
-		UI<Image>(cue, "SpinDot", 30, 30);
+		Drag(UI<Image>(cue, "SpinDot", 30, 30).gameObject, null, panel.OnDrag, panel.OnLeave);
 		UI<Image>(cue, "CenteredSpinDot", 30, 30);
-		UI<Button>(cue, "SpinHelp", 30, 30);
+		UI<Button>(cue, "SpinHelp", 30, 30).onClick.AddListener(panel.SpotHelpClicked);
 	}
 
 	static void BuildFriendsPanel(Transform root)
@@ -155,22 +167,28 @@ public static partial class GameSetup
 		list.zoomOnToScrollableItem = scroll;
 		list.cellWidth = 150;
 		SetField(list, "cellPrefab", Prefab<FriendListCell>(FriendListCellPrefab));
-		MakeButton(panel.transform, "LoginFB");
-		panel.AddComponent<SocialFriendsPanel>();
+		MakeButton(panel.transform, "Container/NoOneButton", list.NoOneButtonClicked);
+		MakeButton(panel.transform, "Container/MeButton", list.MeButtonClicked);
+		Button login = MakeButton(panel.transform, "LoginFB");
+		login.onClick.AddListener(panel.AddComponent<SocialFriendsPanel>().ConnectToSocial);
 		panel.AddComponent<PanelHideEvent>();
 	}
 
 	static void BuildMenuPopups(Transform root)
 	{
-		Transform c = Popup<StartLevelPopup>(root, "StartLevelPopup").transform.Find("Container");
+		StartLevelPopup start = Popup<StartLevelPopup>(root, "StartLevelPopup");
+		Transform c = start.transform.Find("Container");
 		Stars<StarsPanel>(c);
 		UI<Text>(c, "LevelNumber");
 		UI<Text>(c, "UserProfilePanel/SimpleProfilePanel/Text");
+		MakeButton(c, "PlayLevel", start.StartLevelClicked);
 
-		c = Popup<SettingsPopup>(root, "SettingsPopup").transform.Find("Container");
-		SoundAndMusicToggles(c);
-		MakeButton(c, "LoginFB");
-		MakeButton(c, "LogoutFB");
+		SettingsPopup settings = Popup<SettingsPopup>(root, "SettingsPopup");
+		c = settings.transform.Find("Container");
+		SoundAndMusicToggles(c, settings.ChangeSoundSettings, settings.ChangeMusicSettings);
+		MakeButton(c, "LoginFB", settings.ConnectToSocial);
+		MakeButton(c, "LogoutFB", settings.DisconnectFromSocial);
+		MakeButton(c, "Restore", settings.RestorePurchases);
 
 		Popup<CreditsPopup>(root, "CreditsPopup");
 
@@ -178,13 +196,15 @@ public static partial class GameSetup
 		keys.cells = new List<SocialKeyCell>();
 		for (int i = 0; i < GameProperties.MAX_KEYS; i++)
 		{
-			Button button = MakeButton(keys.transform, "Container/Key" + i);
+			// An empty key cell's button asks friends for keys.
+			Button button = MakeButton(keys.transform, "Container/Key" + i, keys.AskFriends);
 			SocialKeyCell cell = button.gameObject.AddComponent<SocialKeyCell>();
 			cell.button = button;
 			cell.socialImg = UI<Image>(button.transform, "Picture", 80, 80);
 			cell.emptyImgTxt = UI<Text>(button.transform, "Empty");
 			keys.cells.Add(cell);
 		}
+		MakeButton(keys.transform, "Container/Buy", keys.Buy);
 
 		NeedMoreLivesPopup lives = Popup<NeedMoreLivesPopup>(root, "NeedMoreLivesPopup");
 		c = lives.transform.Find("Container");
@@ -204,7 +224,7 @@ public static partial class GameSetup
 
 		SocialRequestsPopup requests = Popup<SocialRequestsPopup>(root, "SocialRequestsPopup");
 		c = requests.transform.Find("Container");
-		UI<Toggle>(c, "Select");
+		UI<Toggle>(c, "Select").onValueChanged.AddListener(on => requests.CheckValueChanged());
 		UI<Text>(c, "Select/All");
 		UI<Text>(c, "Select/None");
 		GameObject actions = UI(c, "ActionsObject", 600, 600);
@@ -235,7 +255,8 @@ public static partial class GameSetup
 		UI<Text>(c, "SpinsTimeLeft");
 		UI<Image>(c, "SpinsResult/Container/PrizeImage");
 		UI<Text>(c, "SpinsResult/Container/PrizeName");
-		MakeButton(c, "SpinButton");
+		MakeButton(c, "SpinsResult/Container/Collect", wheel.CollectPrize);
+		MakeButton(c, "SpinButton", wheel.SpinWheel);
 		wheel.FX_WOF_Collect_Prize = Effect(wheel.transform, "FX_WOF_Collect_Prize");
 		wheel.FX_WOF_Spin = Effect(wheel.transform, "FX_WOF_Spin");
 	}

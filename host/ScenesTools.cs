@@ -17,7 +17,13 @@ public static partial class GameSetup
 		editor.lvlNumLabel = UI<Text>(root, "LevelNumber");
 		editor.powerSlider = UI<Slider>(root, "PowerSlider");
 		editor.spinPanel = spin;
-		UI<InputField>(root, "LevelInput");
+		Drag(spin.transform.Find("SpinDot").gameObject, null, spin.OnDrag, spin.OnLeave);
+		UI<InputField>(root, "LevelInput").onEndEdit.AddListener(editor.setLvlNum);
+		MakeButton(root, "Load", editor.loadLvl);
+		MakeButton(root, "SaveState", editor.saveState);
+		MakeButton(root, "LoadState", editor.loadState);
+		MakeButton(root, "Hit", editor.hitNow);
+		MakeButton(root, "Save", editor.saveLvl);
 	}
 
 	static void BuildPhysicsScene()
@@ -28,8 +34,14 @@ public static partial class GameSetup
 			UI<Slider>(root, name);
 		Slider angle = UI<Slider>(root, "RSlider");
 		angle.maxValue = 360;
+		angle.onValueChanged.AddListener(value => Object.FindObjectOfType<rotatror>().UpdateRot());
 		UI<Image>(root, "SpinPanel/SpinDot", 30, 30);
-		Obj("Reloader").AddComponent<RelaodScene>();
+		RelaodScene reloader = Obj("Reloader").AddComponent<RelaodScene>();
+		MakeButton(root, "Reload", reloader.reloadScene);
+		MakeButton(root, "ShowSpin", reloader.showSpin);
+		MakeButton(root, "HideSpin", reloader.hideSpin);
+		// The push button calls the cue's CueHitter (the cue is laid out below).
+		MakeButton(root, "Push", () => Object.FindObjectOfType<CueHitter>().push());
 
 		GameObject cue = Obj("Cue", null, "Cue");
 		cue.transform.localScale = Vector3.one * 5;
@@ -65,6 +77,7 @@ public static partial class GameSetup
 		list.container = content;
 		list.cellHeight = 80;
 		list.numCellsInput = UI<InputField>(root, "NumCells");
+		MakeButton(root, "Create", list.OnCreateList);
 		SetField(list, "cellPrefab", Prefab<ScrollCellTest>(ScrollCellPrefab));
 	}
 }

@@ -1,4 +1,5 @@
-// Stand-in for Unity's UnityEvent and UnityAction (UnityEngine.Events): runtime listener lists invoked in order.
+// Stand-in for Unity's UnityEvent and UnityAction (UnityEngine.Events): listener lists invoked in order; a UnityEvent's
+// listeners are serialized, so a prefab's wiring goes with its clones (Object.Instantiate binds them to the cloned targets).
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
@@ -6,9 +7,11 @@ namespace UnityEngine.Events
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
 
+	[System.Serializable]
 	public class UnityEvent
 	{
-		private readonly List<UnityAction> calls = new List<UnityAction>();
+		[SerializeField]
+		private List<UnityAction> calls = new List<UnityAction>();
 
 		public void AddListener(UnityAction call) { calls.Add(call); }
 		public void RemoveListener(UnityAction call) { calls.Remove(call); }

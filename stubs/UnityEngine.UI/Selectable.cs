@@ -1,4 +1,5 @@
-// Stand-in for Unity's selectable UI controls (UnityEngine.UI): Selectable, ColorBlock, Button, Toggle, Slider, InputField.
+// Stand-in for Unity's selectable UI controls (UnityEngine.UI): Selectable, ColorBlock, Button, Toggle, Slider (onValueChanged),
+// InputField (onEndEdit).
 using System.Collections.Generic;
 using UnityEngine.Events;
 
@@ -45,9 +46,10 @@ namespace UnityEngine.UI
 
 	public class Button : Selectable
 	{
+		[System.Serializable]
 		public class ButtonClickedEvent : UnityEvent { }
 
-		[System.NonSerialized]
+		[SerializeField]
 		private ButtonClickedEvent m_OnClick;
 
 		// A click is onClick.Invoke(), as Unity's pointer handling does.
@@ -88,21 +90,47 @@ namespace UnityEngine.UI
 
 	public class Slider : Selectable
 	{
+		public class SliderEvent : UnityEvent<float> { }
+
 		public float minValue = 0f;
 		public float maxValue = 1f;
 
 		[SerializeField]
 		private float m_Value;
+		[System.NonSerialized]
+		private SliderEvent m_OnValueChanged;
+
+		public SliderEvent onValueChanged
+		{
+			get { return m_OnValueChanged ?? (m_OnValueChanged = new SliderEvent()); }
+		}
 
 		public float value
 		{
 			get { return m_Value; }
-			set { m_Value = Mathf.Clamp(value, minValue, maxValue); }
+			set
+			{
+				value = Mathf.Clamp(value, minValue, maxValue);
+				if (m_Value == value)
+					return;
+				m_Value = value;
+				onValueChanged.Invoke(value);
+			}
 		}
 	}
 
 	public class InputField : Selectable
 	{
+		public class SubmitEvent : UnityEvent<string> { }
+
 		public string text = "";
+		[System.NonSerialized]
+		private SubmitEvent m_OnEndEdit;
+
+		// Sent when an edit ends, with the text typed.
+		public SubmitEvent onEndEdit
+		{
+			get { return m_OnEndEdit ?? (m_OnEndEdit = new SubmitEvent()); }
+		}
 	}
 }

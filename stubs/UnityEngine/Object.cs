@@ -173,6 +173,13 @@ namespace UnityEngine
 				ok = true;
 				return dst;
 			}
+			if (typeof(Delegate).IsAssignableFrom(type))
+			{
+				// A listener wired in the template calls the clone of its target, as a persistent call does in Unity.
+				Delegate call = (Delegate)v;
+				object target;
+				return call != null && call.Target != null && map.TryGetValue(call.Target, out target) ? Delegate.CreateDelegate(type, target, call.Method) : v;
+			}
 			if (type.IsClass && !type.IsAbstract && (type.Attributes & TypeAttributes.Serializable) != 0 && !typeof(Delegate).IsAssignableFrom(type))
 			{
 				if (v == null) return null;
