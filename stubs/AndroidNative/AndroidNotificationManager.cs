@@ -25,6 +25,7 @@ public class AndroidNotificationManager : SA_Singleton<AndroidNotificationManage
 	{
 		Notification n = new Notification { id = ++lastId, title = title, message = message, delaySeconds = seconds };
 		Scheduled.Add(n);
+		UnityEngine.Debug.Log("Notification scheduled in " + seconds + " s: " + title);
 		return n.id;
 	}
 
@@ -34,6 +35,7 @@ public class AndroidNotificationManager : SA_Singleton<AndroidNotificationManage
 		{
 			n.cancelled = true;
 			Cancelled.Add(n);
+			UnityEngine.Debug.Log("Notification cancelled: " + n.title);
 		}
 	}
 }

@@ -135,11 +135,13 @@ public class GooglePlayManager : SA_Singleton<GooglePlayManager>
 	public void ShowAchievementsUI()
 	{
 		AchievementsUIShown++;
+		UnityEngine.Debug.Log("Google Play achievements screen: unlocked " + string.Join(", ", UnlockedAchievements) + "; steps " + string.Join(", ", IncrementedAchievements));
 	}
 
 	public void ShowLeaderBoardById(string leaderboardId)
 	{
 		ShownLeaderboards.Add(leaderboardId);
+		UnityEngine.Debug.Log("Google Play leaderboard screen " + leaderboardId + ": " + string.Join(", ", SubmittedScores));
 	}
 
 	private GPAchievement Known(string id)
