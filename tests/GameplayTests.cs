@@ -27,8 +27,7 @@ public class GameplayTests
 			}
 			SPersistanceManager.Instance.Persist(PersistanceConstants.LEVELS_PACKAGES, (JSONNode)packages);
 		});
-		Object.FindObjectsOfType<MapPoint>().First(p => p.LevelToPlay.Id == id).ButtonClicked();
-		Launch.One<StartLevelPopup>().StartLevelClicked();
+		Launch.StartLevel(id);
 		Engine.RunSeconds(3);
 		Assert.Equal(id, LevelGameObject.Level.Id);
 		GlobalEventManager.AddListener<int>(GlobalEvent.PLAYING_STATUS_CHANGED, s => status = s);
@@ -144,8 +143,8 @@ public class GameplayTests
 		Assert.True(saved["0"]["4"]["status"].AsBool);
 		Assert.Equal(GameProperties.MAX_LIVES, PlayerPrefs.GetInt(PersistanceConstants.LIVES_NUMBER_KEY));
 
-		popup.RequestNextLevel();
-		Launch.One<StartLevelPopup>().StartLevelClicked();
+		Launch.Tap(popup.transform.Find("Container/Next"));
+		Launch.Tap("Canvas/StartLevelPopup/Container/PlayLevel");
 		Engine.RunSeconds(3);
 		Assert.Equal(5, LevelGameObject.Level.Id);
 		Launch.NoErrors();

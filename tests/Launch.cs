@@ -54,6 +54,29 @@ public static class Launch
 		stick.OnRelease();
 	}
 
+	// A player's tap, as the host's click gives it: a shown button's onClick or a toggle's flip, only while it takes clicks.
+	public static void Tap(Component control)
+	{
+		Selectable target = control.GetComponent<Selectable>();
+		Assert.True(target.gameObject.activeInHierarchy && target.interactable, control.name + " takes no tap");
+		if (target is Toggle toggle)
+			toggle.isOn = !toggle.isOn;
+		else
+			((Button)target).onClick.Invoke();
+	}
+
+	public static void Tap(string path)
+	{
+		Tap(Find(path).transform);
+	}
+
+	// Taps a level's point on the map, then the start popup's play button.
+	public static void StartLevel(int id)
+	{
+		Tap(UnityEngine.Object.FindObjectsOfType<MapPoint>().Single(p => p.LevelToPlay.Id == id).transform.Find("EnabledState/Button"));
+		Tap("Canvas/StartLevelPopup/Container/PlayLevel");
+	}
+
 	public static void NoErrors()
 	{
 		Assert.True(Debug.ErrorCount == 0, string.Join("\n", Debug.Lines.Where(l => l.StartsWith("[Error]") || l.StartsWith("[Exception]"))));

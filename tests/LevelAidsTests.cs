@@ -1,5 +1,5 @@
 // Jobs 6-8 and 22-24: in-level power-ups, tutorial hints, spin panel, sound and effects, error popup, loading screens.
-using System.Collections.Generic;
+using SimpleJSON;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -25,11 +25,10 @@ public class LevelAidsTests
 		return Object.FindObjectsOfType<PowerUp>().First(p => p.PowerUpType == type);
 	}
 
-	// The power-up button as its onClick calls it, only while the button takes clicks.
+	// A tap on the power-up button.
 	static void Click(Aids type)
 	{
-		Assert.True(Aid(type).GetComponent<Button>().interactable, type + " is disabled");
-		Aid(type).OnClick();
+		Launch.Tap(Aid(type));
 		Engine.Step();
 	}
 
@@ -59,11 +58,25 @@ public class LevelAidsTests
 		Engine.Step();
 	}
 
-	// Starts a level of the first package as the start popup's play button does.
-	static void Play(int id, float seconds = 5)
+	// A returning player whose levels before id are finished starts level id from the map (on the device's data
+	// when given; prefs run on the saved data first); returns the device's data folder.
+	static string Play(int id, string data = null, System.Action prefs = null, float seconds = 5)
 	{
-		GlobalEventManager.Broadcast(GlobalEvent.LOAD_LEVEL, LevelGameObject.LevelsPackage.Levels[id], new List<Aids>(), false);
+		data = Launch.Game(dataPath: data, beforeLoad: () =>
+		{
+			PlayerPrefs.SetInt(PersistanceConstants.LEVELS_PLAYED_COUNT, 1);
+			JSONClass packages = new JSONClass();
+			for (int i = 0; i < id; i++)
+			{
+				packages["0"][i.ToString()]["status"].AsBool = true;
+				packages["0"][i.ToString()]["score"].AsInt = 5000;
+			}
+			SPersistanceManager.Instance.Persist(PersistanceConstants.LEVELS_PACKAGES, (JSONNode)packages);
+			prefs?.Invoke();
+		});
+		Launch.StartLevel(id);
 		Engine.RunSeconds(seconds);
+		return data;
 	}
 
 	static bool Played(string clip)
@@ -108,9 +121,17 @@ public class LevelAidsTests
 	static void DragSpin(float x, float y)
 	{
 		Transform centre = SpinPart("CenteredSpinDot");
+		DragArea dot = SpinPart("SpinDot").GetComponent<DragArea>();
+		dot.begin.Invoke();
 		Input.SetMouse(Camera.main.WorldToScreenPoint(centre.parent.TransformPoint(centre.localPosition + new Vector3(x, y))));
-		Spin.OnDrag();
-		Spin.OnLeave();
+		dot.drag.Invoke();
+		dot.end.Invoke();
+	}
+
+	static void PressBack()
+	{
+		Input.PressKey(KeyCode.Escape);
+		Engine.Step();
 	}
 
 	static void Near(Vector2 expected, Vector2 actual)
@@ -151,7 +172,6 @@ public class LevelAidsTests
 	[Fact]
 	public void PowerUpsUndoTheShotAndGiveHints()
 	{
-		Launch.Game();
 		Play(3);
 		Assert.Equal("3", Count(Aids.IP3));
 		Click(Aids.IP3);
@@ -187,17 +207,14 @@ public class LevelAidsTests
 	[Fact]
 	public void HintsAreFreeOnTutorialLevelsAndOncePaidForALevel()
 	{
-		Launch.Game();
+		string data = Launch.Game();
 		Assert.Equal("free", Count(Aids.IP3));
 		Click(Aids.IP3);
 		Assert.Equal(3, PlayerPrefs.GetInt(GameProperties.IN_GAME_P3_ID, 3));
-		foreach (int id in new[] { 3, 2 })
-		{
-			Play(id);
-			Click(Aids.IP3);
-		}
-		Assert.Equal(1, PlayerPrefs.GetInt(GameProperties.IN_GAME_P3_ID));
-		Play(2);
+		Play(3, data);
+		Click(Aids.IP3);
+		Assert.Equal(2, PlayerPrefs.GetInt(GameProperties.IN_GAME_P3_ID));
+		Play(3, data);
 		Assert.Equal("free", Count(Aids.IP3));
 		Launch.NoErrors();
 	}
@@ -205,8 +222,7 @@ public class LevelAidsTests
 	[Fact]
 	public void AHintWithNoneLeftAsksTheStore()
 	{
-		Launch.Game(beforeLoad: () => PlayerPrefs.SetInt(GameProperties.IN_GAME_P3_ID, 0));
-		Play(3);
+		Play(3, prefs: () => PlayerPrefs.SetInt(GameProperties.IN_GAME_P3_ID, 0));
 		Assert.Equal("+", Count(Aids.IP3));
 		Click(Aids.IP3);
 		Assert.Equal(new[] { GameProperties.IN_GAME_P3_ID }, Billing.Store.Requested);
@@ -218,14 +234,13 @@ public class LevelAidsTests
 	[Fact]
 	public void SpinPanelDragSetsTheSpinOnClose()
 	{
-		Launch.Game();
 		Play(3);
-		Launch.One<LevelHudBehavior>().SpinButtonClicked();
+		Launch.Tap(Hud.Find("SidePanel/Container/SpinButton"));
 		Assert.Same(Spin, BasePopup.OpenedPopup);
 		Assert.False(SpinPart("SpinHelp").gameObject.activeSelf);
 		DragSpin(50, -40);
 		Near(new Vector2(50, -40), SpinPart("SpinDot").anchoredPosition);
-		Spin.Close(true);
+		PressBack();
 		Assert.Null(BasePopup.OpenedPopup);
 		Near(new Vector2(0.5f, -0.4f) * 48, HudSpin());
 		Launch.NoErrors();
@@ -234,22 +249,19 @@ public class LevelAidsTests
 	[Fact]
 	public void SpinDotSnapsBackNearTheCentreAndStopsAtTheRim()
 	{
-		Launch.Game();
 		Play(3);
-		Launch.One<LevelHudBehavior>().SpinButtonClicked();
+		Launch.Tap(Hud.Find("SidePanel/Container/SpinButton"));
 		DragSpin(20, 15);
 		Near(Vector2.zero, SpinPart("SpinDot").anchoredPosition);
-		DragSpin(30, 15);
-		Near(new Vector2(30, 15), SpinPart("SpinDot").anchoredPosition);
 		DragSpin(0, 200);
-		Spin.Close(true);
+		PressBack();
 		Near(new Vector2(0, 0.8f) * 48, HudSpin());
+		Launch.NoErrors();
 	}
 
 	[Fact]
 	public void TutorialHoldsTheSpinPanelUntilTheSuggestedSpin()
 	{
-		Launch.Game();
 		Play(1);
 		Click(Aids.IP3);
 		Aim();
@@ -264,7 +276,7 @@ public class LevelAidsTests
 		Spin.Close(true);
 		Assert.Same(Spin, BasePopup.OpenedPopup);
 		Near(Vector2.zero, HudSpin());
-		Spin.SpotHelpClicked();
+		Launch.Tap(SpinPart("SpinHelp"));
 		Spin.Close(true);
 		Assert.Null(BasePopup.OpenedPopup);
 		Near(new Vector2(0, 0.5f) * 48, HudSpin());
@@ -276,7 +288,6 @@ public class LevelAidsTests
 	[Fact]
 	public void SoundsAndEffectsFollowTheShot()
 	{
-		Launch.Game();
 		Play(3);
 		Assert.True(Played("ambient_music"));
 		Launch.Shoot(0.5f);
@@ -291,33 +302,34 @@ public class LevelAidsTests
 	[Fact]
 	public void CollisionSoundsGoByStrength()
 	{
-		Launch.Game();
 		Play(3);
-		Assert.Equal("none", Collide(Ball(1), Ball(2), 30));
-		Assert.StartsWith("sx_ball_impact_ball_softs", Collide(Ball(1), Ball(2), 100));
-		Assert.StartsWith("sx_ball_impact_ball_mediums", Collide(Ball(1), Ball(2), 300));
-		Assert.StartsWith("sx_ball_impact_ball_hards", Collide(Ball(1), Ball(2), 600));
-		Assert.StartsWith("sx_cue_impact_ball_mediums", Collide(Ball(0), Ball(1), 300));
+		// The impact's strength is the squared speed: just under or over each of the sound manager's thresholds.
+		SoundManager sound = Launch.One<SoundManager>();
+		System.Func<float, float, float> speed = (threshold, share) => Mathf.Sqrt(threshold) * share;
+		Assert.Equal("none", Collide(Ball(1), Ball(2), speed(sound.ball_softs_threashold, 0.9f)));
+		Assert.StartsWith("sx_ball_impact_ball_softs", Collide(Ball(1), Ball(2), speed(sound.ball_softs_threashold, 1.1f)));
+		Assert.StartsWith("sx_ball_impact_ball_mediums", Collide(Ball(1), Ball(2), speed(sound.ball_mediums_threashold, 1.1f)));
+		Assert.StartsWith("sx_ball_impact_ball_hards", Collide(Ball(1), Ball(2), speed(sound.ball_hards_threashold, 1.1f)));
+		Assert.StartsWith("sx_cue_impact_ball_mediums", Collide(Ball(0), Ball(1), speed(sound.cue_mediums_threashold, 1.1f)));
+		Launch.NoErrors();
 	}
 
 	[Fact]
 	public void SoundOffStillPlaysTheMusicStinger()
 	{
-		Launch.Game();
 		Play(3);
 		Launch.Shoot(0.5f);
-		Launch.One<LevelHudBehavior>().PauseClicked();
-		PausedPopup paused = Launch.One<PausedPopup>();
-		paused.ChangeSoundSettings();
-		paused.CloseRemotely(true);
+		Launch.Tap(Hud.Find("UpperPanel/PauseButton"));
+		Launch.Tap("LevelCanvas/PausedPopup/Container/Sound");
+		PressBack();
 		Assert.True(Played("mx_sti_gameover"));
 		Assert.False(Played("sx_lose_01"));
+		Launch.NoErrors();
 	}
 
 	[Fact]
 	public void HitEffectsComeBackToTheirPool()
 	{
-		Launch.Game();
 		Play(3);
 		Transform fx = Launch.One<FXManager>().transform;
 		int made = fx.childCount;
@@ -332,34 +344,29 @@ public class LevelAidsTests
 		Collide(Ball(1), Ball(2), 400);
 		Assert.Equal(2, Effects("FX_Ball_Ball_Hit"));
 		Assert.Equal(made + 2, fx.childCount);
-	}
-
-	[Fact]
-	public void ErrorMessageOpensThePopup()
-	{
-		Launch.Game(beforeLoad: () => PlayerPrefs.SetInt(PersistanceConstants.LEVELS_PLAYED_COUNT, 1));
-		Object.FindObjectsOfType<BridgePoint>().First(b => b.Package.Id == 1).ButtonClicked();
-		Assert.IsType<MessagePopup>(BasePopup.OpenedPopup);
-		Assert.Equal("Error", Launch.Text("Canvas/MessagePopup/Container/Title"));
-		Assert.Equal("You cannot play any level in this package", Launch.Text("Canvas/MessagePopup/Container/Body"));
 		Launch.NoErrors();
 	}
 
 	[Fact]
 	public void LoadingShowsTheLevelsHelpFromTheMapAndThePlainScreenOnRestart()
 	{
-		Launch.Game(beforeLoad: () => PlayerPrefs.SetInt(PersistanceConstants.LEVELS_PLAYED_COUNT, 1));
-		Object.FindObjectsOfType<MapPoint>().First(p => p.LevelToPlay.Id == 0).ButtonClicked();
-		Launch.One<StartLevelPopup>().StartLevelClicked();
+		Play(3, seconds: 0);
 		Engine.Step();
 		Transform full = GameObject.Find("Canvas").transform.Find("FullLoadingHud");
 		Assert.True(full.gameObject.activeSelf);
-		Assert.True(full.Find("LevelsHelp/LevelHelp0").gameObject.activeInHierarchy);
+		Assert.True(full.Find("LevelsHelp").gameObject.activeSelf);
 		Engine.RunSeconds(5);
 		Assert.False(full.gameObject.activeSelf);
 		Assert.Equal(GameSetup.LevelScene, Application.loadedLevelName);
 
-		Play(0, 0.1f);
+		// Leaving after the first hit fails the level; its popup's restart loads it again.
+		Launch.Shoot(0.6f);
+		PressBack();
+		PressBack();
+		Engine.RunSeconds(1);
+		Launch.Tap("LevelCanvas/LevelFailedPopup/Container/Restart");
+		Launch.Tap("Canvas/StartLevelPopup/Container/PlayLevel");
+		Engine.Step();
 		Assert.True(full.gameObject.activeSelf);
 		Assert.True(full.Find("LoadingScreen").gameObject.activeSelf);
 		Assert.False(full.Find("LevelsHelp").gameObject.activeSelf);

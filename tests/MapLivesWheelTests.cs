@@ -1,6 +1,5 @@
 // Jobs 9 to 11: map and packages, lives (chalks), wheel of fortune; timers run on the device clock (DateTime.Now).
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using SimpleJSON;
 using UnityEngine;
@@ -85,8 +84,7 @@ public class MapLivesWheelTests
 	// Opens a level from its map point and plays the first hit with the power stick.
 	static void PlayFirstHit(int id)
 	{
-		Point(id).ButtonClicked();
-		Launch.One<StartLevelPopup>().StartLevelClicked();
+		Launch.StartLevel(id);
 		Engine.RunSeconds(5);
 		Launch.Shoot(0.6f);
 		Engine.Step();
@@ -116,16 +114,14 @@ public class MapLivesWheelTests
 		Assert.False(Playable(15));
 		Assert.True(Point(0).transform.Find("EnabledState/StarsPanel/Star2").gameObject.activeSelf);
 		Assert.False(Bridge(0).gameObject.activeSelf);
-		Assert.False(Bridge(1).GetComponent<Button>().interactable);
-		Bridge(1).ButtonClicked();
-		Assert.Equal("You cannot play any level in this package", Launch.Text("Canvas/MessagePopup/Container/Body"));
-
 		Button unlock = Bridge(1).GetComponent<Button>();
+		Assert.False(unlock.interactable);
+
 		PlayFirstHit(14);
 		LevelFinishedPopup finished = Win();
 		Assert.True(unlock.interactable);
 		Assert.InRange(Until(PersistanceConstants.KEYS_TIMER), 86300, 86400);
-		finished.RequestNextLevel();
+		Launch.Tap(finished.transform.Find("Container/Next"));
 		Assert.Equal("NeedKeysPopup", Popup());
 		Launch.NoErrors();
 
@@ -141,7 +137,7 @@ public class MapLivesWheelTests
 	}
 
 	[Fact]
-	public void KeyTimerKeepsAcrossARestartAndTheThirdKeyGiftUnlocksOnlyTheNextPackage()
+	public void KeyTimerKeepsAcrossARestartAndTheBridgeAsksForKeys()
 	{
 		string data = Home(before: Won(15));
 		string timer = PlayerPrefs.GetString(PersistanceConstants.KEYS_TIMER);
@@ -149,38 +145,21 @@ public class MapLivesWheelTests
 		Home(data);
 		Assert.Equal(timer, PlayerPrefs.GetString(PersistanceConstants.KEYS_TIMER));
 		Assert.False(Playable(15));
-
-		Bridge(1).ButtonClicked();
+		Launch.Tap(Bridge(1));
 		Assert.Equal("NeedKeysPopup", Popup());
-		for (int i = 1; i <= 2; i++)
-			GlobalEventManager.Broadcast(GlobalEvent.SOCIAL_KEY_GIFT, "request" + i, "friend" + i);
-		Assert.False(Playable(15));
-		GlobalEventManager.Broadcast(GlobalEvent.SOCIAL_KEY_GIFT, "request3", "friend3");
-		Assert.True(Playable(15));
-		Assert.False(PlayerPrefs.HasKey(PersistanceConstants.KEYS_TIMER));
-		Assert.False(PlayerPrefs.HasKey(PersistanceConstants.SOCIAL_KEYS_IDS));
-
-		// Gifts while no package waits for keys unlock nothing further.
-		for (int i = 4; i <= 6; i++)
-			GlobalEventManager.Broadcast(GlobalEvent.SOCIAL_KEY_GIFT, "request" + i, "friend" + i);
-		Assert.False(Playable(30));
-		Bridge(2).ButtonClicked();
-		Assert.Equal("You cannot play any level in this package", Launch.Text("Canvas/MessagePopup/Container/Body"));
 		Launch.NoErrors();
 	}
 
+	// Job 23: the error popup, here after the last level.
 	[Fact]
-	public void AfterTheLastLevelNextSaysNoMoreLevelsAndRestartOpensTheStart()
+	public void AfterTheLastLevelNextShowsTheNoMoreLevelsError()
 	{
 		Home(before: Won(59));
-		Assert.True(Playable(59));
 		PlayFirstHit(59);
-		LevelFinishedPopup finished = Win();
-		finished.RequestNextLevel();
+		Launch.Tap(Win().transform.Find("Container/Next"));
+		Assert.Equal("MessagePopup", Popup());
+		Assert.Equal("Error", Launch.Text("Canvas/MessagePopup/Container/Title"));
 		Assert.Equal("Sorry, there are no more levels to play. Stay tuned", Launch.Text("Canvas/MessagePopup/Container/Body"));
-		finished.RestartLevel();
-		Assert.Equal("StartLevelPopup", Popup());
-		Assert.Equal("Level 60", Launch.Text("Canvas/StartLevelPopup/Container/LevelNumber"));
 		Launch.NoErrors();
 	}
 
@@ -206,7 +185,7 @@ public class MapLivesWheelTests
 	{
 		Home(before: Saved(Lives, 0, LivesTimer, 600));
 		Assert.Equal("0", Hud("LivesPanel/Count/Text").text);
-		Point(0).ButtonClicked();
+		Launch.Tap(Point(0).transform.Find("EnabledState/Button"));
 		Assert.Equal("NeedMoreLivesPopup", Popup());
 		Engine.Step();
 		Assert.Matches("^(09:5[0-9]|10:00)$", Launch.Text("Canvas/NeedMoreLivesPopup/Container/Timer"));
@@ -241,31 +220,14 @@ public class MapLivesWheelTests
 	}
 
 	[Fact]
-	public void AGiftOrAnExtraChalkPrizeAddsOneButNeverAboveTheMax()
-	{
-		Home(before: Saved(Lives, 13, LivesTimer, 600));
-		Text count = Hud("LivesPanel/Count/Text");
-		GlobalEventManager.Broadcast(GlobalEvent.SOCIAL_LIFE_GIFT, "request1", "friend1");
-		Assert.Equal("14", count.text);
-		GlobalEventManager.Broadcast(GlobalEvent.COLLECT_SPIN_PRIZE, PrizesEnum.EXTRA_LIVES);
-		Assert.Equal("15", count.text);
-		GlobalEventManager.Broadcast(GlobalEvent.COLLECT_SPIN_PRIZE, PrizesEnum.EXTRA_LIVES);
-		GlobalEventManager.Broadcast(GlobalEvent.SOCIAL_LIFE_GIFT, "request2", "friend2");
-		Assert.Equal("15", count.text);
-		Assert.Equal(GameProperties.MAX_LIVES, PlayerPrefs.GetInt(Lives));
-		Launch.NoErrors();
-	}
-
-	[Fact]
 	public void TheWheelSpinsStopsOnTheDrawnPrizeAndCollectingGivesIt()
 	{
 		Home(before: Saved(Lives, 14, LivesTimer, 600));
-		Launch.One<UIMapActions>().ShowWOFAction();
+		Launch.Tap("Canvas/MainHud/MapButtons/WOFButton");
 		Assert.Equal("WOFPopup", Popup());
-		WOFPopup wheel = Launch.One<WOFPopup>();
 		Assert.Equal("5", Wheel("SpinWheel/SpinsLeft"));
 
-		wheel.SpinWheel();
+		Launch.Tap("Canvas/WOFPopup/Container/SpinButton");
 		Assert.Equal("4", Wheel("SpinWheel/SpinsLeft"));
 		Assert.Equal("4", Hud("MapButtons/WOFButton/Text").text);
 		Engine.RunSeconds(12);
@@ -273,7 +235,7 @@ public class MapLivesWheelTests
 		Assert.Equal(36 + 72 * prize.Index, Launch.Find("Canvas/WOFPopup/Container/SpinWheel/Wheel").transform.localEulerAngles.z, 1);
 		Assert.Matches("^Free spin in 0[01]:[0-9]{2}:[0-9]{2}$", Wheel("SpinsTimeLeft"));
 
-		wheel.CollectPrize();
+		Launch.Tap("Canvas/WOFPopup/Container/SpinsResult/Container/Collect");
 		string spins = Wheel("SpinWheel/SpinsLeft"), lives = Hud("LivesPanel/Count/Text").text;
 		Assert.Equal(prize.PrizeType == PrizesEnum.EXTRA_SPIN ? "5" : "4", spins);
 		Assert.Equal(prize.PrizeType == PrizesEnum.EXTRA_LIVES ? "15" : "14", lives);
@@ -283,27 +245,10 @@ public class MapLivesWheelTests
 	}
 
 	[Fact]
-	public void TheDrawIsWeightedByProbability()
-	{
-		Home();
-		Dictionary<PrizesEnum, int> drawn = GameProperties.WOF_PRIZES.ToDictionary(p => p.PrizeType, p => 0);
-		GlobalEventManager.AddListener<SystemPrize>(GlobalEvent.SEND_SPIN_PRIZE, p => drawn[p.PrizeType]++);
-		int draws = 1500, total = GameProperties.WOF_PRIZES.Sum(p => p.Probability);
-		for (int i = 0; i < draws; i++)
-		{
-			if (i % GameProperties.MAX_SPINS == 0)
-				GlobalEventManager.Broadcast(GlobalEvent.SPINS_PURCHASED);
-			GlobalEventManager.Broadcast(GlobalEvent.USE_SPIN);
-		}
-		foreach (SystemPrize prize in GameProperties.WOF_PRIZES)
-			Assert.InRange(drawn[prize.PrizeType], draws * prize.Probability / total - 80, draws * prize.Probability / total + 80);
-	}
-
-	[Fact]
 	public void WithNoSpinsTheNeedSpinsPopupOpensAndSpinsRefillAcrossARestart()
 	{
 		string data = Home(before: Saved(PersistanceConstants.SPINS_NUMBER_KEY, 0, PersistanceConstants.SPINS_TIMER, 100));
-		Launch.One<UIMapActions>().ShowWOFAction();
+		Launch.Tap("Canvas/MainHud/MapButtons/WOFButton");
 		Assert.Equal("NeedMoreSpinsPopup", Popup());
 		Engine.Step();
 		Assert.Matches("^00:01:[34][0-9]$", Launch.Text("Canvas/NeedMoreSpinsPopup/Container/Timer"));

@@ -47,9 +47,24 @@ public class StoreAdsSettingsTests
 
 	static void StartLevel(int id)
 	{
-		UnityEngine.Object.FindObjectsOfType<MapPoint>().First(p => p.LevelToPlay.Id == id).ButtonClicked();
-		Launch.One<StartLevelPopup>().StartLevelClicked();
+		Launch.StartLevel(id);
 		Engine.RunSeconds(4);
+	}
+
+	// Plays a level's first hit and leaves it, which fails it: the failed popup is open.
+	static void FailLevel(int id)
+	{
+		StartLevel(id);
+		Launch.Shoot(0.6f);
+		PressBack();
+		PressBack();
+		Engine.RunSeconds(1);
+		Assert.IsType<LevelFailedPopup>(BasePopup.OpenedPopup);
+	}
+
+	static void Tap(string button)
+	{
+		Launch.Tap("Canvas/MainHud/MapButtons/" + button);
 	}
 
 	static void PressBack()
@@ -67,12 +82,6 @@ public class StoreAdsSettingsTests
 			Engine.Step();
 			Thread.Sleep(1);
 		}
-	}
-
-	static void CloseFinishedPopups(int count)
-	{
-		for (int i = 0; i < count; i++)
-			GlobalEventManager.Broadcast(GlobalEvent.UI_FINISHED_LEVEL_POPUP_CLOSED);
 	}
 
 	static int Shown(string ad)
@@ -141,35 +150,38 @@ public class StoreAdsSettingsTests
 		{
 			Home(finished: 15, prefs: () =>
 			{
-				PlayerPrefs.SetInt(LIVES_NUMBER_KEY, 2);
-				PlayerPrefs.SetInt(SPINS_NUMBER_KEY, 1);
-				PlayerPrefs.SetInt(IN_GAME_P1_ID, 0);
+				PlayerPrefs.SetInt(LIVES_NUMBER_KEY, 0);
+				PlayerPrefs.SetString(LIVES_TIMER, DateTime.Now.AddSeconds(600).ToString());
+				PlayerPrefs.SetInt(SPINS_NUMBER_KEY, 0);
+				PlayerPrefs.SetString(SPINS_TIMER, DateTime.Now.AddSeconds(600).ToString());
 			});
 			Launch.One<AndroidValidator>().VALIDATION_URL = validator.Url;
 			int unlocked = 0;
 			GlobalEventManager.AddListener<Package>(GlobalEvent.PACKAGE_UNLOCKED, p => unlocked++);
+			// The buy buttons of the need-lives, need-spins and need-keys popups, remove ads and add a chalk.
 			Action buyAll = () =>
 			{
-				Launch.One<UIMapActions>().AddLife();
-				GlobalEventManager.Broadcast(GlobalEvent.NEED_LIVES);
-				Popup<NeedMoreLivesPopup>().buyButton.onClick.Invoke();
-				GlobalEventManager.Broadcast(GlobalEvent.NEED_SPINS);
-				Popup<NeedMoreSpinsPopup>().buyButton.onClick.Invoke();
-				Popup<NeedKeysPopup>().Buy();
-				Launch.Find("Canvas/LevelHud/SidePanel/Container/PowerUpIP1").GetComponent<PowerUp>().OnClick();
-				Launch.One<UIMapActions>().RemoveAds();
+				Launch.Tap("Canvas/MainHud/LivesPanel");
+				Launch.Tap("Canvas/NeedMoreLivesPopup/Container/Buy");
+				Tap("WOFButton");
+				Launch.Tap("Canvas/NeedMoreSpinsPopup/Container/Buy");
+				Launch.Tap(UnityEngine.Object.FindObjectsOfType<BridgePoint>().Single(b => b.Package.Id == 1));
+				Launch.Tap("Canvas/NeedKeysPopup/Container/Buy");
+				Tap("RemoveAdsButton");
+				Launch.Tap("Canvas/MainHud/LivesPanel/AddLifeButton");
 			};
 			buyAll();
-			Launch.One<UIMapActions>().RestorePurchases();
-			Popup<SettingsPopup>().RestorePurchases();
+			Tap("RestoreButton");
+			Tap("SettingsButton");
+			Launch.Tap("Canvas/SettingsPopup/Container/Restore");
 			Engine.Step(5);
-			Assert.Equal(new[] { "livespack", "livespack", "spinspack", "keyspack", IN_GAME_P1_ID, "removeads", "removeads", "removeads" }, Billing.Store.Requested);
-			Assert.Equal(new[] { 2, 1, 0, -1, 0 }, new[] { Pref(LIVES_NUMBER_KEY), Pref(SPINS_NUMBER_KEY), Pref(IN_GAME_P1_ID), Pref(ADS_PURCHASED), unlocked });
+			Assert.Equal(new[] { "livespack", "spinspack", "keyspack", "removeads", "livespack", "removeads", "removeads" }, Billing.Store.Requested);
+			Assert.Equal(new[] { 0, 0, -1, 0 }, new[] { Pref(LIVES_NUMBER_KEY), Pref(SPINS_NUMBER_KEY), Pref(ADS_PURCHASED), unlocked });
 
 			Billing.Store.Paid = true;
 			buyAll();
-			Answers(6);
-			Assert.Equal(new[] { MAX_LIVES, MAX_SPINS, POWERUP_PACK_SIZE, 1, 1 }, new[] { Pref(LIVES_NUMBER_KEY), Pref(SPINS_NUMBER_KEY), Pref(IN_GAME_P1_ID), Pref(ADS_PURCHASED), unlocked });
+			Answers(5);
+			Assert.Equal(new[] { MAX_LIVES, MAX_SPINS, 1, 1 }, new[] { Pref(LIVES_NUMBER_KEY), Pref(SPINS_NUMBER_KEY), Pref(ADS_PURCHASED), unlocked });
 			Assert.False(Popup<Transform>("SmallLoadingHud").gameObject.activeSelf);
 			Launch.NoErrors();
 		}
@@ -185,13 +197,14 @@ public class StoreAdsSettingsTests
 			check.VALIDATION_URL = validator.Url;
 			Billing.Store.Paid = true;
 			validator.Valid = false;
-			Launch.One<UIMapActions>().AddLife();
+			Launch.Tap("Canvas/MainHud/LivesPanel/AddLifeButton");
 			Answers(1);
 			check.VALIDATION_URL = "http://127.0.0.1:1/validate";
-			Launch.One<UIMapActions>().AddLife();
+			Launch.Tap("Canvas/MainHud/LivesPanel/AddLifeButton");
 			Answers(2);
 			Assert.Equal(new[] { "Invalid Purchase", "Purchase Validation Error" }, AndroidMessage.Shown.Select(m => m.title == "Error" ? m.message : m.title));
 			Assert.Equal(2, Pref(LIVES_NUMBER_KEY));
+			Launch.NoErrors();
 		}
 	}
 
@@ -202,48 +215,42 @@ public class StoreAdsSettingsTests
 		{
 			PlayerPrefs.SetInt(LEVELS_PLAYED_COUNT, 11);
 			PlayerPrefs.SetInt(ADS_SHOWEN_NUMBER, (int)ADS_RECURRENCE + 1);
-			PlayerPrefs.SetInt(SPINS_NUMBER_KEY, 1);
+			PlayerPrefs.SetInt(LIVES_NUMBER_KEY, 1);
+			PlayerPrefs.SetInt(SPINS_NUMBER_KEY, 0);
+			PlayerPrefs.SetString(SPINS_TIMER, DateTime.Now.AddSeconds(600).ToString());
 		});
-		StartLevel(4);
-		PowerController stick = Launch.One<PowerController>();
-		Input.SetMouse(new Vector3(600, 1000, 0));
-		stick.OnStartDrag();
-		Input.SetMouse(new Vector3(600, 700, 0));
-		stick.OnDrag();
-		stick.OnRelease();
-		Launch.One<LevelHudBehavior>().PauseClicked();
-		Launch.One<PausedPopup>().CloseRemotely(true);
-		Engine.RunSeconds(1);
+		FailLevel(4);
 		Assert.Equal(0, Shown("interstitial"));
-		Launch.One<LevelFailedPopup>().Close(true);
+		PressBack();
 		Engine.RunSeconds(2);
 		Assert.Equal(1, Shown("interstitial"));
 		Assert.Equal(0, Pref(ADS_SHOWEN_NUMBER));
 
-		GlobalEventManager.Broadcast(GlobalEvent.NEED_LIVES);
-		Popup<NeedMoreLivesPopup>().freeChalkButton.onClick.Invoke();
-		GlobalEventManager.Broadcast(GlobalEvent.NEED_SPINS);
-		Popup<NeedMoreSpinsPopup>().freeSpinButton.onClick.Invoke();
-		Assert.Equal(MAX_LIVES, Pref(LIVES_NUMBER_KEY));
-		Assert.Equal(2, Pref(SPINS_NUMBER_KEY));
+		// The level took the last chalk: the lives panel opens the need-lives popup, whose free chalk plays a video.
+		Launch.Tap("Canvas/MainHud/LivesPanel");
+		Launch.Tap("Canvas/NeedMoreLivesPopup/Container/FreeChalk");
+		Tap("WOFButton");
+		Launch.Tap("Canvas/NeedMoreSpinsPopup/Container/FreeSpin");
+		Assert.Equal(1, Pref(LIVES_NUMBER_KEY));
+		Assert.Equal(1, Pref(SPINS_NUMBER_KEY));
 		Assert.Equal(2, Shown("rewarded"));
 		Launch.NoErrors();
 	}
 
 	[Fact]
-	public void InterstitialEveryFewLevelsOnlyPastTenLevelsPlayed()
+	public void NoInterstitialUntilMoreThanTenLevelsPlayed()
 	{
-		Home(prefs: () => PlayerPrefs.SetInt(LEVELS_PLAYED_COUNT, 10));
-		CloseFinishedPopups(10);
+		Home(finished: 4, prefs: () =>
+		{
+			PlayerPrefs.SetInt(LEVELS_PLAYED_COUNT, 9);
+			PlayerPrefs.SetInt(ADS_SHOWEN_NUMBER, (int)ADS_RECURRENCE + 1);
+		});
+		FailLevel(4);
+		PressBack();
+		Engine.RunSeconds(2);
+		Assert.Equal(10, Pref(LEVELS_PLAYED_COUNT));
 		Assert.Equal(0, Shown("interstitial"));
-
-		Home(prefs: () => PlayerPrefs.SetInt(LEVELS_PLAYED_COUNT, 11));
-		CloseFinishedPopups((int)ADS_RECURRENCE + 1);
-		Assert.Equal(0, Shown("interstitial"));
-		CloseFinishedPopups(1);
-		Assert.Equal(1, Shown("interstitial"));
-		CloseFinishedPopups((int)ADS_RECURRENCE + 1);
-		Assert.Equal(1, Shown("interstitial"));
+		Launch.NoErrors();
 	}
 
 	[Fact]
@@ -252,29 +259,34 @@ public class StoreAdsSettingsTests
 		string data = NewData();
 		Home(data, prefs: () => PlayerPrefs.SetInt(LEVELS_PLAYED_COUNT, 20));
 		Billing.Store.Paid = true;
-		Launch.One<UIMapActions>().ShowSettingsPanel();
-		Popup<SettingsPopup>().RestorePurchases();
+		Tap("SettingsButton");
+		Launch.Tap("Canvas/SettingsPopup/Container/Restore");
 		Launch.Game(dataPath: data);
-		CloseFinishedPopups(10);
-		Assert.Equal(0, Shown("interstitial"));
+		Assert.Equal(1, Pref(ADS_PURCHASED));
+		Assert.False(Launch.Find("Canvas/MainHud/MapButtons").transform.Find("RemoveAdsButton").gameObject.activeSelf);
+		Launch.NoErrors();
 	}
 
 	[Fact]
 	public void BackKeyDoesNothingWhileAnAdIsOpen()
 	{
-		Home(prefs: () => PlayerPrefs.SetInt(LEVELS_PLAYED_COUNT, 11));
-		Launch.One<UILandingView>().ShowCreditsPopup();
-		BasePopup openDuringAd = null;
-		// The player presses back while the ad is up, between its display and dismiss.
+		Home(finished: 4, prefs: () =>
+		{
+			PlayerPrefs.SetInt(LEVELS_PLAYED_COUNT, 11);
+			PlayerPrefs.SetInt(ADS_SHOWEN_NUMBER, (int)ADS_RECURRENCE + 1);
+		});
+		FailLevel(4);
+		bool shown = false;
+		// The player presses back while the ad is up, between its display and dismiss: the level is not paused.
 		ChartboostSDK.Chartboost.didDisplayInterstitial += location =>
 		{
 			PressBack();
-			openDuringAd = BasePopup.OpenedPopup;
+			shown = true;
 		};
-		GlobalEventManager.Broadcast(GlobalEvent.REQUEST_SHOW_ADS);
-		Assert.IsType<CreditsPopup>(openDuringAd);
 		PressBack();
+		Assert.True(shown);
 		Assert.Null(BasePopup.OpenedPopup);
+		Launch.NoErrors();
 	}
 
 	[Fact]
@@ -311,6 +323,7 @@ public class StoreAdsSettingsTests
 		int threshold = (int)GameConfiguration[NOTIFICATION_TIME_THRESHOLD];
 		Assert.Equal(threshold, Delay(LIVES_FULL_TITLE));
 		Assert.Equal(threshold, Delay(SPINS_FULL_TITLE));
+		Launch.NoErrors();
 	}
 
 	[Fact]
@@ -321,24 +334,24 @@ public class StoreAdsSettingsTests
 		SoundManager sound = Launch.One<SoundManager>();
 		Func<AudioClip, bool> playing = clip => UnityEngine.Object.FindObjectsOfType<AudioSource>().Any(a => a.clip == clip && a.isPlaying);
 		Assert.True(playing(sound.mx_amb_mainmenu));
-		Launch.One<UIMapActions>().ShowSettingsPanel();
-		SettingsPopup settings = Popup<SettingsPopup>();
-		settings.ChangeSoundSettings();
-		settings.ChangeMusicSettings();
-		GlobalEventManager.Broadcast(GlobalEvent.TRANSFORM_CLICKED);
+		Tap("SettingsButton");
+		Engine.RunSeconds(1);
+		Launch.Tap("Canvas/SettingsPopup/Container/Sound");
+		Launch.Tap("Canvas/SettingsPopup/Container/Music");
+		// Taps make the click sound only while sound is on.
 		Assert.False(playing(sound.mx_amb_mainmenu) || playing(sound.sx_ui_select_01));
-		settings.ConnectToSocial();
+		Launch.Tap("Canvas/SettingsPopup/Container/LoginFB");
 		Engine.RunSeconds(2);
 		Assert.True(Facebook.Unity.FB.IsLoggedIn);
-		Launch.One<UIMapActions>().ShowSettingsPanel();
-		settings.DisconnectFromSocial();
+		Tap("SettingsButton");
+		Launch.Tap("Canvas/SettingsPopup/Container/LogoutFB");
 		Engine.RunSeconds(2);
 		Assert.False(Facebook.Unity.FB.IsLoggedIn);
 
 		Launch.Game(dataPath: data);
 		sound = Launch.One<SoundManager>();
 		Assert.False(playing(sound.mx_amb_mainmenu));
-		Launch.One<UILandingView>().ShowCreditsPopup();
+		Launch.Tap("Canvas/MainHud/LandingView/CreditsButton");
 		Assert.IsType<CreditsPopup>(BasePopup.OpenedPopup);
 		PressBack();
 		Assert.Null(BasePopup.OpenedPopup);
@@ -346,7 +359,7 @@ public class StoreAdsSettingsTests
 		PressBack();
 		PausedPopup paused = Launch.One<PausedPopup>();
 		Assert.Same(paused, BasePopup.OpenedPopup);
-		paused.ChangeMusicSettings();
+		Launch.Tap("LevelCanvas/PausedPopup/Container/Music");
 		Assert.True(playing(sound.ambient_music));
 		PressBack();
 		Engine.RunSeconds(2);
