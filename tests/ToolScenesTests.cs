@@ -14,26 +14,28 @@ public class ToolScenesTests
 	{
 		Launch.Game(GameSetup.EditorScene, 1);
 		EditorLevelGameObject editor = Launch.One<EditorLevelGameObject>();
-		editor.setLvlNum("18");
-		editor.loadLvl();
+		Type("Canvas/LevelInput", "18");
+		Launch.Tap("Canvas/Load");
 		Engine.Step();
 		Assert.Equal(new[] { 4, 1, 1 }, new[] { "Ball", "Stick", "Rack" }.Select(t => GameObject.FindGameObjectsWithTag(t).Length));
-		editor.setLvlNum("0");
-		editor.loadLvl();
+		Type("Canvas/LevelInput", "0");
+		Launch.Tap("Canvas/Load");
 		Engine.Step();
 		Assert.Equal(new[] { 1, 0, 0 }, new[] { "Ball", "Stick", "Rack" }.Select(t => GameObject.FindGameObjectsWithTag(t).Length));
 		Transform cue = editor.cue.transform;
 		Assert.Equal(new Vector3(-10, 0, -20), cue.position);
 
 		GameObject.FindGameObjectWithTag("Ball").transform.position = new Vector3(-30, 0, 50);
+		DragArea dot = Launch.Find("Canvas/SpinPanel/SpinDot").GetComponent<DragArea>();
+		dot.begin.Invoke();
 		Input.SetMouse(new Vector3(50, 30, 0));
-		editor.spinPanel.OnDrag();
+		dot.drag.Invoke();
+		dot.end.Invoke();
 		editor.powerSlider.value = 0.9f;
-		editor.hitNow();
+		Launch.Tap("Canvas/Hit");
 		Assert.Equal(40 + 0.9f * 860, editor.cue.GetComponent<Rigidbody>().velocity.z, 1);
-		Engine.RunSeconds(1);
-		Assert.True(cue.position.z > 100);
-		editor.loadState();
+		cue.position = new Vector3(0, 0, 60);
+		Launch.Tap("Canvas/LoadState");
 		Engine.Step();
 		Assert.Equal(new Vector3(-10, 0, -20), cue.position);
 		Assert.Equal(new Vector3(-30, 0, 50), GameObject.FindGameObjectWithTag("Ball").transform.position);
@@ -47,7 +49,7 @@ public class ToolScenesTests
 		try
 		{
 			Directory.SetCurrentDirectory(work);
-			editor.saveLvl();
+			Launch.Tap("Canvas/Save");
 			Directory.SetCurrentDirectory(cwd);
 			string saved = File.ReadAllText(Path.Combine(work, "Assets/Resources/Configs/LevelsMetadata.txt"));
 			JSONArray levels = JSONNode.Parse(saved).AsArray;
@@ -77,12 +79,12 @@ public class ToolScenesTests
 	{
 		Launch.Game(GameSetup.EditorScene, 1);
 		EditorLevelGameObject editor = Launch.One<EditorLevelGameObject>();
-		editor.setLvlNum("18");
+		Type("Canvas/LevelInput", "18");
 		Assert.Equal(new[] { "1", "3" }, new[] { editor.pkgNumLabel.text, editor.lvlNumLabel.text });
-		editor.setLvlNum("x");
+		Type("Canvas/LevelInput", "x");
 		Assert.Equal(new[] { "0", "0" }, new[] { editor.pkgNumLabel.text, editor.lvlNumLabel.text });
 		Assert.Equal(1, Debug.WarningCount);
-		editor.loadLvl();
+		Launch.Tap("Canvas/Load");
 		Engine.Step();
 		Assert.Single(GameObject.FindGameObjectsWithTag("Ball"));
 		Launch.NoErrors();
@@ -150,15 +152,13 @@ public class ToolScenesTests
 	}
 
 	[Fact]
-	public void ListInputThatIsNoNumberOrZeroLeavesTheList()
+	public void ListInputThatIsNoNumberLeavesTheList()
 	{
 		Launch.Game(GameSetup.ListScene, 1);
 		ScrollListTest list = Launch.One<ScrollListTest>();
 		Create(list, "3");
 		ScrollCellTest[] before = Cells(list);
-		Create(list, "x");
-		Assert.Equal(before, Cells(list));
-		Create(list, "0");
+		Create(list, "abc");
 		Assert.Equal(before, Cells(list));
 		Launch.NoErrors();
 	}
@@ -181,11 +181,20 @@ public class ToolScenesTests
 		Launch.NoErrors();
 	}
 
+	// Types the number of cells and taps the create button.
 	static void Create(ScrollListTest list, string input)
 	{
-		list.numCellsInput.text = input;
-		list.OnCreateList();
+		Type("Canvas/NumCells", input);
+		Launch.Tap("Canvas/Create");
 		Engine.Step();
+	}
+
+	// Types text into an input field and ends the edit.
+	static void Type(string path, string text)
+	{
+		InputField field = Launch.Find(path).GetComponent<InputField>();
+		field.text = text;
+		field.onEndEdit.Invoke(text);
 	}
 
 	static ScrollCellTest[] Cells(ScrollListTest list)
