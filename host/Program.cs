@@ -139,18 +139,19 @@ public static class Program
 		return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 	}
 
-	// What the screen holds: the open popup and the pictures on it, then the texts shown (under name, or in the open
-	// popup, or all), those at one path on one line.
+	// What the screen holds: the open popup, then the pictures and texts shown, those whose path holds name, else those
+	// on the open popup (else all texts); the texts at one path on one line.
 	static void Show(string name)
 	{
 		BasePopup popup = BasePopup.OpenedPopup;
 		bool open = popup != null;
-		string under = name ?? (open ? PathOf(popup.transform) + "/" : "");
-		string pictures = !open ? "" : string.Join(" ", popup.GetComponentsInChildren<Image>()
-			.Where(i => i.enabled && i.GetComponent<Selectable>() == null).Select(i => i.name));
-		Debug.Log("Host: screen " + Application.loadedLevelName + ", " + (!open ? "no popup open" : popup.name + " open" + (pictures.Length > 0 ? ", pictures: " + pictures : "")));
+		string under = name ?? (open ? PathOf(popup.transform) + "/" : null);
+		Debug.Log("Host: screen " + Application.loadedLevelName + ", " + (open ? popup.name + " open" : "no popup open"));
+		if (under != null)
+			Debug.Log("Host:   pictures: " + string.Join(" ", UnityEngine.Object.FindObjectsOfType<Image>()
+				.Where(i => i.enabled && i.GetComponent<Selectable>() == null && PathOf(i.transform).Contains(under)).Select(i => i.name)));
 		foreach (IGrouping<string, Text> texts in UnityEngine.Object.FindObjectsOfType<Text>()
-			.Where(t => t.enabled && t.text.Length > 0 && PathOf(t.transform).Contains(under)).GroupBy(t => PathOf(t.transform)))
+			.Where(t => t.enabled && t.text.Length > 0 && PathOf(t.transform).Contains(under ?? "")).GroupBy(t => PathOf(t.transform)))
 			Debug.Log("Host:   " + texts.Key + ": " + string.Join(", ", texts.Select(t => t.text)));
 	}
 

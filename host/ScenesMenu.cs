@@ -92,7 +92,7 @@ public static partial class GameSetup
 		full.tag = "FullLoadingHud";
 		full.AddComponent<Image>();
 		HelpManager help = full.AddComponent<HelpManager>();
-		help.LoadingScreen = UI(full.transform, "LoadingScreen");
+		help.LoadingScreen = UI<Image>(full.transform, "LoadingScreen").gameObject;
 		help.LevelsHelp = UI(full.transform, "LevelsHelp");
 		help.VSHelp = UI(full.transform, "VSHelp");
 		help._keys = new List<int>();
