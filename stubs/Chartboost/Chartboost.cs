@@ -58,6 +58,7 @@ namespace ChartboostSDK
 		public static void showInterstitial(CBLocation location)
 		{
 			Shown.Add("interstitial:" + location);
+			UnityEngine.Debug.Log("Ad shown: interstitial");
 			didDisplayInterstitial?.Invoke(location);
 			didDismissInterstitial?.Invoke(location);
 			interstitials.Remove(location.name);
@@ -68,6 +69,7 @@ namespace ChartboostSDK
 		public static void showRewardedVideo(CBLocation location)
 		{
 			Shown.Add("rewarded:" + location);
+			UnityEngine.Debug.Log("Ad shown: rewarded video");
 			didDisplayRewardedVideo?.Invoke(location);
 			didCompleteRewardedVideo?.Invoke(location, 1);
 			didDismissRewardedVideo?.Invoke(location);
