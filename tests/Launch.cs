@@ -42,16 +42,16 @@ public static class Launch
 		return found;
 	}
 
-	// Drags the power stick down by a share of its full travel and lets it go, as the EventSystem's drag events would.
+	// Drags the power stick down by a share of its full travel and lets it go, as the host's drag input does.
 	public static void Shoot(float share)
 	{
-		PowerController stick = One<PowerController>();
+		DragArea stick = One<PowerController>().GetComponent<DragArea>();
 		float travel = stick.transform.parent.GetComponent<RectTransform>().rect.height * 0.85f;
 		Input.SetMouse(new Vector3(600, 1000, 0));
-		stick.OnStartDrag();
+		stick.begin.Invoke();
 		Input.SetMouse(new Vector3(600, 1000 - share * travel, 0));
-		stick.OnDrag();
-		stick.OnRelease();
+		stick.drag.Invoke();
+		stick.end.Invoke();
 	}
 
 	// A player's tap, as the host's click gives it: a shown button's onClick or a toggle's flip, only while it takes clicks.

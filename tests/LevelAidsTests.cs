@@ -348,7 +348,7 @@ public class LevelAidsTests
 	}
 
 	[Fact]
-	public void LoadingShowsTheLevelsHelpFromTheMapAndThePlainScreenOnRestart()
+	public void LoadingShowsTheLevelsHelpFromTheMapThePlainScreenOnRestartAndTheVersusHelpForAChallenge()
 	{
 		Play(3, seconds: 0);
 		Engine.Step();
@@ -369,6 +369,19 @@ public class LevelAidsTests
 		Engine.Step();
 		Assert.True(full.gameObject.activeSelf);
 		Assert.True(full.Find("LoadingScreen").gameObject.activeSelf);
+		Assert.False(full.Find("LevelsHelp").gameObject.activeSelf);
+		Launch.NoErrors();
+
+		// A challenge's level loads behind the versus help: the player asks for a match and Google Play's room is ready.
+		Launch.Game(beforeLoad: () => PlayerPrefs.SetInt(PersistanceConstants.LEVELS_PLAYED_COUNT, 1));
+		full = GameObject.Find("Canvas").transform.Find("FullLoadingHud");
+		Launch.Tap("Canvas/MainHud/MapButtons/ChallengeButton");
+		GooglePlayRTM.ActionInvitationBoxUIClosed(new AndroidActivityResult(true));
+		GooglePlayRTM.RaiseRoomUpdated(new GP_RTM_Room("room", GP_RTM_RoomStatus.ROOM_STATUS_ACTIVE));
+		for (int i = 0; i < 150 && !full.gameObject.activeSelf; i++)
+			Engine.Step();
+		Assert.True(full.gameObject.activeSelf);
+		Assert.True(full.Find("VSHelp").gameObject.activeSelf);
 		Assert.False(full.Find("LevelsHelp").gameObject.activeSelf);
 		Launch.NoErrors();
 	}
