@@ -130,7 +130,7 @@ public static class Program
 		GameObject[] found = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(go => ("/" + PathOf(go.transform)).EndsWith("/" + name))
 			.OrderBy(go => PathOf(go.transform).StartsWith(popup) ? 0 : 1).ToArray();
 		if (index >= found.Length)
-			throw new ArgumentException("no " + (index + 1) + (index > 0 ? "th " : " ") + name + " on the screen");
+			throw new ArgumentException(found.Length + " shown called " + name);
 		return found[index];
 	}
 
