@@ -305,7 +305,7 @@ public class LevelAidsTests
 		Play(3);
 		// The impact's strength is the squared speed: just under or over each of the sound manager's thresholds.
 		SoundManager sound = Launch.One<SoundManager>();
-		System.Func<float, float, float> speed = (threshold, share) => Mathf.Sqrt(threshold) * share;
+		System.Func<float, float, float> speed = (threshold, share) => (float)System.Math.Sqrt(threshold) * share;
 		Assert.Equal("none", Collide(Ball(1), Ball(2), speed(sound.ball_softs_threashold, 0.9f)));
 		Assert.StartsWith("sx_ball_impact_ball_softs", Collide(Ball(1), Ball(2), speed(sound.ball_softs_threashold, 1.1f)));
 		Assert.StartsWith("sx_ball_impact_ball_mediums", Collide(Ball(1), Ball(2), speed(sound.ball_mediums_threashold, 1.1f)));
