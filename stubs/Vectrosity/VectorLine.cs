@@ -1,4 +1,4 @@
-// Stand-in for Vectrosity's VectorLine (line renderer): keeps its points and settings; drawing shows nothing.
+// Stand-in for Vectrosity's VectorLine (line renderer): keeps its points and settings; drawing shows nothing but logs the points now and then.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -11,6 +11,7 @@ namespace Vectrosity
 	public class VectorLine
 	{
 		static Canvas vectorCanvas;
+		static float logged = float.NegativeInfinity;
 		public static Dictionary<string, EndCap> endCaps = new Dictionary<string, EndCap>();
 
 		public string name;
@@ -86,8 +87,15 @@ namespace Vectrosity
 			}
 		}
 
+		// Nothing is drawn. Lines with points are logged with them, those of one frame at most every half second of game time
+		// (aiming draws each frame), so a run shows where they go.
 		public void Draw()
 		{
+			List<Vector3> shown = points3.GetRange(0, Mathf.Min(drawEnd + 1, points3.Count));
+			if ((Time.time != logged && Time.time < logged + 0.5f) || shown.TrueForAll(p => p == Vector3.zero))
+				return;
+			logged = Time.time;
+			Debug.Log("Line " + name + ": " + string.Join(" ", shown));
 		}
 	}
 }
