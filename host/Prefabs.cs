@@ -85,11 +85,18 @@ public static partial class GameSetup
 		});
 		Engine.RegisterPrefab("Prefabs/CoreGame/Cue", () => BallObject("Cue", true));
 		Engine.RegisterPrefab("Prefabs/CoreGame/Ball", () => BallObject("Ball", false));
-		Engine.RegisterPrefab("Prefabs/CoreGame/Stick", () => Obj("Stick", null, "Stick"));
+		// A stick lies along its z, a rack is taken as a square; balls bounce off both.
+		Engine.RegisterPrefab("Prefabs/CoreGame/Stick", () =>
+		{
+			GameObject go = Obj("Stick", null, "Stick");
+			go.AddComponent<BoxCollider>().size = new Vector3(1, 5, 30);
+			return go;
+		});
 		Engine.RegisterPrefab("Prefabs/CoreGame/Rack", () =>
 		{
 			GameObject go = Obj("Rack", null, "Rack");
 			go.AddComponent<Rigidbody>();
+			go.AddComponent<BoxCollider>().size = new Vector3(12, 5, 12);
 			return go;
 		});
 	}
@@ -106,7 +113,8 @@ public static partial class GameSetup
 	{
 		GameObject go = Obj(tag, null, tag);
 		go.transform.localScale = Vector3.one * 5;
-		go.AddComponent<Rigidbody>();
+		// Spin as strong as the cue's push gives it (CueBall's 150 at full spin), not Unity's default cap.
+		go.AddComponent<Rigidbody>().maxAngularVelocity = 150;
 		go.AddComponent<SphereCollider>();
 		go.AddComponent<Renderer>();
 		if (!cue)

@@ -50,7 +50,8 @@ public static partial class GameSetup
 
 		GameObject pocket = Obj("Hole");
 		pocket.transform.position = new Vector3(0, 0, 95);
-		pocket.AddComponent<SphereCollider>();
+		// A solid collider without a body, as big as a pocket: the ball meets it and hole takes the ball away.
+		pocket.AddComponent<SphereCollider>().radius = 5;
 		pocket.AddComponent<hole>();
 	}
 
