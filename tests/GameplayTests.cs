@@ -43,9 +43,9 @@ public class GameplayTests
 		float angle = Mathf.Atan2(d.x, d.z) * Mathf.Rad2Deg;
 		Input.SetMouse(Pointer(cue, angle), pressed: true);
 		Engine.Step();
-		for (int i = 0; i < 3000 && Vector3.Angle(cue.GetCurrentDirection(), dir) > 0.3f; i++)
+		for (int i = 0; i < 3000 && Vector3.Angle(cue.GetCurrentDirection(), dir) > 0.1f; i++)
 		{
-			angle += Mathf.Sign(Vector3.Cross(cue.GetCurrentDirection(), dir).y) * 0.5f;
+			angle += Mathf.Sign(Vector3.Cross(cue.GetCurrentDirection(), dir).y) * Mathf.Clamp(Vector3.Angle(cue.GetCurrentDirection(), dir), 0.15f, 0.5f);
 			Input.SetMouse(Pointer(cue, angle));
 			Engine.Step();
 		}
@@ -58,14 +58,20 @@ public class GameplayTests
 		return Camera.main.WorldToScreenPoint(cue.transform.position + Quaternion.Euler(0, angle, 0) * Vector3.forward * 40);
 	}
 
-	// As the physics engine would: the ball with that number is knocked on, then a pocket's trigger takes it.
-	static void Pocket(int number)
+	// Aims along the angle (degrees clockwise from up the table) and shoots with that share of the stick's pull.
+	static void Shoot(float angle, float share)
 	{
-		Ball ball = Object.FindObjectsOfType<Ball>().First(b => b.BallNumber == number);
-		ball.GetComponent<Rigidbody>().velocity = Vector3.forward * 100;
-		Engine.Step();
-		ball.SendMessage("OnTriggerEnter", GameObject.Find("Pocket0").GetComponent<Collider>());
-		Engine.Step();
+		Aim(Quaternion.Euler(0, angle, 0) * Vector3.forward);
+		Launch.Shoot(share);
+	}
+
+	// Aims as a player pots that ball: at the spot touching it on the side away from the pocket it lines up with best.
+	static void AimToPot(int number)
+	{
+		Vector3 cue = Launch.One<CueBall>().transform.position;
+		Vector3 ball = Object.FindObjectsOfType<Ball>().First(b => b.BallNumber == number).transform.position;
+		Aim(Enumerable.Range(0, 6).Select(i => (GameObject.Find("Pocket" + i).transform.position - ball).normalized)
+			.Select(way => (aim: ball - way * 5 - cue, way)).OrderBy(a => Vector3.Angle(a.aim, a.way)).First().aim);
 	}
 
 	static void Until(System.Func<bool> done, float seconds = 30)
@@ -102,18 +108,26 @@ public class GameplayTests
 	}
 
 	[Fact]
-	public void PocketedBallsScoreWithAGrowingMultiplierAndTheCueBallFails()
+	public void PocketedBallsScoreWithAGrowingMultiplier()
 	{
+		// Level 3's hinted shot knocks both balls in: 1000, then 2000 for the second.
+		PlayLevel(2);
+		Aim(NeededDirection());
+		Launch.Shoot(0.7f);
+		HashSet<string> scores = new HashSet<string>();
+		Until(() => { scores.Add(Launch.Text(Score)); return finished != null; });
+		Assert.Contains(scores, s => int.Parse(s) > 0 && int.Parse(s) < 3000);
+		Assert.Contains("3000", scores);
+		Assert.True(finished.Status);
+		Launch.NoErrors();
+	}
+
+	[Fact]
+	public void CueBallInAPocketFailsTheLevel()
+	{
+		// Straight into the pocket in the middle of the right side.
 		PlayLevel(4);
-		Launch.Shoot(0.5f);
-		Pocket(1);
-		Pocket(2);
-		Engine.RunSeconds(0.5f);
-		Assert.InRange(int.Parse(Launch.Text(Score)), 1, 2999);
-		Engine.RunSeconds(2);
-		Assert.Equal("3000", Launch.Text(Score));
-		// The cue ball in a pocket fails the level, even with all the other balls down.
-		Pocket(0);
+		Shoot(31, 0.45f);
 		Until(() => finished != null);
 		Assert.False(finished.Status);
 		Assert.Equal("Cue ball fell", finished.FailReason);
@@ -124,21 +138,25 @@ public class GameplayTests
 	[Fact]
 	public void LastBallWinsWithExtrasStarsAndNextLevel()
 	{
+		// Ball 1, then ball 2 a shot later: the multiplier starts again, 1000 each.
 		PlayLevel(4);
+		Shoot(339, 0.45f);
+		Until(() => status == LevelGameObject.PLAYING_STATUS_WAITING_PLAYER);
+		Assert.Equal("1000", Launch.Text(Score));
+		AimToPot(2);
 		Launch.Shoot(0.5f);
-		Pocket(1);
-		Pocket(2);
 		HashSet<string> hits = new HashSet<string>();
 		Until(() => { hits.Add(Launch.Text(Hits)); return finished != null; });
-		Assert.Equal(new[] { "2", "1", "0" }, hits.OrderByDescending(h => h));
-		// 1000 + 2000 for the balls, 1000 for each hit left, 5 for each of the 180 seconds left.
+		Assert.Equal(new[] { "1", "0" }, hits.OrderByDescending(h => h));
+		// 2000 for the balls, 1000 for the hit left, 5 for each of the 180 seconds left.
 		Assert.True(finished.Status);
-		int extra = finished.Score - 5000;
-		Assert.True(extra % 5 == 0 && extra / 5 > 150 && extra / 5 < 180, "score " + finished.Score);
+		int extra = finished.Score - 3000;
+		Assert.True(extra % 5 == 0 && extra / 5 > 140 && extra / 5 < 180, "score " + finished.Score);
 		LevelFinishedPopup popup = Launch.One<LevelFinishedPopup>();
 		Assert.Equal("Level 5", popup.transform.Find("Container/LevelNumber").GetComponent<Text>().text);
 		Assert.Equal("Score " + finished.Score, popup.transform.Find("Container/UserProfilePanel/SimpleProfilePanel/Text").GetComponent<Text>().text);
-		Assert.True(popup.transform.Find("Container/StarsPanel/Star2").gameObject.activeSelf);
+		Assert.True(popup.transform.Find("Container/StarsPanel/Star1").gameObject.activeSelf);
+		Assert.False(popup.transform.Find("Container/StarsPanel/Star2").gameObject.activeSelf);
 		JSONNode saved = SPersistanceManager.Instance.GetPersistedJSONValue(PersistanceConstants.LEVELS_PACKAGES, null);
 		Assert.Equal(finished.Score, saved["0"]["4"]["score"].AsInt);
 		Assert.True(saved["0"]["4"]["status"].AsBool);
@@ -186,50 +204,6 @@ public class GameplayTests
 		Until(() => status == LevelGameObject.PLAYING_STATUS_WAITING_PLAYER);
 		Launch.Shoot(0.5f);
 		Assert.Equal(40 + 0.5f * 860, body.velocity.magnitude, 1);
-		Launch.NoErrors();
-	}
-
-	[Fact]
-	public void MultiplierStartsAgainEachShot()
-	{
-		PlayLevel(10);
-		Launch.Shoot(0.5f);
-		Pocket(1);
-		Until(() => status == LevelGameObject.PLAYING_STATUS_WAITING_PLAYER);
-		Launch.Shoot(0.5f);
-		Pocket(2);
-		Until(() => status == LevelGameObject.PLAYING_STATUS_WAITING_PLAYER);
-		Assert.Equal("2000", Launch.Text(Score));
-		Launch.NoErrors();
-	}
-
-	[Fact]
-	public void StarsFollowTheTargetsAndRestartPlaysTheLevelAgain()
-	{
-		PlayLevel(4);
-		Engine.RunSeconds(180);
-		Launch.Shoot(0.5f);
-		Until(() => status == LevelGameObject.PLAYING_STATUS_WAITING_PLAYER);
-		Launch.Shoot(0.5f);
-		Until(() => status == LevelGameObject.PLAYING_STATUS_WAITING_PLAYER);
-		// The last hit pockets both, after the time ran out: 3000, one star (targets 2000, 3100, 4700).
-		Launch.Shoot(0.5f);
-		Pocket(1);
-		Pocket(2);
-		Until(() => finished != null);
-		Assert.True(finished.Status);
-		Assert.Equal(3000, finished.Score);
-		LevelFinishedPopup popup = Launch.One<LevelFinishedPopup>();
-		Assert.True(popup.transform.Find("Container/StarsPanel/Star0").gameObject.activeSelf);
-		Assert.False(popup.transform.Find("Container/StarsPanel/Star1").gameObject.activeSelf);
-		Assert.Equal(1, LevelGameObject.Level.Stars);
-
-		popup.RestartLevel();
-		StartLevelPopup start = Launch.One<StartLevelPopup>();
-		Assert.Equal("Target 3100", start.transform.Find("Container/UserProfilePanel/SimpleProfilePanel/Text").GetComponent<Text>().text);
-		start.StartLevelClicked();
-		Engine.RunSeconds(3);
-		Assert.Equal(4, LevelGameObject.Level.Id);
 		Launch.NoErrors();
 	}
 

@@ -167,10 +167,10 @@ public class LevelAidsTests
 		Spin.Close(true);
 		Near(new Vector2(-0.36f, -0.02f) * 48, HudSpin());
 
-		Ball ball = Ball(1);
-		Vector3 at = ball.transform.position;
+		// The hinted shot knocks the balls about and pockets ball 1; undo puts every ball back.
+		Dictionary<Ball, Vector3> at = Object.FindObjectsOfType<Ball>().ToDictionary(b => b, b => b.transform.position);
+		Aim();
 		Launch.Shoot(0.5f);
-		Pocket(1);
 		Engine.RunSeconds(15);
 		Assert.Equal("2", Hits());
 		Assert.Equal("1000", Launch.Text("Canvas/LevelHud/UpperPanel/ScoreValue"));
@@ -179,8 +179,7 @@ public class LevelAidsTests
 		Assert.Equal("2", Count(Aids.IP1));
 		Assert.Equal("3", Hits());
 		Assert.Equal("0", Launch.Text("Canvas/LevelHud/UpperPanel/ScoreValue"));
-		Assert.True(ball.gameObject.activeSelf);
-		Assert.Equal(at, ball.transform.position);
+		Assert.All(at, b => Assert.True(b.Key.gameObject.activeSelf && b.Key.transform.position == b.Value, b.Key.name + " not back"));
 		Launch.NoErrors();
 	}
 

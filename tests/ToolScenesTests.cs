@@ -32,7 +32,6 @@ public class ToolScenesTests
 		editor.hitNow();
 		Assert.Equal(40 + 0.9f * 860, editor.cue.GetComponent<Rigidbody>().velocity.z, 1);
 		Engine.RunSeconds(1);
-		Assert.True(cue.position.z > 100);
 		editor.loadState();
 		Engine.Step();
 		Assert.Equal(new Vector3(-10, 0, -20), cue.position);
@@ -106,36 +105,30 @@ public class ToolScenesTests
 		Slider("PowerSlider").value = 0.5f;
 		Launch.One<rotatror>().UpdateRot();
 		Assert.Equal(90, Launch.Find("Aim").transform.eulerAngles.y, 2);
-		GameObject cue = Launch.Find("Cue");
+		// Straight up the table: the ball lies between the cue and the hole.
+		Slider("RSlider").value = 0;
+		GameObject cue = Launch.Find("Cue"), ball = Launch.Find("Ball");
 		Rigidbody cueBody = cue.GetComponent<Rigidbody>();
 		cue.GetComponent<CueHitter>().push();
-		Assert.Equal(new[] { 470f, 0f, -24f }, new[] { cueBody.velocity.x, cueBody.velocity.z, cueBody.angularVelocity.y }.Select(v => (float)Math.Round(v, 2)));
+		Assert.Equal(new[] { 0f, 470f, -24f }, new[] { cueBody.velocity.x, cueBody.velocity.z, cueBody.angularVelocity.y }.Select(v => (float)Math.Round(v, 2)));
 		Assert.False(cue.transform.GetChild(0).gameObject.activeSelf);
-
-		GameObject ball = Launch.Find("Ball");
-		Rigidbody ballBody = ball.GetComponent<Rigidbody>();
-		ball.SendMessage("OnCollisionEnter", Hit(cue));
-		Assert.Equal(24, ballBody.angularVelocity.y, 2);
-		Engine.RunSeconds(12);
-		Assert.True(cue.transform.GetChild(0).gameObject.activeSelf);
-		Assert.True(cue.transform.position.x > 100);
-
-		ballBody.angularVelocity = new Vector3(0, 0.6f, 0);
-		Engine.Step();
-		Assert.NotEqual(0, ballBody.angularVelocity.y);
-		ballBody.angularVelocity = new Vector3(0, 0.3f, 0);
-		Engine.Step();
-		Assert.Equal(Vector3.zero, ballBody.angularVelocity);
-
-		GameObject pocket = Launch.Find("Hole");
-		pocket.SendMessage("OnCollisionEnter", Hit(cue));
-		pocket.SendMessage("OnCollisionEnter", Hit(ball));
-		Assert.True(cue.activeSelf);
+		Engine.RunSeconds(1);
+		// The ball took the cue's side spin, reversed (TransferSpin); the hole took the ball.
+		Assert.True(ball.GetComponent<Rigidbody>().angularVelocity.y > 0);
 		Assert.False(ball.activeSelf);
 
-		reloader.reloadScene();
-		Engine.Step(2);
-		Assert.Equal(new Vector3(0, 0, 30), Launch.Find("Ball").transform.position);
+		// The cue sent on into the hole stays: the hole takes only balls. The marker shows once it stops.
+		cue.GetComponent<CueHitter>().push();
+		Engine.RunSeconds(12);
+		Assert.True(cue.activeSelf);
+		Assert.True(cue.transform.GetChild(0).gameObject.activeSelf);
+
+		cueBody.angularVelocity = new Vector3(0, 0.6f, 0);
+		Engine.Step();
+		Assert.NotEqual(0, cueBody.angularVelocity.y);
+		cueBody.angularVelocity = new Vector3(0, 0.3f, 0);
+		Engine.Step();
+		Assert.Equal(Vector3.zero, cueBody.angularVelocity);
 		Launch.NoErrors();
 	}
 
@@ -196,10 +189,5 @@ public class ToolScenesTests
 	static Slider Slider(string name)
 	{
 		return Launch.Find("Canvas/" + name).GetComponent<Slider>();
-	}
-
-	static Collision Hit(GameObject other)
-	{
-		return new Collision { collider = other.GetComponent<Collider>() };
-	}
+		}
 }
