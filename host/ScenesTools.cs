@@ -34,23 +34,22 @@ public static partial class GameSetup
 			UI<Slider>(root, name);
 		Slider angle = UI<Slider>(root, "RSlider");
 		angle.maxValue = 360;
-		angle.onValueChanged.AddListener(value => Object.FindObjectOfType<rotatror>().UpdateRot());
 		UI<Image>(root, "SpinPanel/SpinDot", 30, 30);
 		RelaodScene reloader = Obj("Reloader").AddComponent<RelaodScene>();
 		MakeButton(root, "Reload", reloader.reloadScene);
 		MakeButton(root, "ShowSpin", reloader.showSpin);
 		MakeButton(root, "HideSpin", reloader.hideSpin);
-		// The push button calls the cue's CueHitter (the cue is laid out below).
-		MakeButton(root, "Push", () => Object.FindObjectOfType<CueHitter>().push());
 
 		GameObject cue = Obj("Cue", null, "Cue");
 		cue.transform.localScale = Vector3.one * 5;
 		cue.AddComponent<Rigidbody>();
 		cue.AddComponent<SphereCollider>();
 		Obj("StoppedMarker", cue.transform);
-		cue.AddComponent<CueHitter>();
+		MakeButton(root, "Push", cue.AddComponent<CueHitter>().push);
 		cue.AddComponent<AVelcityStopper>();
-		Obj("Aim").AddComponent<rotatror>().slidr = angle.transform;
+		rotatror aim = Obj("Aim").AddComponent<rotatror>();
+		aim.slidr = angle.transform;
+		angle.onValueChanged.AddListener(value => aim.UpdateRot());
 
 		GameObject ball = Obj("Ball", null, "Ball");
 		ball.transform.localScale = Vector3.one * 5;
@@ -62,7 +61,8 @@ public static partial class GameSetup
 
 		GameObject pocket = Obj("Hole");
 		pocket.transform.position = new Vector3(0, 0, 95);
-		pocket.AddComponent<SphereCollider>();
+		// A solid collider without a body, as big as a pocket: the ball meets it and hole takes the ball away.
+		pocket.AddComponent<SphereCollider>().radius = 5;
 		pocket.AddComponent<hole>();
 	}
 

@@ -1,5 +1,6 @@
 // Jobs 6-8 and 22-24: in-level power-ups, tutorial hints, spin panel, sound and effects, error popup, loading screens.
 using SimpleJSON;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -187,10 +188,10 @@ public class LevelAidsTests
 		Spin.Close(true);
 		Near(new Vector2(-0.36f, -0.02f) * 48, HudSpin());
 
-		Ball ball = Ball(1);
-		Vector3 at = ball.transform.position;
+		// The hinted shot knocks the balls about and pockets ball 1; undo puts every ball back.
+		Dictionary<Ball, Vector3> at = Object.FindObjectsOfType<Ball>().ToDictionary(b => b, b => b.transform.position);
+		Aim();
 		Launch.Shoot(0.5f);
-		Pocket(1);
 		Engine.RunSeconds(15);
 		Assert.Equal("2", Hits());
 		Assert.Equal("1000", Launch.Text("Canvas/LevelHud/UpperPanel/ScoreValue"));
@@ -199,8 +200,7 @@ public class LevelAidsTests
 		Assert.Equal("2", Count(Aids.IP1));
 		Assert.Equal("3", Hits());
 		Assert.Equal("0", Launch.Text("Canvas/LevelHud/UpperPanel/ScoreValue"));
-		Assert.True(ball.gameObject.activeSelf);
-		Assert.Equal(at, ball.transform.position);
+		Assert.All(at, b => Assert.True(b.Key.gameObject.activeSelf && b.Key.transform.position == b.Value, b.Key.name + " not back"));
 		Launch.NoErrors();
 	}
 
@@ -305,7 +305,7 @@ public class LevelAidsTests
 		Play(3);
 		// The impact's strength is the squared speed: just under or over each of the sound manager's thresholds.
 		SoundManager sound = Launch.One<SoundManager>();
-		System.Func<float, float, float> speed = (threshold, share) => (float)System.Math.Sqrt(threshold) * share;
+		System.Func<float, float, float> speed = (threshold, share) => Mathf.Sqrt(threshold) * share;
 		Assert.Equal("none", Collide(Ball(1), Ball(2), speed(sound.ball_softs_threashold, 0.9f)));
 		Assert.StartsWith("sx_ball_impact_ball_softs", Collide(Ball(1), Ball(2), speed(sound.ball_softs_threashold, 1.1f)));
 		Assert.StartsWith("sx_ball_impact_ball_mediums", Collide(Ball(1), Ball(2), speed(sound.ball_mediums_threashold, 1.1f)));

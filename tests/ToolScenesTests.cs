@@ -34,7 +34,7 @@ public class ToolScenesTests
 		editor.powerSlider.value = 0.9f;
 		Launch.Tap("Canvas/Hit");
 		Assert.Equal(40 + 0.9f * 860, editor.cue.GetComponent<Rigidbody>().velocity.z, 1);
-		cue.position = new Vector3(0, 0, 60);
+		Engine.RunSeconds(1);
 		Launch.Tap("Canvas/LoadState");
 		Engine.Step();
 		Assert.Equal(new Vector3(-10, 0, -20), cue.position);
@@ -94,50 +94,47 @@ public class ToolScenesTests
 	public void PhysicsTestPushesFromTheSlidersAndRunsItsTableRules()
 	{
 		Launch.Game(GameSetup.PhysicsScene, 1);
-		RelaodScene reloader = Launch.One<RelaodScene>();
 		GameObject spinPanel = Launch.Find("Canvas").transform.Find("SpinPanel").gameObject;
 		Assert.False(spinPanel.activeSelf);
-		reloader.showSpin();
+		Launch.Tap("Canvas/ShowSpin");
 		Assert.True(spinPanel.activeSelf);
-		reloader.hideSpin();
+		Launch.Tap("Canvas/HideSpin");
 		Assert.False(spinPanel.activeSelf);
 
 		Slider("sx").value = 0.4f;
 		Slider("sy").value = 0;
 		Slider("RSlider").value = 90;
 		Slider("PowerSlider").value = 0.5f;
-		Launch.One<rotatror>().UpdateRot();
 		Assert.Equal(90, Launch.Find("Aim").transform.eulerAngles.y, 2);
-		GameObject cue = Launch.Find("Cue");
+		// Straight up the table: the ball lies between the cue and the hole.
+		Slider("RSlider").value = 0;
+		GameObject cue = Launch.Find("Cue"), ball = Launch.Find("Ball");
 		Rigidbody cueBody = cue.GetComponent<Rigidbody>();
-		cue.GetComponent<CueHitter>().push();
-		Assert.Equal(new[] { 470f, 0f, -24f }, new[] { cueBody.velocity.x, cueBody.velocity.z, cueBody.angularVelocity.y }.Select(v => (float)Math.Round(v, 2)));
+		Launch.Tap("Canvas/Push");
+		Assert.Equal(new[] { 0f, 470f, -24f }, new[] { cueBody.velocity.x, cueBody.velocity.z, cueBody.angularVelocity.y }.Select(v => (float)Math.Round(v, 2)));
 		Assert.False(cue.transform.GetChild(0).gameObject.activeSelf);
-
-		GameObject ball = Launch.Find("Ball");
-		Rigidbody ballBody = ball.GetComponent<Rigidbody>();
-		ball.SendMessage("OnCollisionEnter", Hit(cue));
-		Assert.Equal(24, ballBody.angularVelocity.y, 2);
-		Engine.RunSeconds(12);
-		Assert.True(cue.transform.GetChild(0).gameObject.activeSelf);
-		Assert.True(cue.transform.position.x > 100);
-
-		ballBody.angularVelocity = new Vector3(0, 0.6f, 0);
-		Engine.Step();
-		Assert.NotEqual(0, ballBody.angularVelocity.y);
-		ballBody.angularVelocity = new Vector3(0, 0.3f, 0);
-		Engine.Step();
-		Assert.Equal(Vector3.zero, ballBody.angularVelocity);
-
-		GameObject pocket = Launch.Find("Hole");
-		pocket.SendMessage("OnCollisionEnter", Hit(cue));
-		pocket.SendMessage("OnCollisionEnter", Hit(ball));
-		Assert.True(cue.activeSelf);
+		Engine.RunSeconds(1);
+		// The ball took the cue's side spin, reversed (TransferSpin); the hole took the ball.
+		Assert.True(ball.GetComponent<Rigidbody>().angularVelocity.y > 0);
 		Assert.False(ball.activeSelf);
 
-		reloader.reloadScene();
+		// The cue sent on into the hole stays: the hole takes only balls. The marker shows once it stops.
+		Launch.Tap("Canvas/Push");
+		Engine.RunSeconds(12);
+		Assert.True(cue.activeSelf);
+		Assert.True(cue.transform.GetChild(0).gameObject.activeSelf);
+
+		cueBody.angularVelocity = new Vector3(0, 0.6f, 0);
+		Engine.Step();
+		Assert.NotEqual(0, cueBody.angularVelocity.y);
+		cueBody.angularVelocity = new Vector3(0, 0.3f, 0);
+		Engine.Step();
+		Assert.Equal(Vector3.zero, cueBody.angularVelocity);
+
+		// Reload lays the table out again: the pocketed ball is back.
+		Launch.Tap("Canvas/Reload");
 		Engine.Step(2);
-		Assert.Equal(new Vector3(0, 0, 30), Launch.Find("Ball").transform.position);
+		Assert.True(Launch.Find("Ball").activeSelf);
 		Launch.NoErrors();
 	}
 
@@ -205,10 +202,5 @@ public class ToolScenesTests
 	static Slider Slider(string name)
 	{
 		return Launch.Find("Canvas/" + name).GetComponent<Slider>();
-	}
-
-	static Collision Hit(GameObject other)
-	{
-		return new Collision { collider = other.GetComponent<Collider>() };
-	}
+		}
 }
