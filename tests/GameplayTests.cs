@@ -180,8 +180,8 @@ public class GameplayTests
 		Assert.Equal("Out Of Hits", finished.FailReason);
 		LevelFailedPopup popup = Launch.One<LevelFailedPopup>();
 		Assert.Equal("Level 5", popup.transform.Find("Container/LevelNumber").GetComponent<Text>().text);
-		popup.RestartLevel();
-		Launch.One<StartLevelPopup>().StartLevelClicked();
+		Launch.Tap(popup.transform.Find("Container/Restart"));
+		Launch.Tap("Canvas/StartLevelPopup/Container/PlayLevel");
 		Engine.RunSeconds(3);
 		Assert.Equal(4, LevelGameObject.Level.Id);
 		Assert.Equal("3", Launch.Text(Hits));
@@ -210,16 +210,16 @@ public class GameplayTests
 	public void LeavingBeforeTheFirstHitGoesBackAfterItFails()
 	{
 		PlayLevel(4);
-		Launch.One<LevelHudBehavior>().PauseClicked();
-		Launch.One<PausedPopup>().CloseRemotely(false);
+		Launch.Tap("Canvas/LevelHud/UpperPanel/PauseButton");
+		Input.PressKey(KeyCode.Escape);
 		Engine.RunSeconds(2);
 		Assert.Equal(GameSetup.HomeScene, Application.loadedLevelName);
 		Assert.Null(finished);
 
 		PlayLevel(4);
 		Launch.Shoot(0.5f);
-		Launch.One<LevelHudBehavior>().PauseClicked();
-		Launch.One<PausedPopup>().CloseRemotely(false);
+		Launch.Tap("Canvas/LevelHud/UpperPanel/PauseButton");
+		Input.PressKey(KeyCode.Escape);
 		Engine.RunSeconds(2);
 		Assert.Equal("Leave level", finished.FailReason);
 		Launch.One<LevelFailedPopup>();

@@ -101,11 +101,6 @@ public class LevelAidsTests
 		return now.Length > sounds ? now.Last().clip.name : "none";
 	}
 
-	static void Pocket(int ball)
-	{
-		Ball(ball).SendMessage("OnTriggerEnter", GameObject.Find("Pocket0").GetComponent<Collider>());
-	}
-
 	static Ball Ball(int number)
 	{
 		return Object.FindObjectsOfType<Ball>().First(b => b.BallNumber == number);
@@ -184,7 +179,7 @@ public class LevelAidsTests
 		Assert.Equal(2, PlayerPrefs.GetInt(GameProperties.IN_GAME_P2_ID));
 		Assert.Same(Spin, BasePopup.OpenedPopup);
 		Assert.True(SpinPart("SpinHelp").gameObject.activeSelf);
-		Spin.SpotHelpClicked();
+		Launch.Tap(SpinPart("SpinHelp"));
 		Spin.Close(true);
 		Near(new Vector2(-0.36f, -0.02f) * 48, HudSpin());
 
@@ -290,10 +285,13 @@ public class LevelAidsTests
 	{
 		Play(3);
 		Assert.True(Played("ambient_music"));
+		Aim();
 		Launch.Shoot(0.5f);
 		Assert.StartsWith("sx_ball_impact_ball_mediums", Ball(0).GetComponent<AudioSource>().clip.name);
 		Assert.Equal(1, Effects("FX_Cue_Stick_Hit"));
-		Pocket(1);
+		// The hinted shot pockets ball 1.
+		for (int i = 0; i < 500 && Effects("FX_Goal") == 0; i++)
+			Engine.Step();
 		Assert.True(Played("sx_ball_scores") && Played("sx_ball_fireworks"));
 		Assert.Equal(1, Effects("FX_Goal"));
 		Launch.NoErrors();
