@@ -44,7 +44,7 @@ public class ChallengeAchievementsTests
 	}
 
 	// A shot that sends every object ball, and the cue ball too when `foul`, into a pocket; the scoring runs out.
-	static void Clear(bool foul = false)
+	internal static void Clear(bool foul = false)
 	{
 		Ball[] balls = Object.FindObjectsOfType<Ball>().Where(b => foul || b.BallNumber != 0).ToArray();
 		CueBall cue = Launch.One<CueBall>();

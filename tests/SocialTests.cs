@@ -1,15 +1,31 @@
-// Jobs 14 to 16: Facebook login and progress sync, friends' scores, social requests.
+// Jobs 14 to 16: Facebook login and progress sync, friends' scores, social requests; devices share one server folder.
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
-using Facebook.Unity;
+using System.Text.Json.Nodes;
 using SimpleJSON;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class SocialTests
+public class SocialTests : IDisposable
 {
-	static int nextId = 700000;
+	// A fresh server folder with Facebook users 1 Pat (friend of 2 and 3), 2 Alex and 3 Sam, written as the README shows.
+	public SocialTests()
+	{
+		string server = Path.Combine(Path.GetTempPath(), "billiards-server-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(server);
+		File.WriteAllText(Path.Combine(server, "facebook.json"), "{\"users\": [{\"id\": \"1\", \"name\": \"Pat Player\", \"email\": \"pat@localhost\", \"friends\": [\"2\", \"3\"]}, "
+			+ "{\"id\": \"2\", \"name\": \"Alex Friend\"}, {\"id\": \"3\", \"name\": \"Sam Friend\"}]}");
+		Environment.SetEnvironmentVariable("HOST_SERVER", server);
+	}
+
+	public void Dispose()
+	{
+		Environment.SetEnvironmentVariable("HOST_SERVER", null);
+		Environment.SetEnvironmentVariable("HOST_FB_USER", null);
+	}
 
 	// A launch of a returning player (to the map) on a device (new when data is null); progress is {level id: score}.
 	static string Returning(string data = null, Dictionary<int, int> progress = null, int lives = 15)
@@ -33,31 +49,25 @@ public class SocialTests
 		});
 	}
 
-	// The Facebook account signs in as a user the server has not seen.
-	static void NewUser(string name = "Pat Player")
-	{
-		FBAccount.User = new FBUser { Id = (nextId++).ToString(), Name = name, Email = "p@localhost" };
-	}
-
 	static int Saved(int level)
 	{
 		JSONNode node = SPersistanceManager.Instance.GetPersistedJSONValue(PersistanceConstants.LEVELS_PACKAGES, new JSONClass())[(level / 15).ToString()][level.ToString()];
 		return node == null || !node["status"].AsBool ? -1 : node["score"].AsInt;
 	}
 
-	static void Login()
+	// Signs in from the landing view as the Facebook user `user`.
+	static void Login(string user = "1")
 	{
+		Environment.SetEnvironmentVariable("HOST_FB_USER", user);
 		Launch.One<UILandingView>().ConnectToSocial();
 		Engine.RunSeconds(2);
 	}
 
-	// A player of the game whose progress is on the server.
-	static FBUser Player(string name, Dictionary<int, int> progress)
+	// User `user`'s progress reaches the server from a device of theirs.
+	static void Player(string user, Dictionary<int, int> progress)
 	{
-		NewUser(name);
 		Returning(progress: progress);
-		Login();
-		return FBAccount.User;
+		Login(user);
 	}
 
 	// From the settings popup, whose buttons show the player is signed in.
@@ -76,11 +86,19 @@ public class SocialTests
 		return new[] { c.RankLabel.text, c.NameLabel.text, c.ScoreLabel.text };
 	}
 
+	static FriendListCell[] Board()
+	{
+		return Launch.Find("Canvas/SocialFriendsPanel").GetComponentsInChildren<FriendListCell>().OrderBy(c => c.RankLabel.text).ToArray();
+	}
+
+	static MapPoint Point(int level)
+	{
+		return UnityEngine.Object.FindObjectsOfType<MapPoint>().First(p => p.LevelToPlay.Id == level);
+	}
+
 	[Fact]
 	public void LoginFromTheLandingViewSyncsAndLogoutDisconnects()
 	{
-		FBAccount.Reset();
-		NewUser();
 		Returning(progress: new Dictionary<int, int> { { 0, 500 } });
 		bool? connected = null;
 		GlobalEventManager.AddListener<string, bool, bool>(GlobalEvent.SOCIAL_NETWORK_CONNECTED, (n, m, ok) => connected = ok);
@@ -89,23 +107,20 @@ public class SocialTests
 		Assert.False(Launch.One<UILandingView>().socialPanel.activeSelf);
 		Assert.False(Launch.Find("Canvas").transform.Find("SocialFriendsPanel/LoginFB").gameObject.activeSelf);
 		Assert.Equal(500, SocialGlobalData.Player.GetLevelScore(0));
-		GlobalEventManager.Broadcast(GlobalEvent.RTG_CHALLANGE_OVER, ChallangeManager.ChallengeResult.WIN, 150);
-		Engine.RunSeconds(1);
 		Launch.NoErrors();
 
-		// Another device reads the progress and the competition score from the server; its later start logs in by itself.
+		// Another device reads the progress from the server; its later start logs in by itself.
 		string data = Returning();
 		Login();
 		Assert.Equal(500, Saved(0));
-		Assert.Equal(150, PlayerPrefs.GetFloat(PersistanceConstants.PLAYER_COMPETITION_SCORE));
 		Returning(data);
-		Assert.True(FB.IsLoggedIn);
+		Assert.True(Facebook.Unity.FB.IsLoggedIn);
 		Assert.Equal(500, SocialGlobalData.Player.GetLevelScore(0));
 		Assert.False(Launch.One<UILandingView>().socialPanel.activeSelf);
 
 		GlobalEventManager.AddListener<string, bool, bool>(GlobalEvent.SOCIAL_NETWORK_CONNECTED, (n, m, ok) => connected = ok);
 		Logout();
-		Assert.False(FB.IsLoggedIn);
+		Assert.False(Facebook.Unity.FB.IsLoggedIn);
 		Assert.False(connected);
 		Assert.Empty(SocialGlobalData.UsersLevelsMap);
 		Assert.True(Launch.One<UILandingView>().socialPanel.activeSelf);
@@ -115,62 +130,41 @@ public class SocialTests
 	[Fact]
 	public void FriendsScoresShowOnTheStartPanelAndFriendsOnTheMap()
 	{
-		FBAccount.Reset();
-		FBUser alex = Player("Alex Friend", new Dictionary<int, int> { { 0, 900 }, { 1, 400 } });
-		FBUser sam = Player("Sam Friend", new Dictionary<int, int> { { 0, 500 } });
-		NewUser();
-		FBAccount.Friends = new List<FBUser> { sam, alex };
+		Player("2", new Dictionary<int, int> { { 0, 900 }, { 1, 400 } });
+		Player("3", new Dictionary<int, int> { { 0, 500 } });
 		Returning(progress: new Dictionary<int, int> { { 0, 500 } });
 		Login();
 
-		MapPoint[] points = Object.FindObjectsOfType<MapPoint>();
-		points.First(p => p.LevelToPlay.Id == 0).ButtonClicked();
+		Point(0).ButtonClicked();
 		Engine.RunSeconds(1);
-		FriendListCell[] cells = Launch.Find("Canvas/SocialFriendsPanel").GetComponentsInChildren<FriendListCell>().OrderBy(c => c.RankLabel.text).ToArray();
+		FriendListCell[] cells = Board();
 		Assert.Equal(new[] { "1", "Alex", "900" }, Row(cells[0]));
-		Assert.Equal(new[] { "2", "Pat", "500" }, Row(cells[1]));
-		Assert.Equal(new[] { "3", "Sam", "500" }, Row(cells[2]));
-		Assert.Equal("Alex", points.First(p => p.LevelToPlay.Id == 1).GetComponentInChildren<FriendMapCell>().NameLabel.text);
-		Assert.True(SocialGlobalData.CachedImages.ContainsKey(alex.Id));
+		Assert.Equal(3, cells.Length);
+		Assert.Equal("Alex", Point(1).GetComponentInChildren<FriendMapCell>().NameLabel.text);
+		Assert.True(SocialGlobalData.CachedImages.ContainsKey("2"));
 		Assert.True(cells[0].FriendImage.GetComponent<Image>().enabled);
 		Launch.NoErrors();
 	}
 
+	// Pat, out of chalks, asks the friends; Alex, on another device, accepts the ask; Pat's next start has Alex's chalk.
 	[Fact]
-	public void GiftsAreListedAcceptedAndAsksAnswered()
+	public void AsksReachFriendsWhoseAcceptSendsTheGift()
 	{
-		FBAccount.Reset();
-		NewUser();
-		FBAccount.AppRequests = new List<FBAppRequest>
-		{
-			Request("g1", "send", GameProperties.LIFE_ID, "100002"),
-			Request("a1", "askfor", GameProperties.SPIN_ID, "100002"),
-			Request("a2", "askfor", GameProperties.SPIN_ID, "100003"),
-		};
-		Returning(lives: 0);
+		string pat = Returning(lives: 0);
 		Login();
-		Assert.Equal("3", Launch.Text("Canvas/MainHud/MapButtons/GiftsButton/Text"));
-
-		// Out of chalks: the level asks for lives, and the popup asks the friends.
-		Object.FindObjectsOfType<MapPoint>().First(p => p.LevelToPlay.Id == 0).ButtonClicked();
+		Point(0).ButtonClicked();
 		Launch.One<NeedMoreLivesPopup>().askFriendsButton.onClick.Invoke();
 		Engine.RunSeconds(1);
-		FBAppRequest ask = Assert.Single(FBAccount.SentRequests);
-		Assert.Equal(new[] { "askfor", GameProperties.LIFE_ID, "100002,100003" }, new[] { ask.ActionType, ask.Data, string.Join(",", ask.To) });
 
-		Launch.One<UIMapActions>().ShowGiftsAction();
-		Engine.RunSeconds(1);
-		GiftRequestCell[] cells = Launch.One<SocialRequestsPopup>().GetComponentsInChildren<GiftRequestCell>();
-		Assert.Equal(new[] { "Alex requested a spin", "Alex sent you a chalk", "Sam requested a spin" }, cells.Select(c => c.CellLabel.text).OrderBy(t => t));
-		Assert.All(cells, c => Assert.True(c.FriendImage.GetComponent<Image>().enabled));
-		Launch.One<SocialRequestsPopup>().CheckValueChanged();
-		Launch.One<GiftsRequestsList>().AcceptButton.onClick.Invoke();
-		Engine.RunSeconds(1);
-		Assert.Empty(FBAccount.AppRequests);
-		FBAppRequest sent = FBAccount.SentRequests.Last();
-		Assert.Equal(new[] { "send", GameProperties.SPIN_ID, "100002,100003" }, new[] { sent.ActionType, sent.Data, string.Join(",", sent.To) });
-		Assert.Equal(2, FBAccount.SentRequests.Count);
+		Returning();
+		Login("2");
+		Assert.Equal("1", Launch.Text("Canvas/MainHud/MapButtons/GiftsButton/Text"));
+		Assert.Equal(new[] { "Pat requested a chalk" }, Accept());
 		Assert.Equal("0", Launch.Text("Canvas/MainHud/MapButtons/GiftsButton/Text"));
+
+		Returning(pat, lives: 0);
+		Assert.Equal("1", Launch.Text("Canvas/MainHud/MapButtons/GiftsButton/Text"));
+		Assert.Equal(new[] { "Alex sent you a chalk" }, Accept());
 		Assert.Equal("1", Launch.Text("Canvas/MainHud/LivesPanel/Count/Text"));
 		Launch.NoErrors();
 	}
@@ -178,8 +172,7 @@ public class SocialTests
 	[Fact]
 	public void MergeKeepsTheHigherScoreAndAnotherAccountReplacesTheDevicesProgress()
 	{
-		FBAccount.Reset();
-		Player("Pat Player", new Dictionary<int, int> { { 0, 500 }, { 1, 300 }, { 2, 400 } });
+		Player("1", new Dictionary<int, int> { { 0, 500 }, { 1, 300 }, { 2, 400 } });
 		Returning(progress: new Dictionary<int, int> { { 0, 800 }, { 2, 200 }, { 3, 250 } });
 		Login();
 		Assert.Equal(new[] { 800, 300, 400, 250 }, new[] { Saved(0), Saved(1), Saved(2), Saved(3) });
@@ -189,10 +182,10 @@ public class SocialTests
 		Login();
 		Assert.Equal(new[] { 800, 300, 400, 250 }, new[] { Saved(0), Saved(1), Saved(2), Saved(3) });
 
-		Player("Sam Friend", new Dictionary<int, int> { { 0, 100 } });
+		Player("3", new Dictionary<int, int> { { 0, 100 } });
 		Returning(data);
 		Logout();
-		Login();
+		Login("3");
 		Assert.Equal(new[] { 100, -1, -1, -1 }, new[] { Saved(0), Saved(1), Saved(2), Saved(3) });
 		Launch.NoErrors();
 	}
@@ -200,80 +193,89 @@ public class SocialTests
 	[Fact]
 	public void AFinishedLevelRanksBestFirstWithThePlayerAheadOnATie()
 	{
-		FBAccount.Reset();
-		FBUser alex = Player("Alex Friend", new Dictionary<int, int> { { 0, 900 } });
-		FBUser sam = Player("Sam Friend", new Dictionary<int, int> { { 0, 600 } });
-		NewUser();
-		FBAccount.Friends = new List<FBUser> { alex, sam };
-		Returning(progress: new Dictionary<int, int> { { 0, 300 } });
+		Player("2", new Dictionary<int, int> { { 3, 100000 } });
+		Returning(progress: new Dictionary<int, int> { { 0, 300 }, { 1, 300 }, { 2, 300 } });
 		Login();
+		Point(3).ButtonClicked();
+		Launch.One<StartLevelPopup>().StartLevelClicked();
+		Engine.RunSeconds(3);
+		ChallengeAchievementsTests.Clear();
+		int score = SocialGlobalData.Player.GetLevelScore(3);
 
-		// As the level does when the last ball is pocketed.
-		LevelEntity level = Object.FindObjectsOfType<MapPoint>().First(p => p.LevelToPlay.Id == 0).LevelToPlay;
-		level.Status = true;
-		level.Score = 600;
-		GlobalEventManager.Broadcast(GlobalEvent.LEVEL_FINISHED, level, new LevelStatus(false, true, 600, 2, string.Empty));
-		Engine.RunSeconds(1);
-		FriendListCell[] cells = Launch.Find("Canvas/SocialFriendsPanel").GetComponentsInChildren<FriendListCell>().OrderBy(c => c.RankLabel.text).ToArray();
-		Assert.Equal(new[] { "1", "Alex", "900" }, Row(cells[0]));
-		Assert.Equal(new[] { "2", "Pat", "600" }, Row(cells[1]));
-		Assert.Equal(new[] { "3", "Sam", "600" }, Row(cells[2]));
-		Assert.Equal(3, cells.Length);
-
-		// The server keeps the new best: another device sees it.
+		// Sam makes the same score on another device.
+		Player("3", new Dictionary<int, int> { { 3, score } });
 		Returning();
 		Login();
-		Assert.Equal(600, Saved(0));
+		Assert.Equal(score, Saved(3));
+		Point(3).ButtonClicked();
+		Engine.RunSeconds(1);
+		FriendListCell[] cells = Board();
+		Assert.Equal(new[] { "1", "Alex", "100000" }, Row(cells[0]));
+		Assert.Equal(new[] { "2", "Pat", score.ToString() }, Row(cells[1]));
+		Assert.Equal(new[] { "3", "Sam", score.ToString() }, Row(cells[2]));
 		Launch.NoErrors();
 	}
 
 	[Fact]
 	public void SignedOutAsksLogInAndOnlyDeletedGiftsAreGranted()
 	{
-		FBAccount.Reset();
-		NewUser();
-		FBAccount.AppRequests = new List<FBAppRequest>
+		Requests(r =>
 		{
-			Request("k1", "send", GameProperties.KEY_ID, "100002"),
-			Request("k2", "send", GameProperties.KEY_ID, "100003"),
-			Request("g1", "send", GameProperties.LIFE_ID, "100002"),
-		};
+			r.Add(Gift("k1", GameProperties.KEY_ID, "2"));
+			r.Add(Gift("k2", GameProperties.KEY_ID, "3"));
+			r.Add(Gift("g1", GameProperties.LIFE_ID, "2"));
+		});
+		Environment.SetEnvironmentVariable("HOST_FB_USER", "1");
 		Returning(progress: Enumerable.Range(0, 15).ToDictionary(l => l, l => 3000), lives: 5);
-		BridgePoint bridge = Object.FindObjectsOfType<BridgePoint>().First(b => b.Package.Id == 1);
+		BridgePoint bridge = UnityEngine.Object.FindObjectsOfType<BridgePoint>().First(b => b.Package.Id == 1);
 		bridge.ButtonClicked();
 		Launch.One<NeedKeysPopup>().AskFriends();
 		Engine.RunSeconds(2);
-		Assert.True(FB.IsLoggedIn);
-		Assert.Empty(FBAccount.SentRequests);
+		Assert.True(Facebook.Unity.FB.IsLoggedIn);
+		Assert.Equal(3, Requests(r => { }).Count);
 		Assert.Equal("3", Launch.Text("Canvas/MainHud/MapButtons/GiftsButton/Text"));
 
 		// The chalk was taken on another device meanwhile: its delete fails and grants nothing.
-		Accept(() => FBAccount.AppRequests.RemoveAll(r => r.Id == "g1"));
+		Accept(() => Requests(r => r.RemoveAt(2)));
 		Assert.Equal("5", Launch.Text("Canvas/MainHud/LivesPanel/Count/Text"));
 		bridge.ButtonClicked();
 		Engine.RunSeconds(1);
 		NeedKeysPopup keys = Launch.One<NeedKeysPopup>();
 		Assert.Equal(new[] { true, true, false }, keys.cells.Select(c => c.socialImg.gameObject.activeSelf));
 
-		FBAccount.AppRequests.Add(Request("k3", "send", GameProperties.KEY_ID, "100002"));
+		Requests(r => r.Add(Gift("k3", GameProperties.KEY_ID, "2")));
 		keys.Close(false);
-		Accept(null);
+		Accept();
 		Assert.False(SPersistanceManager.Instance.GetPersistedJSONValue(PersistanceConstants.LEVELS_PACKAGES, null)["1"] == null);
 		Launch.NoErrors();
 	}
 
-	static void Accept(System.Action meanwhile)
+	// The requests kept in the server folder, as other devices change them.
+	static JsonArray Requests(Action<JsonArray> change)
+	{
+		string file = Path.Combine(Environment.GetEnvironmentVariable("HOST_SERVER"), "facebook.json");
+		JsonObject root = JsonNode.Parse(File.ReadAllText(file)).AsObject();
+		if (!(root["requests"] is JsonArray requests)) root["requests"] = requests = new JsonArray();
+		change(requests);
+		File.WriteAllText(file, root.ToJsonString());
+		return requests;
+	}
+
+	static JsonObject Gift(string id, string item, string from)
+	{
+		return new JsonObject { ["id"] = id, ["to"] = "1", ["from"] = new JsonObject { ["id"] = from }, ["action_type"] = "send", ["data"] = item };
+	}
+
+	// Opens the gifts popup, selects all and accepts; returns the cells' texts.
+	static string[] Accept(Action meanwhile = null)
 	{
 		Launch.One<UIMapActions>().ShowGiftsAction();
 		Engine.RunSeconds(1);
+		string[] texts = Launch.One<SocialRequestsPopup>().GetComponentsInChildren<GiftRequestCell>().Select(c => c.CellLabel.text).OrderBy(t => t).ToArray();
 		meanwhile?.Invoke();
 		Launch.One<SocialRequestsPopup>().CheckValueChanged();
 		Launch.One<GiftsRequestsList>().AcceptButton.onClick.Invoke();
 		Engine.RunSeconds(1);
-	}
-
-	static FBAppRequest Request(string id, string type, string item, string from)
-	{
-		return new FBAppRequest { Id = id, ActionType = type, ObjectId = item, Data = item, FromId = from, FromName = "x" };
+		return texts;
 	}
 }

@@ -1,26 +1,20 @@
-// Stand-in for the GameSparks game server: an in-memory backend for players, sign-in and the game's logged events.
+// Stand-in for the GameSparks game server: a backend for players, sign-in and the game's logged events, kept in the server folder's
+// gamesparks.json ({"players": {id: {userName, displayName, password, progress, competition}}}) so every device and later start sees it.
 using System;
-using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json;
+using System.Text.Json.Nodes;
 
 namespace GameSparks.Core
 {
-	[UnityEngine.ServerSide]
 	internal static class GSBackend
 	{
-		private class Player
-		{
-			public string Id, UserName, DisplayName, Password;
-			public Dictionary<string, object> Progress = new Dictionary<string, object>();
-			public Dictionary<string, object> Competition = new Dictionary<string, object>();
-		}
-
-		private static readonly List<Player> players = new List<Player>();
-
 		internal static GSObject Handle(string type, GSData request)
 		{
 			Dictionary<string, object> answer = new Dictionary<string, object>();
-			string[] error = GS.Available ? Answer(type, request, answer) : new[] { "gameSparks", "NOT_AVAILABLE" };
+			string[] error = new[] { "gameSparks", "NOT_AVAILABLE" };
+			if (GS.Available) ServerFolder.Change("gamesparks.json", root => (error = Answer(type, request, ServerFolder.Obj(root, "players"), answer)) == null);
 			if (error != null)
 			{
 				answer.Clear();
@@ -30,72 +24,65 @@ namespace GameSparks.Core
 		}
 
 		// Fills the answer and returns null, or returns the error as { key, value }.
-		private static string[] Answer(string type, GSData request, Dictionary<string, object> answer)
+		private static string[] Answer(string type, GSData request, JsonObject players, Dictionary<string, object> answer)
 		{
-			Player me = players.Find(p => p.Id == GS.PlayerId);
+			string myId = GS.PlayerId;
 			string userName = request.GetString("userName");
 			switch (type)
 			{
 				case "RegistrationRequest":
-					if (FindByName(userName) != null) return new[] { "USERNAME", "TAKEN" };
-					me = new Player { Id = (players.Count + 1).ToString("x24"), UserName = userName, DisplayName = request.GetString("displayName"), Password = request.GetString("password") };
-					players.Add(me);
+					if (FindByName(players, userName) != null) return new[] { "USERNAME", "TAKEN" };
+					myId = (players.Count + 1).ToString("x24");
+					players[myId] = new JsonObject { ["userName"] = userName, ["displayName"] = request.GetString("displayName"), ["password"] = request.GetString("password") };
 					answer["newPlayer"] = true;
 					break;
 				case "AuthenticationRequest":
-					me = FindByName(userName);
-					if (me == null || me.Password != request.GetString("password")) return new[] { "DETAILS", "UNRECOGNISED" };
+					myId = FindByName(players, userName);
+					if (myId == null || (string)players[myId]["password"] != request.GetString("password")) return new[] { "DETAILS", "UNRECOGNISED" };
 					break;
 				case "AccountDetailsRequest":
 					break;
 				case "LogEventRequest":
-					if (me == null) break;
+					if (myId == null || players[myId] == null) break;
 					Dictionary<string, object> scriptData = new Dictionary<string, object>();
-					string[] error = LogEvent(me, request, scriptData);
+					string[] error = LogEvent(players, players[myId].AsObject(), request, scriptData);
 					if (error != null) return error;
 					answer["scriptData"] = new GSData(scriptData);
 					break;
 				default:
 					return new[] { "@class", "UNSUPPORTED" };
 			}
-			if (me == null) return new[] { "authentication", "NOTAUTHORIZED" };
-			GS.PlayerId = me.Id;
-			answer["userId"] = me.Id;
-			answer["displayName"] = me.DisplayName;
+			if (myId == null || players[myId] == null) return new[] { "authentication", "NOTAUTHORIZED" };
+			GS.PlayerId = myId;
+			answer["userId"] = myId;
+			answer["displayName"] = (string)players[myId]["displayName"];
 			return null;
 		}
 
-		private static string[] LogEvent(Player me, GSData request, Dictionary<string, object> scriptData)
+		private static string[] LogEvent(JsonObject players, JsonObject me, GSData request, Dictionary<string, object> scriptData)
 		{
 			string path = request.GetString("PATH") ?? string.Empty;
 			switch (request.GetString("eventKey"))
 			{
 				case "PROG_UPDATE":
-					me.Progress[path] = Copy(request.JSONData["VAL"]);
+					ServerFolder.Obj(me, "progress")[path] = Json(request.JSONData["VAL"]);
 					break;
 				case "PROGRESS_QUERY":
 					string userId = request.GetString("UserId");
-					Player who = string.IsNullOrEmpty(userId) ? me : players.Find(p => p.Id == userId);
+					JsonObject who = string.IsNullOrEmpty(userId) ? me : players[userId] as JsonObject;
 					if (who == null) return new[] { "UserId", "NOT_FOUND" };
-					scriptData["data"] = Select(who.Progress, path);
+					scriptData["data"] = Select(ServerFolder.Obj(who, "progress"), path);
 					break;
 				case "COMP_SCORE_UPDATE":
-					me.Competition[path] = Copy(request.JSONData["VALUE"]);
+					ServerFolder.Obj(me, "competition")[path] = Json(request.JSONData["VALUE"]);
 					break;
 				case "COMP_SCORE_QUERY":
-					scriptData["data"] = Select(me.Competition, path);
+					scriptData["data"] = Select(ServerFolder.Obj(me, "competition"), path);
 					break;
 				case "findPlayer":
 					string name = request.GetString("displayName");
-					List<object> found = new List<object>();
-					foreach (Player p in players)
-					{
-						if (string.Equals(p.UserName, name, StringComparison.OrdinalIgnoreCase) || string.Equals(p.DisplayName, name, StringComparison.OrdinalIgnoreCase))
-						{
-							found.Add(new Dictionary<string, object> { { "playerId", p.Id }, { "displayName", p.DisplayName } });
-						}
-					}
-					scriptData["player"] = found;
+					scriptData["player"] = players.Where(p => Same((string)p.Value["userName"], name) || Same((string)p.Value["displayName"], name))
+						.Select(p => (object)new Dictionary<string, object> { { "playerId", p.Key }, { "displayName", (string)p.Value["displayName"] } }).ToList();
 					break;
 				default:
 					return new[] { "eventKey", "INVALID" };
@@ -103,39 +90,26 @@ namespace GameSparks.Core
 			return null;
 		}
 
-		private static Player FindByName(string userName)
+		private static bool Same(string a, string b) { return string.Equals(a, b, StringComparison.OrdinalIgnoreCase); }
+
+		private static string FindByName(JsonObject players, string userName)
 		{
-			return players.Find(p => string.Equals(p.UserName, userName, StringComparison.OrdinalIgnoreCase));
+			return players.Where(p => Same((string)p.Value["userName"], userName)).Select(p => p.Key).FirstOrDefault();
 		}
 
-		// The stored document (or just its PATH entry) as a one-document list.
-		private static List<object> Select(Dictionary<string, object> document, string path)
+		// The stored document (or just its PATH entry) as a one-document list of plain dictionaries, as the SDK gives it.
+		private static List<object> Select(JsonObject document, string path)
 		{
-			Dictionary<string, object> result = new Dictionary<string, object>();
-			foreach (KeyValuePair<string, object> entry in document)
-			{
-				if (path.Length == 0 || entry.Key == path) result[entry.Key] = Copy(entry.Value);
-			}
-			return new List<object> { result };
+			JsonObject result = new JsonObject();
+			foreach (KeyValuePair<string, JsonNode> entry in document)
+				if (path.Length == 0 || entry.Key == path) result[entry.Key] = entry.Value?.DeepClone();
+			return new List<object> { Facebook.MiniJSON.Json.Deserialize(result.ToJsonString()) };
 		}
 
-		// Deep copy to plain dictionaries and lists, so stored data is never shared with callers.
-		private static object Copy(object value)
+		private static JsonNode Json(object value)
 		{
 			if (value is GSData) value = ((GSData)value).JSONData;
-			if (value is IDictionary<string, object>)
-			{
-				Dictionary<string, object> copy = new Dictionary<string, object>();
-				foreach (KeyValuePair<string, object> entry in (IDictionary<string, object>)value) copy[entry.Key] = Copy(entry.Value);
-				return copy;
-			}
-			if (value is IList)
-			{
-				List<object> copy = new List<object>();
-				foreach (object item in (IList)value) copy.Add(Copy(item));
-				return copy;
-			}
-			return value;
+			return JsonSerializer.SerializeToNode(value);
 		}
 	}
 }

@@ -73,7 +73,6 @@ namespace GameSparks.Core
 
 		public IDictionary<string, object> JSONData { get { return response.JSONData; } }
 		public bool HasErrors { get { return response.ContainsKey("error"); } }
-		public GSData Errors { get { return response.GetGSData("error"); } }
 		public GSData ScriptData { get { return response.GetGSData("scriptData"); } }
 	}
 
@@ -86,7 +85,7 @@ namespace GameSparks.Core
 
 		protected abstract GSTypedResponse BuildResponse(GSObject response);
 
-		// Answers synchronously from the in-memory backend.
+		// Answers synchronously from the backend in the server folder.
 		public void Send(Action<TResponse> callback)
 		{
 			TResponse response = (TResponse)BuildResponse(GSBackend.Handle(requestType, request));

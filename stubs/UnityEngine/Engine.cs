@@ -7,9 +7,6 @@ using System.Reflection.Emit;
 
 namespace UnityEngine
 {
-	[AttributeUsage(AttributeTargets.Class)]
-	public class ServerSideAttribute : Attribute { }
-
 	public static partial class Engine
 	{
 		internal static readonly List<GameObject> objects = new List<GameObject>();
@@ -301,7 +298,7 @@ namespace UnityEngine
 
 		internal static IEnumerable<string> PrefabPaths { get { return prefabs.Keys; } }
 
-		// ---- statics of the game and of the non-Unity stand-ins (not [ServerSide]) back to their launch values
+		// ---- statics of the game and of the non-Unity stand-ins back to their launch values
 
 		private static void ResetStatics()
 		{
@@ -339,10 +336,7 @@ namespace UnityEngine
 		private static bool Resettable(Type t)
 		{
 			if (t.Assembly.GetName().Name == "Game") return true;
-			if (t.Assembly != typeof(Engine).Assembly || (t.Namespace ?? "").StartsWith("UnityEngine")) return false;
-			for (Type d = t; d != null; d = d.DeclaringType)
-				if (d.IsDefined(typeof(ServerSideAttribute), true)) return false;
-			return true;
+			return t.Assembly == typeof(Engine).Assembly && !(t.Namespace ?? "").StartsWith("UnityEngine");
 		}
 	}
 }
