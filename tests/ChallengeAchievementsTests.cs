@@ -1,11 +1,69 @@
 // Jobs 17-19: the two-player challenge (Google Play, Game Center), achievements and leaderboard, analytics.
+using System;
+using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using SimpleJSON;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
-public class ChallengeAchievementsTests
+public class ChallengeAchievementsTests : IDisposable
 {
+	public ChallengeAchievementsTests()
+	{
+		Environment.SetEnvironmentVariable("HOST_SERVER", Path.Combine(Path.GetTempPath(), "billiards-server-" + Guid.NewGuid().ToString("N")));
+	}
+
+	public void Dispose()
+	{
+		Environment.SetEnvironmentVariable("HOST_SERVER", null);
+		Environment.SetEnvironmentVariable("HOST_PLATFORM", null);
+	}
+
+	// The other device, played by the test as its stand-in would in the server folder's rtm.json: its box opens, it sends and leaves.
+	static class Peer
+	{
+		static string pool = "gp";
+
+		static JsonObject Change(Action<JsonObject> change)
+		{
+			string file = Path.Combine(Environment.GetEnvironmentVariable("HOST_SERVER"), "rtm.json");
+			JsonObject root = JsonNode.Parse(File.Exists(file) ? File.ReadAllText(file) : "{}").AsObject();
+			if (!(root["devices"] is JsonObject devices)) root["devices"] = devices = new JsonObject();
+			change(devices);
+			File.WriteAllText(file, root.ToJsonString());
+			return devices;
+		}
+
+		public static string Id { get { return pool == "gc" ? "G:p2" : "p2"; } }
+
+		public static void OpenBox(string inPool = "gp")
+		{
+			pool = inPool;
+			Change(d => d["peer"] = new JsonObject { ["pool"] = pool, ["player"] = Id, ["name"] = "Other", ["box"] = true, ["seen"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), ["inbox"] = new JsonArray() });
+		}
+
+		static void Push(string e, string text = null)
+		{
+			Change(d =>
+			{
+				d["peer"]["seen"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+				((JsonArray)d[Application.persistentDataPath]["inbox"]).Add(new JsonObject { ["e"] = e, ["from"] = Id, ["name"] = "Other", ["text"] = text });
+			});
+			Engine.Step(5);
+		}
+
+		public static void Send(string text) { Push("data", text); }
+		public static void Leave() { Push("left"); }
+
+		// What reached the other device: "data" events as their text, others by kind.
+		public static string[] Got()
+		{
+			return ((JsonArray)Change(d => { })["peer"]["inbox"]).Select(e => (string)e["e"] == "data" ? (string)e["text"] : (string)e["e"]).ToArray();
+		}
+	}
+
 	// A returning player (`played` levels played) on the map, with the first `finished` levels finished.
 	static void Map(int played = 1, int finished = 0, System.Action before = null)
 	{
@@ -58,34 +116,28 @@ public class ChallengeAchievementsTests
 		Engine.RunSeconds(foul ? 1 : 20);
 	}
 
-	static void Android(string text)
+	// The invitation's dialog, answered with its button.
+	static void Answer(string label)
 	{
-		GooglePlayRTM.RaiseDataReceived("p2", text);
-		Engine.Step();
+		Launch.Find("AndroidDialog/" + label).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
 	}
 
-	static void Invite(AndroidDialogResult answer)
-	{
-		GooglePlayInvitationManager.ActionInvitationReceived(new GP_Invite("inv", GP_InvitationType.TYPE_REAL_TIME, new GP_Participant("p2", "other", "Other")));
-		AndroidDialog.Shown.Last().Complete(answer);
-	}
-
-	// Invited by another player who then picks level 10.
+	// Invited by the other device, which then picks level 10.
 	static void AcceptInvite()
 	{
 		Map();
-		Invite(AndroidDialogResult.YES);
-		Assert.Equal("AcceptInvitation inv", GooglePlayRTM.instance.Calls.Last());
-		GooglePlayRTM.RaiseRoomUpdated(new GP_RTM_Room("room", GP_RTM_RoomStatus.ROOM_STATUS_ACTIVE));
+		Peer.OpenBox();
+		Engine.Step(5);
+		Answer("Accept");
 		Engine.RunSeconds(1);
-		Android("sl_10");
+		Peer.Send("sl_10");
 		Engine.RunSeconds(3);
 		Assert.Equal(10, LevelGameObject.Level.Id);
 	}
 
 	static int MyScore()
 	{
-		return int.Parse(GooglePlayRTM.instance.SentData.Last().Text.Split('_').Last());
+		return int.Parse(Peer.Got().Last().Split('_').Last());
 	}
 
 	static bool Shown<T>() where T : BasePopup
@@ -102,31 +154,45 @@ public class ChallengeAchievementsTests
 	public void AndroidChallengeFromFindToWon()
 	{
 		Map();
-		Invite(AndroidDialogResult.NO);
-		Assert.Equal("DeclineInvitation inv", GooglePlayRTM.instance.Calls.Last());
+		Launch.One<UILandingView>().ConnectToSocial();
+		Engine.RunSeconds(2);
+		Peer.OpenBox();
+		Engine.Step(5);
+		Answer("Deny");
+		Engine.Step(5);
+		Assert.Equal(new[] { "declined" }, Peer.Got());
+
+		// Both boxes open: paired; the lower of the two levels picked is played.
+		Peer.OpenBox();
 		Launch.One<UIMapActions>().StartMultiplayerMode();
-		Assert.Equal("OpenInvitationBoxUI 1 1", GooglePlayRTM.instance.Calls.Last());
-		GooglePlayRTM.ActionInvitationBoxUIClosed(new AndroidActivityResult(true));
 		Assert.True(Shown<ChallangeWaitOthers>());
-		GooglePlayRTM.RaiseRoomUpdated(new GP_RTM_Room("room", GP_RTM_RoomStatus.ROOM_STATUS_ACTIVE));
+		Engine.RunSeconds(1);
+		int picked = int.Parse(Peer.Got().Last().Substring(5));
+		Peer.Send("amsl_" + (picked + 1));
 		Engine.RunSeconds(3);
 		Assert.Equal(GameSetup.LevelScene, Application.loadedLevelName);
 		Assert.True(LevelGameObject.ChallangeLevel);
-		Assert.Equal("sl_" + LevelGameObject.Level.Id, GooglePlayRTM.instance.SentData.Last().Text);
+		Assert.Equal(picked, LevelGameObject.Level.Id);
 
-		Android("other$*pj_Other_100");
+		Peer.Send("p2$*pj_Other_100");
 		Assert.True(GameObject.Find("ChallangeTimer").activeSelf);
 		Clear();
 		int won = (int)(MyScore() * GameProperties.COMPETITION_SCORE_FACTOR);
 		Assert.True(Shown<ChallangeWonPopup>());
 		Assert.Equal(won.ToString(), Launch.Text("LevelCanvas/ChallangeWonPopup/Container/ScoreValueLabel"));
 		Assert.Equal(won, PlayerPrefs.GetFloat(PersistanceConstants.PLAYER_COMPETITION_SCORE));
-		Assert.True(GooglePlayManager.instance.SubmittedScores.Last().Value >= won);
 
 		BasePopup.OpenedPopup.Close(false);
 		Engine.RunSeconds(3);
 		Assert.Equal(GameSetup.HomeScene, Application.loadedLevelName);
-		Assert.Equal("LeaveRoom", GooglePlayRTM.instance.Calls.Last());
+		Assert.Equal("left", Peer.Got().Last());
+		Launch.NoErrors();
+
+		// The competition score is on the server: another device of the player gets it.
+		Map();
+		Launch.One<UILandingView>().ConnectToSocial();
+		Engine.RunSeconds(2);
+		Assert.Equal(won, PlayerPrefs.GetFloat(PersistanceConstants.PLAYER_COMPETITION_SCORE));
 		Launch.NoErrors();
 	}
 
@@ -142,10 +208,10 @@ public class ChallengeAchievementsTests
 	{
 		AcceptInvite();
 		if (!meFirst)
-			Android("other$*pj_Other_" + other);
+			Peer.Send("p2$*pj_Other_" + other);
 		Clear(!clear);
 		if (meFirst)
-			Android("other$*pj_Other_" + (MyScore() + other));
+			Peer.Send("p2$*pj_Other_" + (MyScore() + other));
 		Assert.IsType(result, BasePopup.OpenedPopup);
 		Launch.NoErrors();
 	}
@@ -160,48 +226,51 @@ public class ChallengeAchievementsTests
 	{
 		AcceptInvite();
 		if (how == "the other left first")
-			GooglePlayRTM.ActionPeersDisconnected(new[] { "p2" });
+			Peer.Leave();
 		if (how == "my wait times out")
 			GameProperties.COMPETITION_WAIT_FOR_PLAYER_TO_FINISH = 0;
 		if (how == "my time runs out")
 		{
 			GameProperties.COMPETITION_TIME_TO_FINISH = 0;
-			Android("other$*pj_Other_100");
+			Peer.Send("p2$*pj_Other_100");
 		}
 		else
 			Clear();
 		if (how == "the other times out")
-			Android("terminategame");
+			Peer.Send("terminategame");
 		if (how == "the other left while I waited")
-			GooglePlayRTM.ActionPeersDisconnected(new[] { "p2" });
+			Peer.Leave();
 		Engine.RunSeconds(1);
 		Assert.IsType(result, BasePopup.OpenedPopup);
-		Assert.Equal(how.StartsWith("my"), GooglePlayRTM.instance.SentData.Any(p => p.Text == "terminategame"));
+		Assert.Equal(how.StartsWith("my"), Peer.Got().Contains("terminategame"));
 		Launch.NoErrors();
 	}
 
 	[Fact]
 	public void IOSChallengeThroughGameCenter()
 	{
-		Map(before: () => Application.platform = RuntimePlatform.IPhonePlayer);
+		Environment.SetEnvironmentVariable("HOST_PLATFORM", "IPhonePlayer");
+		Map();
+		Peer.OpenBox("gc");
 		Launch.One<UIMapActions>().StartMultiplayerMode();
-		Assert.StartsWith("FindMatchWithNativeUI 2 2", GameCenter_RTM.Instance.Calls.Last());
-		GK_Player other = new GK_Player("G:other", "Other");
-		GameCenter_RTM.RaiseMatchStarted(new GK_RTM_Match(0, other));
-		Assert.StartsWith("wantedtostartlevel_", GameCenter_RTM.Instance.SentData.Last().Text);
-		GameCenter_RTM.RaiseDataReceived(other, "wantedtostartlevel_58");
+		Engine.Step(5);
+		Assert.StartsWith("wantedtostartlevel_", Peer.Got().Last());
+		Peer.Send("wantedtostartlevel_58");
 		Engine.RunSeconds(3);
 		Assert.Equal(58, LevelGameObject.Level.Id);
-		Assert.Equal("sl_58", GameCenter_RTM.Instance.SentData.Last().Text);
+		Assert.Equal("sl_58", Peer.Got().Last());
 
-		GameCenter_RTM.RaiseDataReceived(other, "G:other$*pj_Other_100");
-		Engine.Step();
+		Peer.Send("G:p2$*pj_Other_100");
 		Assert.True(GameObject.Find("ChallangeTimer").activeSelf);
 		Clear();
 		Assert.True(Shown<ChallangeWonPopup>());
-		Assert.Equal("me.quaridex.billiradsmaster.leaderboard", GameCenterManager.ReportedScores.Last().Leaderboard);
-		Assert.Contains(Id(AchievementsManager.AchievementEnum.WORTHY_ADVERSARY, true), GameCenterManager.SubmittedAchievements.Select(a => a.Id));
-		Assert.Empty(GooglePlayManager.instance.SubmittedScores);
+		BasePopup.OpenedPopup.Close(false);
+		Engine.RunSeconds(3);
+		Assert.Equal("left", Peer.Got().Last());
+		Launch.One<UIMapActions>().ShowLeaderBoard();
+		Launch.One<UIMapActions>().ShowAchievements();
+		Assert.Contains(Debug.Lines, l => l.Contains("Game Center leaderboard") && l.Contains("me.quaridex.billiradsmaster.leaderboard: User 1 "));
+		Assert.Contains(Debug.Lines, l => l.Contains("Game Center achievements of User 1: ") && l.Contains(Id(AchievementsManager.AchievementEnum.WORTHY_ADVERSARY, true)));
 		Launch.NoErrors();
 	}
 
@@ -213,16 +282,14 @@ public class ChallengeAchievementsTests
 		Shoot(true);
 		Clear();
 		Assert.Equal(GameSetup.LevelScene, Application.loadedLevelName);
-		foreach (AchievementsManager.AchievementEnum a in new[] { AchievementsManager.AchievementEnum.PLAYED_5S, AchievementsManager.AchievementEnum.NICK_OF_TIME, AchievementsManager.AchievementEnum.BEGINNER, AchievementsManager.AchievementEnum.WONDERING_CUE })
-			Assert.Contains(Id(a), GooglePlayManager.instance.UnlockedAchievements);
-		Assert.Equal(new GooglePlayManager.Score("leaderboard_top_scores", (long)LevelEntity.TotalScore), GooglePlayManager.instance.SubmittedScores.Last());
-
 		Launch.One<LevelFinishedPopup>().Close(false);
 		Engine.RunSeconds(3);
 		Launch.One<UIMapActions>().ShowLeaderBoard();
 		Launch.One<UIMapActions>().ShowAchievements();
-		Assert.Equal("YOUR_ANDROID_LEADERBOARD_ID", GooglePlayManager.instance.ShownLeaderboards.Single());
-		Assert.Equal(1, GooglePlayManager.instance.AchievementsUIShown);
+		Assert.Contains("Google Play leaderboard YOUR_ANDROID_LEADERBOARD_ID: leaderboard_top_scores: User 1 " + (long)LevelEntity.TotalScore, Debug.Lines.Last(l => l.Contains("leaderboard")));
+		string shown = Debug.Lines.Last(l => l.Contains("Google Play achievements of User 1: "));
+		foreach (AchievementsManager.AchievementEnum a in new[] { AchievementsManager.AchievementEnum.NICK_OF_TIME, AchievementsManager.AchievementEnum.BEGINNER, AchievementsManager.AchievementEnum.WONDERING_CUE })
+			Assert.Contains(Id(a), shown);
 		Launch.NoErrors();
 	}
 
@@ -237,8 +304,12 @@ public class ChallengeAchievementsTests
 		PlayLevel(3, playedBefore);
 		Clear(true);
 		Assert.Equal(playedBefore + 1, PlayerPrefs.GetInt(PersistanceConstants.LEVELS_PLAYED_COUNT));
-		string[] played = GooglePlayManager.instance.UnlockedAchievements.Where(id => id.Contains("_PLAYED_")).ToArray();
+		BasePopup.OpenedPopup.Close(false);
+		Engine.RunSeconds(3);
+		Launch.One<UIMapActions>().ShowAchievements();
+		string[] played = Debug.Lines.Last(l => l.Contains("achievements of")).Split(": ").Last().Split(", ").Select(a => a.Split(' ')[0]).Where(id => id.Contains("_PLAYED_")).ToArray();
 		Assert.Equal(unlocked.Split(' ', System.StringSplitOptions.RemoveEmptyEntries).Select(a => Id(System.Enum.Parse<AchievementsManager.AchievementEnum>(a))), played);
+		Launch.NoErrors();
 	}
 
 	[Fact]
@@ -251,7 +322,6 @@ public class ChallengeAchievementsTests
 		Assert.Contains("SOCIAL_NETWORK_CONNECTED", Amplitude.Events);
 		Assert.Equal(GameProperties.CURRENT_NETWORK, Amplitude.UserProperties.Last()["Network"]);
 		Launch.One<UIMapActions>().StartMultiplayerMode();
-		GooglePlayRTM.ActionInvitationBoxUIClosed(new AndroidActivityResult(true));
 		Assert.Equal("RTG_CHALLANGE_REQUESTED", Amplitude.Events.Last());
 
 		// The receipt validator's answer for a valid purchase.

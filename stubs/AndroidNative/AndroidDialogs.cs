@@ -1,41 +1,39 @@
-// Stand-in for the Android Native plug-in's native popups (AndroidDialog, AndroidMessage), activity results and SA_StatusBar: popups are recorded; tests answer them.
+// Stand-in for the Android Native plug-in's native popups (AndroidDialog, AndroidMessage), activity results and SA_StatusBar: popups
+// are logged; a dialog is an "AndroidDialog" object kept over scene loads with a button per answer (named by its label), so the host's
+// `click AndroidDialog/<label>` answers it.
 using System;
 using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
 
 public enum AndroidDialogResult
 {
 	YES,
-	NO,
-	CLOSED
+	NO
 }
 
 public class AndroidDialog
 {
-	private static List<AndroidDialog> shown;
-	public static List<AndroidDialog> Shown
-	{
-		get { return shown ?? (shown = new List<AndroidDialog>()); }
-	}
-
-	public string title;
-	public string message;
-	public string yes;
-	public string no;
 	public Action<AndroidDialogResult> OnComplete;
 
 	public static AndroidDialog Create(string title, string message, string yes, string no)
 	{
-		AndroidDialog dialog = new AndroidDialog { title = title, message = message, yes = yes, no = no };
-		Shown.Add(dialog);
-		return dialog;
-	}
-
-	public void Complete(AndroidDialogResult result)
-	{
-		if (OnComplete != null)
+		Debug.Log("AndroidDialog: " + title + ": " + message + " [" + yes + "] [" + no + "]");
+		AndroidDialog dialog = new AndroidDialog();
+		GameObject shown = new GameObject("AndroidDialog");
+		UnityEngine.Object.DontDestroyOnLoad(shown);
+		foreach (string label in new[] { yes, no })
 		{
-			OnComplete(result);
+			GameObject button = new GameObject(label);
+			button.transform.SetParent(shown.transform);
+			AndroidDialogResult result = label == yes ? AndroidDialogResult.YES : AndroidDialogResult.NO;
+			button.AddComponent<Button>().onClick.AddListener(() =>
+			{
+				UnityEngine.Object.Destroy(shown);
+				if (dialog.OnComplete != null) dialog.OnComplete(result);
+			});
 		}
+		return dialog;
 	}
 }
 
@@ -49,28 +47,19 @@ public class AndroidMessage
 
 	public string title;
 	public string message;
-	public Action OnComplete;
 
 	public static AndroidMessage Create(string title, string message)
 	{
+		Debug.Log("AndroidMessage: " + title + ": " + message);
 		AndroidMessage popup = new AndroidMessage { title = title, message = message };
 		Shown.Add(popup);
 		return popup;
-	}
-
-	public void Complete()
-	{
-		if (OnComplete != null)
-		{
-			OnComplete();
-		}
 	}
 }
 
 public class AndroidActivityResult
 {
 	public bool IsSucceeded;
-	public bool IsFailed { get { return !IsSucceeded; } }
 
 	public AndroidActivityResult(bool succeeded)
 	{

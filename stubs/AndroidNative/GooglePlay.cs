@@ -1,23 +1,25 @@
-// Stand-in for the Android Native plug-in's Google Play Games sign-in and achievements/leaderboards (GooglePlayConnection, GooglePlayManager): one local player, everything sent is recorded.
+// Stand-in for the Android Native plug-in's Google Play Games sign-in and achievements/leaderboards (GooglePlayConnection,
+// GooglePlayManager): the player is the device's signed-in user; achievements and best scores are kept per player in the server
+// folder's games.json (GameRecords, shared with Game Center), and the screens print them.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+using UnityEngine;
 
 public enum GPConnectionState
 {
 	STATE_DISCONNECTED,
-	STATE_CONNECTING,
 	STATE_CONNECTED
 }
 
 public enum GPAchievementType
 {
-	TYPE_STANDARD,
-	TYPE_INCREMENTAL
+	TYPE_STANDARD
 }
 
 public enum GPAchievementState
 {
-	STATE_HIDDEN,
 	STATE_REVEALED,
 	STATE_UNLOCKED
 }
@@ -26,12 +28,6 @@ public class GP_Player
 {
 	public string playerId;
 	public string name;
-
-	public GP_Player(string playerId, string name)
-	{
-		this.playerId = playerId;
-		this.name = name;
-	}
 }
 
 public class GPAchievement
@@ -40,7 +36,7 @@ public class GPAchievement
 	public string name;
 	public string description;
 	public GPAchievementType type;
-	public GPAchievementState state = GPAchievementState.STATE_REVEALED;
+	public GPAchievementState state;
 	public int currentSteps;
 	public int totalSteps;
 }
@@ -48,33 +44,20 @@ public class GPAchievement
 public class GooglePlayResult
 {
 	public bool isSuccess;
-	public string message;
-
-	public GooglePlayResult(bool isSuccess, string message = "")
-	{
-		this.isSuccess = isSuccess;
-		this.message = message;
-	}
 }
 
 public class GooglePlayConnection : SA_Singleton<GooglePlayConnection>
 {
-	public const string PLAYER_ID = "gp_local_player";
-	public const string PLAYER_NAME = "Local Player";
-
 	public static GPConnectionState state;
-	// Set by tests to make sign-in fail (the player declines or has no account).
-	public static bool SignInRefused;
-	public int ConnectCalls;
 
 	public void connect()
 	{
-		ConnectCalls++;
-		if (state == GPConnectionState.STATE_CONNECTED || SignInRefused)
+		if (state == GPConnectionState.STATE_CONNECTED)
 		{
 			return;
 		}
-		GooglePlayManager.instance.player = new GP_Player(PLAYER_ID, PLAYER_NAME);
+		string[] user = Facebook.Unity.FB.DeviceUser();
+		GooglePlayManager.instance.player = new GP_Player { playerId = user[0], name = user[1] };
 		state = GPConnectionState.STATE_CONNECTED;
 		dispatch("player_connected");
 	}
@@ -91,20 +74,21 @@ public class GooglePlayConnection : SA_Singleton<GooglePlayConnection>
 
 public class GooglePlayManager : SA_Singleton<GooglePlayManager>
 {
-	public record Increment(string Id, int Steps);
-	public record Score(string Leaderboard, long Value);
-
 	public GP_Player player;
 	public Dictionary<string, GPAchievement> achievements = new Dictionary<string, GPAchievement>();
-	public List<string> UnlockedAchievements = new List<string>();
-	public List<Increment> IncrementedAchievements = new List<Increment>();
-	public List<Score> SubmittedScores = new List<Score>();
-	public List<string> ShownLeaderboards = new List<string>();
-	public int AchievementsUIShown;
 
 	public void LoadAchievements()
 	{
-		dispatch("achievements_loaded", new GooglePlayResult(GooglePlayConnection.state == GPConnectionState.STATE_CONNECTED));
+		bool connected = GooglePlayConnection.state == GPConnectionState.STATE_CONNECTED;
+		if (connected)
+		{
+			foreach (KeyValuePair<string, JsonNode> a in GameRecords.Achievements("gp", player.playerId, player.name))
+			{
+				achievements[a.Key] = new GPAchievement { id = a.Key, name = a.Key, description = string.Empty, currentSteps = (int)a.Value["steps"],
+					state = (bool)a.Value["unlocked"] ? GPAchievementState.STATE_UNLOCKED : GPAchievementState.STATE_REVEALED };
+			}
+		}
+		dispatch("achievements_loaded", new GooglePlayResult { isSuccess = connected });
 	}
 
 	public GPAchievement GetAchievement(string id)
@@ -115,40 +99,78 @@ public class GooglePlayManager : SA_Singleton<GooglePlayManager>
 
 	public void UnlockAchievementById(string id)
 	{
-		UnlockedAchievements.Add(id);
-		Known(id).state = GPAchievementState.STATE_UNLOCKED;
+		GameRecords.Achieve("gp", player.playerId, player.name, id, true, 0);
 	}
 
 	public void IncrementAchievementById(string id, int steps)
 	{
-		IncrementedAchievements.Add(new Increment(id, steps));
-		GPAchievement a = Known(id);
-		a.type = GPAchievementType.TYPE_INCREMENTAL;
-		a.currentSteps += steps;
+		GameRecords.Achieve("gp", player.playerId, player.name, id, false, steps);
 	}
 
 	public void SubmitScore(string leaderboardName, long score)
 	{
-		SubmittedScores.Add(new Score(leaderboardName, score));
+		GameRecords.Score("gp", player.playerId, player.name, leaderboardName, score);
 	}
 
 	public void ShowAchievementsUI()
 	{
-		AchievementsUIShown++;
+		GameRecords.ShowAchievements("Google Play", "gp", player.playerId, player.name);
 	}
 
 	public void ShowLeaderBoardById(string leaderboardId)
 	{
-		ShownLeaderboards.Add(leaderboardId);
+		GameRecords.ShowLeaderboard("Google Play", "gp", leaderboardId);
+	}
+}
+
+// What the game services hold, per service ("gp" or "gc") and player: {name, achievements: {id: {unlocked, steps}}, scores: {board: best}}.
+internal static class GameRecords
+{
+	static JsonObject Player(JsonObject root, string service, string player, string name)
+	{
+		JsonObject record = ServerFolder.Obj(ServerFolder.Obj(root, service), player);
+		record["name"] = name;
+		return record;
 	}
 
-	private GPAchievement Known(string id)
+	public static JsonObject Achievements(string service, string player, string name)
 	{
-		GPAchievement a = GetAchievement(id);
-		if (a == null)
+		return ServerFolder.Obj(Player(ServerFolder.Read("games.json"), service, player, name), "achievements");
+	}
+
+	public static void Achieve(string service, string player, string name, string id, bool unlock, int steps)
+	{
+		ServerFolder.Change("games.json", root =>
 		{
-			achievements[id] = a = new GPAchievement { id = id, name = id, description = string.Empty };
-		}
-		return a;
+			JsonObject a = ServerFolder.Obj(ServerFolder.Obj(Player(root, service, player, name), "achievements"), id);
+			a["unlocked"] = unlock || ((bool?)a["unlocked"] ?? false);
+			a["steps"] = ((int?)a["steps"] ?? 0) + steps;
+			return true;
+		});
+	}
+
+	public static void Score(string service, string player, string name, string board, long score)
+	{
+		ServerFolder.Change("games.json", root =>
+		{
+			JsonObject scores = ServerFolder.Obj(Player(root, service, player, name), "scores");
+			scores[board] = Math.Max(score, (long?)scores[board] ?? long.MinValue);
+			return true;
+		});
+	}
+
+	public static void ShowAchievements(string title, string service, string player, string name)
+	{
+		IEnumerable<string> unlocked = Achievements(service, player, name).Where(a => (bool)a.Value["unlocked"]).Select(a => a.Key + " (" + a.Value["steps"] + " steps)");
+		Debug.Log(title + " achievements of " + name + ": " + string.Join(", ", unlocked));
+	}
+
+	// Every board's best scores, the highest first.
+	public static void ShowLeaderboard(string title, string service, string leaderboardId)
+	{
+		JsonObject players = ServerFolder.Obj(ServerFolder.Read("games.json"), service);
+		IEnumerable<string> boards = players.SelectMany(p => ServerFolder.Obj(p.Value.AsObject(), "scores").Select(s => s.Key)).Distinct();
+		Debug.Log(title + " leaderboard " + leaderboardId + ": " + string.Join("; ", boards.Select(b => b + ": " + string.Join(", ",
+			players.Where(p => p.Value["scores"]?[b] != null).OrderByDescending(p => (long)p.Value["scores"][b]).Select(p => p.Value["name"] + " " + p.Value["scores"][b])))));
 	}
 }

@@ -1,46 +1,36 @@
-// Stand-in for the Android Native plug-in's Google Play real-time multiplayer (GooglePlayRTM, GooglePlayInvitationManager, GP_* types): sent data is recorded, events are raised by tests.
+// Stand-in for the Android Native plug-in's Google Play real-time multiplayer (GooglePlayRTM, GooglePlayInvitationManager, GP_* types):
+// a room pairs this device with another host run through the server folder (RealTimeRooms, pool "gp"); its events are raised here.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
+using System.Text.Json.Nodes;
+using UnityEngine;
 
 public enum GP_InvitationType
 {
-	TYPE_REAL_TIME,
-	TYPE_TURN_BASED
+	TYPE_REAL_TIME
 }
 
 public enum GP_RTM_RoomStatus
 {
-	ROOM_VARIANT_DEFAULT,
 	ROOM_STATUS_INVITING,
 	ROOM_STATUS_AUTO_MATCHING,
-	ROOM_STATUS_CONNECTING,
-	ROOM_STATUS_ACTIVE,
-	ROOM_STATUS_DELETED
+	ROOM_STATUS_ACTIVE
 }
 
 public enum GP_RTM_PackageType
 {
-	RELIABLE,
-	UNRELIABLE
-}
-
-public enum GP_GamesStatusCodes
-{
-	STATUS_OK,
-	STATUS_INTERNAL_ERROR,
-	STATUS_NETWORK_ERROR_OPERATION_FAILED
+	RELIABLE
 }
 
 public class GP_Participant
 {
-	public string id;
 	public string playerId;
 	public string DisplayName;
 
-	public GP_Participant(string id, string playerId, string displayName)
+	public GP_Participant(string playerId, string displayName)
 	{
-		this.id = id;
 		this.playerId = playerId;
 		DisplayName = displayName;
 	}
@@ -51,64 +41,24 @@ public class GP_Invite
 	public string Id;
 	public GP_InvitationType InvitationType;
 	public GP_Participant Participant;
-
-	public GP_Invite(string id, GP_InvitationType type, GP_Participant participant)
-	{
-		Id = id;
-		InvitationType = type;
-		Participant = participant;
-	}
 }
 
 public class GP_RTM_Room
 {
-	public string id;
 	public GP_RTM_RoomStatus status;
-	public List<GP_Participant> participants = new List<GP_Participant>();
-
-	public GP_RTM_Room()
-	{
-	}
-
-	public GP_RTM_Room(string id, GP_RTM_RoomStatus status, params GP_Participant[] participants)
-	{
-		this.id = id;
-		this.status = status;
-		this.participants.AddRange(participants);
-	}
 }
 
 public class GP_RTM_Network_Package
 {
-	public string participantId;
 	public byte[] buffer;
-
-	public GP_RTM_Network_Package(string participantId, byte[] buffer)
-	{
-		this.participantId = participantId;
-		this.buffer = buffer;
-	}
 }
 
 public class GP_RTM_Result
 {
-	public GP_GamesStatusCodes status;
-	public string roomId;
-
-	public GP_RTM_Result(GP_GamesStatusCodes status, string roomId)
-	{
-		this.status = status;
-		this.roomId = roomId;
-	}
 }
 
 public class GooglePlayRTM : SA_Singleton<GooglePlayRTM>
 {
-	public record SentPackage(byte[] Data, GP_RTM_PackageType Type)
-	{
-		public string Text => Encoding.UTF8.GetString(Data);
-	}
-
 	public static Action<AndroidActivityResult> ActionInvitationBoxUIClosed;
 	public static Action<GP_RTM_Room> ActionRoomUpdated;
 	public static Action<GP_RTM_Network_Package> ActionDataRecieved;
@@ -116,56 +66,72 @@ public class GooglePlayRTM : SA_Singleton<GooglePlayRTM>
 	public static Action<string[]> ActionPeersDisconnected;
 	public static Action<GP_RTM_Result> ActionLeftRoom;
 
-	public GP_RTM_Room currentRoom = new GP_RTM_Room();
-	public List<SentPackage> SentData = new List<SentPackage>();
-	// What the game asked for, e.g. "OpenInvitationBoxUI 1 1", "AcceptInvitation <id>", "DeclineInvitation <id>", "LeaveRoom".
-	public List<string> Calls = new List<string>();
+	public GP_RTM_Room currentRoom;
+	private int frames;
 
+	// The box picks the other device at once: paired with one whose box is open, or waiting for one.
 	public void OpenInvitationBoxUI(int minPlayers, int maxPlayers)
 	{
-		Calls.Add("OpenInvitationBoxUI " + minPlayers + " " + maxPlayers);
+		RealTimeRooms.OpenBox("gp", "ROOM_STATUS_AUTO_MATCHING", "ROOM_STATUS_ACTIVE");
+		if (ActionInvitationBoxUIClosed != null)
+		{
+			ActionInvitationBoxUIClosed(new AndroidActivityResult(true));
+		}
 	}
 
 	public void AcceptInvitation(string invitationId)
 	{
-		Calls.Add("AcceptInvitation " + invitationId);
+		RealTimeRooms.Answer("gp", invitationId, true);
 	}
 
 	public void DeclineInvitation(string invitationId)
 	{
-		Calls.Add("DeclineInvitation " + invitationId);
+		RealTimeRooms.Answer("gp", invitationId, false);
 	}
 
 	public void LeaveRoom()
 	{
-		Calls.Add("LeaveRoom");
-		string roomId = currentRoom.id;
-		currentRoom = new GP_RTM_Room();
+		RealTimeRooms.Leave("gp");
+		currentRoom = null;
 		if (ActionLeftRoom != null)
 		{
-			ActionLeftRoom(new GP_RTM_Result(GP_GamesStatusCodes.STATUS_OK, roomId));
+			ActionLeftRoom(new GP_RTM_Result());
 		}
 	}
 
 	public void SendDataToAll(byte[] data, GP_RTM_PackageType type)
 	{
-		SentData.Add(new SentPackage(data, type));
+		RealTimeRooms.Send("gp", Encoding.UTF8.GetString(data));
 	}
 
-	public static void RaiseRoomUpdated(GP_RTM_Room room)
+	// Every fifth frame: what the other device did.
+	void Update()
 	{
-		instance.currentRoom = room;
-		if (ActionRoomUpdated != null)
+		if (++frames % 5 != 0) return;
+		foreach (JsonObject e in RealTimeRooms.Poll("gp"))
 		{
-			ActionRoomUpdated(room);
-		}
-	}
-
-	public static void RaiseDataReceived(string participantId, string text)
-	{
-		if (ActionDataRecieved != null)
-		{
-			ActionDataRecieved(new GP_RTM_Network_Package(participantId, Encoding.UTF8.GetBytes(text)));
+			string from = (string)e["from"];
+			switch ((string)e["e"])
+			{
+				case "room":
+					currentRoom = new GP_RTM_Room { status = Enum.Parse<GP_RTM_RoomStatus>((string)e["status"]) };
+					if (ActionRoomUpdated != null) ActionRoomUpdated(currentRoom);
+					break;
+				case "data":
+					if (ActionDataRecieved != null) ActionDataRecieved(new GP_RTM_Network_Package { buffer = Encoding.UTF8.GetBytes((string)e["text"]) });
+					break;
+				case "left":
+					if (ActionPeersDisconnected != null) ActionPeersDisconnected(new[] { from });
+					break;
+				case "declined":
+					if (ActionPeerDeclined != null) ActionPeerDeclined(new[] { from });
+					break;
+				case "invite":
+					Debug.Log("Google Play: invitation from " + (string)e["name"]);
+					if (GooglePlayInvitationManager.ActionInvitationReceived != null)
+						GooglePlayInvitationManager.ActionInvitationReceived(new GP_Invite { Id = (string)e["id"], InvitationType = GP_InvitationType.TYPE_REAL_TIME, Participant = new GP_Participant(from, (string)e["name"]) });
+					break;
+			}
 		}
 	}
 }
@@ -175,10 +141,10 @@ public class GooglePlayInvitationManager : SA_Singleton<GooglePlayInvitationMana
 	public static Action<GP_Invite> ActionInvitationReceived;
 	public static Action<GP_Invite> ActionInvitationAccepted;
 
-	public bool ListenerRegistered;
-
+	// Other devices' boxes may invite this one from now on; the room component polls for it.
 	public void RegisterInvitationListener()
 	{
-		ListenerRegistered = true;
+		RealTimeRooms.Listen("gp");
+		_ = GooglePlayRTM.instance;
 	}
 }

@@ -7,15 +7,11 @@ namespace UnionAssets.FLE
 {
 	public class CEvent
 	{
-		public string name;
 		public object data;
-		public object dispatcher;
 
-		public CEvent(string name, object data, object dispatcher)
+		public CEvent(object data)
 		{
-			this.name = name;
 			this.data = data;
-			this.dispatcher = dispatcher;
 		}
 	}
 
@@ -35,7 +31,7 @@ namespace UnionAssets.FLE
 			{
 				return;
 			}
-			CEvent e = new CEvent(eventName, data, this);
+			CEvent e = new CEvent(data);
 			foreach (Delegate d in list.ToArray())
 			{
 				if (d is Action a)

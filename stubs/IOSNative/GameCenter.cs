@@ -1,58 +1,50 @@
-// Stand-in for the iOS Native plug-in's Game Center (GameCenterManager, GameCenter_RTM, GameCenterInvitations): one local player, everything sent is recorded, events are raised by tests.
+// Stand-in for the iOS Native plug-in's Game Center (GameCenterManager, GameCenter_RTM, GameCenterInvitations): the player is the
+// device's signed-in user; achievements and scores are kept like Google Play's (GameRecords, service "gc") and the screens print
+// them; the matchmaker pairs this device with another iPhone host run through the server folder (RealTimeRooms, pool "gc").
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Text.Json.Nodes;
+using UnityEngine;
 
 public static class GameCenterManager
 {
-	public record Achievement(string Id, float Percent);
-	public record Score(string Leaderboard, long Value);
-
 	public static bool IsInitialized;
 	public static bool IsPlayerAuthenticated;
-	// Set by tests to make authentication fail.
-	public static bool AuthRefused;
 	public static GK_Player Player;
-	public static int AchievementsUIShown;
 
 	private static List<string> friendsList;
-	private static List<Achievement> submittedAchievements;
-	private static List<Score> reportedScores;
-	private static List<string> shownLeaderboards;
 
 	public static List<string> FriendsList { get { return friendsList ?? (friendsList = new List<string>()); } }
-	public static List<Achievement> SubmittedAchievements { get { return submittedAchievements ?? (submittedAchievements = new List<Achievement>()); } }
-	public static List<Score> ReportedScores { get { return reportedScores ?? (reportedScores = new List<Score>()); } }
-	public static List<string> ShownLeaderboards { get { return shownLeaderboards ?? (shownLeaderboards = new List<string>()); } }
 
+	// Signs in, and the match component polls from now on.
 	public static void Init()
 	{
 		IsInitialized = true;
-		if (!AuthRefused)
-		{
-			IsPlayerAuthenticated = true;
-			Player = new GK_Player("G:local_player", "Local Player");
-		}
+		IsPlayerAuthenticated = true;
+		string[] user = Facebook.Unity.FB.DeviceUser();
+		Player = new GK_Player("G:" + user[0], user[1]);
+		_ = GameCenter_RTM.Instance;
 	}
 
 	public static void SubmitAchievement(float percent, string achievementId)
 	{
-		SubmittedAchievements.Add(new Achievement(achievementId, percent));
+		GameRecords.Achieve("gc", Player.Id, Player.DisplayName, achievementId, percent >= 100f, 0);
 	}
 
 	public static void ReportScore(long score, string leaderboardId)
 	{
-		ReportedScores.Add(new Score(leaderboardId, score));
+		GameRecords.Score("gc", Player.Id, Player.DisplayName, leaderboardId, score);
 	}
 
 	public static void ShowAchievements()
 	{
-		AchievementsUIShown++;
+		GameRecords.ShowAchievements("Game Center", "gc", Player.Id, Player.DisplayName);
 	}
 
 	public static void ShowLeaderboard(string leaderboardId)
 	{
-		ShownLeaderboards.Add(leaderboardId);
+		GameRecords.ShowLeaderboard("Game Center", "gc", leaderboardId);
 	}
 }
 
@@ -65,67 +57,67 @@ public static class GameCenterInvitations
 
 public class GameCenter_RTM : ISN_Singleton<GameCenter_RTM>
 {
-	public record SentPackage(byte[] Data, GK_MatchSendDataMode Mode)
-	{
-		public string Text => Encoding.UTF8.GetString(Data);
-	}
-
 	public static Action<GK_RTM_MatchStartedResult> ActionMatchStarted;
 	public static Action<ISN_Error> ActionMatchFailed;
 	public static Action<GK_Player, GK_PlayerConnectionState, GK_RTM_Match> ActionPlayerStateChanged;
 	public static Action<ISN_Error> ActionDataSendError;
 	public static Action<GK_Player, byte[]> ActionDataReceived;
 
-	public GK_RTM_Match CurrentMatch;
-	public List<SentPackage> SentData = new List<SentPackage>();
-	// What the game asked for, e.g. "FindMatchWithNativeUI 2 2 <message> <ids>", "StartMatchWithInvite <id>", "Disconnect".
-	public List<string> Calls = new List<string>();
+	private GK_RTM_Match match;
+	private int frames;
 
+	// The matchmaker pairs with another iPhone whose matchmaker is open, or waits for one.
 	public void FindMatchWithNativeUI(int minPlayers, int maxPlayers, string message, string[] playersToInvite)
 	{
-		Calls.Add("FindMatchWithNativeUI " + minPlayers + " " + maxPlayers + " " + message + " " + string.Join(",", playersToInvite));
+		RealTimeRooms.OpenBox("gc", "started");
 	}
 
 	public void FindMatch(int minPlayers, int maxPlayers, string message, string[] playersToInvite)
 	{
-		Calls.Add("FindMatch " + minPlayers + " " + maxPlayers + " " + message + " " + string.Join(",", playersToInvite));
+		RealTimeRooms.OpenBox("gc", "started");
 	}
 
 	public void CancelMatchSeartch()
 	{
-		Calls.Add("CancelMatchSearch");
+		RealTimeRooms.CloseBox("gc");
 	}
 
 	public void StartMatchWithInvite(GK_Invite invite, bool useNativeUI)
 	{
-		Calls.Add("StartMatchWithInvite " + invite.Id);
+		RealTimeRooms.Answer("gc", invite.Id, true);
 	}
 
 	public void Disconnect()
 	{
-		Calls.Add("Disconnect");
-		CurrentMatch = null;
+		RealTimeRooms.Leave("gc");
+		match = null;
 	}
 
 	public void SendDataToAll(byte[] data, GK_MatchSendDataMode mode)
 	{
-		SentData.Add(new SentPackage(data, mode));
+		RealTimeRooms.Send("gc", Encoding.UTF8.GetString(data));
 	}
 
-	public static void RaiseMatchStarted(GK_RTM_Match match)
+	// Every fifth frame: what the other iPhone did.
+	void Update()
 	{
-		Instance.CurrentMatch = match;
-		if (ActionMatchStarted != null)
+		if (++frames % 5 != 0) return;
+		foreach (JsonObject e in RealTimeRooms.Poll("gc"))
 		{
-			ActionMatchStarted(new GK_RTM_MatchStartedResult(match));
-		}
-	}
-
-	public static void RaiseDataReceived(GK_Player sender, string text)
-	{
-		if (ActionDataReceived != null)
-		{
-			ActionDataReceived(sender, Encoding.UTF8.GetBytes(text));
+			GK_Player from = new GK_Player((string)e["from"], (string)e["name"]);
+			switch ((string)e["e"])
+			{
+				case "room":
+					match = new GK_RTM_Match(0);
+					if (ActionMatchStarted != null) ActionMatchStarted(new GK_RTM_MatchStartedResult(match));
+					break;
+				case "data":
+					if (ActionDataReceived != null) ActionDataReceived(from, Encoding.UTF8.GetBytes((string)e["text"]));
+					break;
+				case "left":
+					if (ActionPlayerStateChanged != null) ActionPlayerStateChanged(from, GK_PlayerConnectionState.Disconnected, match);
+					break;
+			}
 		}
 	}
 }

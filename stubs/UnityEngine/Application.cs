@@ -1,14 +1,13 @@
 // Stand-in for Unity's Application (UnityEngine): loaded level, scene loads through the Engine, Quit, platform, data path.
+using System;
 using System.IO;
 
 namespace UnityEngine
 {
 	public enum RuntimePlatform
 	{
-		OSXEditor = 0,
-		WindowsEditor = 7,
-		IPhonePlayer = 8,
-		Android = 11
+		IPhonePlayer,
+		Android
 	}
 
 	public static class Application
@@ -23,7 +22,8 @@ namespace UnityEngine
 		{
 			loadedLevel = -1;
 			loadedLevelName = "";
-			platform = RuntimePlatform.Android;
+			// HOST_PLATFORM=IPhonePlayer makes the device an iPhone; any other device is an Android one.
+			platform = Environment.GetEnvironmentVariable("HOST_PLATFORM") == "IPhonePlayer" ? RuntimePlatform.IPhonePlayer : RuntimePlatform.Android;
 			persistentDataPath = dataPath;
 			Directory.CreateDirectory(dataPath);
 		}
