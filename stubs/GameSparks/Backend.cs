@@ -34,7 +34,6 @@ namespace GameSparks.Core
 					if (FindByName(players, userName) != null) return new[] { "USERNAME", "TAKEN" };
 					myId = (players.Count + 1).ToString("x24");
 					players[myId] = new JsonObject { ["userName"] = userName, ["displayName"] = request.GetString("displayName"), ["password"] = request.GetString("password") };
-					answer["newPlayer"] = true;
 					break;
 				case "AuthenticationRequest":
 					myId = FindByName(players, userName);
@@ -55,7 +54,6 @@ namespace GameSparks.Core
 			if (myId == null || players[myId] == null) return new[] { "authentication", "NOTAUTHORIZED" };
 			GS.PlayerId = myId;
 			answer["userId"] = myId;
-			answer["displayName"] = (string)players[myId]["displayName"];
 			return null;
 		}
 
@@ -82,7 +80,7 @@ namespace GameSparks.Core
 				case "findPlayer":
 					string name = request.GetString("displayName");
 					scriptData["player"] = players.Where(p => Same((string)p.Value["userName"], name) || Same((string)p.Value["displayName"], name))
-						.Select(p => (object)new Dictionary<string, object> { { "playerId", p.Key }, { "displayName", (string)p.Value["displayName"] } }).ToList();
+						.Select(p => (object)new Dictionary<string, object> { { "playerId", p.Key } }).ToList();
 					break;
 				default:
 					return new[] { "eventKey", "INVALID" };
