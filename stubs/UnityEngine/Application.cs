@@ -16,7 +16,6 @@ namespace UnityEngine
 		public static string loadedLevelName { get; internal set; }
 		public static RuntimePlatform platform { get; set; }
 		public static string persistentDataPath { get; private set; }
-		public static bool isEditor { get { return false; } }
 
 		internal static void Reset(string dataPath)
 		{
