@@ -35,6 +35,5 @@ namespace UnityEngine
 
 		public static void Quit() { Engine.QuitRequested = true; }
 
-		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
 	}
 }
