@@ -3,7 +3,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
-using SimpleJSON;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -70,13 +69,7 @@ public class ChallengeAchievementsTests : IDisposable
 		Launch.Game(beforeLoad: () =>
 		{
 			PlayerPrefs.SetInt(PersistanceConstants.LEVELS_PLAYED_COUNT, played);
-			JSONClass packages = new JSONClass();
-			for (int i = 0; i < finished; i++)
-			{
-				packages["0"][i.ToString()]["status"].AsBool = true;
-				packages["0"][i.ToString()]["score"].AsInt = 1000;
-			}
-			SPersistanceManager.Instance.Persist(PersistanceConstants.LEVELS_PACKAGES, (JSONNode)packages);
+			Launch.Finished(finished, 1000);
 			before?.Invoke();
 		});
 	}

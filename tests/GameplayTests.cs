@@ -19,13 +19,7 @@ public class GameplayTests
 		Launch.Game(beforeLoad: () =>
 		{
 			PlayerPrefs.SetInt(PersistanceConstants.LEVELS_PLAYED_COUNT, 1);
-			JSONClass packages = new JSONClass();
-			for (int i = 0; i < id; i++)
-			{
-				packages["0"][i.ToString()]["status"].AsBool = true;
-				packages["0"][i.ToString()]["score"].AsInt = 1000;
-			}
-			SPersistanceManager.Instance.Persist(PersistanceConstants.LEVELS_PACKAGES, (JSONNode)packages);
+			Launch.Finished(id, 1000);
 		});
 		Launch.StartLevel(id);
 		Engine.RunSeconds(3);

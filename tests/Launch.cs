@@ -2,6 +2,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using SimpleJSON;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -75,6 +76,18 @@ public static class Launch
 	{
 		Tap(UnityEngine.Object.FindObjectsOfType<MapPoint>().Single(p => p.LevelToPlay.Id == id).transform.Find("EnabledState/Button"));
 		Tap("Canvas/StartLevelPopup/Container/PlayLevel");
+	}
+
+	// Saved progress: the first `levels` levels of the first package finished with that score.
+	public static void Finished(int levels, int score)
+	{
+		JSONClass packages = new JSONClass();
+		for (int i = 0; i < levels; i++)
+		{
+			packages["0"][i.ToString()]["status"].AsBool = true;
+			packages["0"][i.ToString()]["score"].AsInt = score;
+		}
+		SPersistanceManager.Instance.Persist(PersistanceConstants.LEVELS_PACKAGES, (JSONNode)packages);
 	}
 
 	public static void NoErrors()

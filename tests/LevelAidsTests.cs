@@ -1,5 +1,4 @@
 // Jobs 6-8 and 22-24: in-level power-ups, tutorial hints, spin panel, sound and effects, error popup, loading screens.
-using SimpleJSON;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -66,13 +65,7 @@ public class LevelAidsTests
 		data = Launch.Game(dataPath: data, beforeLoad: () =>
 		{
 			PlayerPrefs.SetInt(PersistanceConstants.LEVELS_PLAYED_COUNT, 1);
-			JSONClass packages = new JSONClass();
-			for (int i = 0; i < id; i++)
-			{
-				packages["0"][i.ToString()]["status"].AsBool = true;
-				packages["0"][i.ToString()]["score"].AsInt = 5000;
-			}
-			SPersistanceManager.Instance.Persist(PersistanceConstants.LEVELS_PACKAGES, (JSONNode)packages);
+			Launch.Finished(id, 5000);
 			prefs?.Invoke();
 		});
 		Launch.StartLevel(id);

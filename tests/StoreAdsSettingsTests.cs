@@ -19,13 +19,7 @@ public class StoreAdsSettingsTests
 		Launch.Game(dataPath: data, beforeLoad: () =>
 		{
 			PlayerPrefs.SetInt(LEVELS_PLAYED_COUNT, 1);
-			JSONClass packages = new JSONClass();
-			for (int id = 0; id < finished; id++)
-			{
-				packages["0"][id.ToString()]["status"].AsBool = true;
-				packages["0"][id.ToString()]["score"].AsInt = 5000;
-			}
-			SPersistanceManager.Instance.Persist(LEVELS_PACKAGES, (JSONNode)packages);
+			Launch.Finished(finished, 5000);
 			prefs?.Invoke();
 		});
 	}
