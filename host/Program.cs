@@ -139,7 +139,7 @@ public static class Program
 		return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 	}
 
-	// What the screen holds: the open popup, then the pictures and texts shown, those whose path holds name, else those
+	// What the screen holds: the open popup, the balls on the table, then the pictures and texts shown, those whose path holds name, else those
 	// on the open popup (else all texts); the texts at one path on one line.
 	static void Show(string name)
 	{
@@ -150,6 +150,10 @@ public static class Program
 		if (under != null)
 			Debug.Log("Host:   pictures: " + string.Join(" ", UnityEngine.Object.FindObjectsOfType<Image>()
 				.Where(i => i.enabled && i.GetComponent<Selectable>() == null && PathOf(i.transform).Contains(under)).Select(i => i.name)));
+		// The table: the balls on it, where they are.
+		GameObject[] balls = GameObject.FindGameObjectsWithTag("Cue").Concat(GameObject.FindGameObjectsWithTag("Ball")).ToArray();
+		if (balls.Length > 0)
+			Debug.Log("Host:   balls: " + string.Join(" ", balls.Select(b => b.name + " " + b.transform.position)));
 		foreach (IGrouping<string, Text> texts in UnityEngine.Object.FindObjectsOfType<Text>()
 			.Where(t => t.enabled && t.text.Length > 0 && PathOf(t.transform).Contains(under ?? "")).GroupBy(t => PathOf(t.transform)))
 			Debug.Log("Host:   " + texts.Key + ": " + string.Join(", ", texts.Select(t => t.text)));
