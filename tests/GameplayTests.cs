@@ -28,33 +28,10 @@ public class GameplayTests
 		GlobalEventManager.AddListener<LevelEntity, LevelStatus>(GlobalEvent.LEVEL_FINISHED, (l, s) => finished = s);
 	}
 
-	// Presses on the table and turns the pointer around the cue ball until the cue points along dir.
-	static void Aim(Vector3 dir)
-	{
-		CueBall cue = Launch.One<CueBall>();
-		Vector3 d = cue.GetCurrentDirection();
-		float angle = Mathf.Atan2(d.x, d.z) * Mathf.Rad2Deg;
-		Input.SetMouse(Pointer(cue, angle), pressed: true);
-		Engine.Step();
-		for (int i = 0; i < 3000 && Vector3.Angle(cue.GetCurrentDirection(), dir) > 0.1f; i++)
-		{
-			angle += Mathf.Sign(Vector3.Cross(cue.GetCurrentDirection(), dir).y) * Mathf.Clamp(Vector3.Angle(cue.GetCurrentDirection(), dir), 0.15f, 0.5f);
-			Input.SetMouse(Pointer(cue, angle));
-			Engine.Step();
-		}
-		Input.SetMouse(Input.mousePosition, released: true);
-		Engine.Step();
-	}
-
-	static Vector3 Pointer(CueBall cue, float angle)
-	{
-		return Camera.main.WorldToScreenPoint(cue.transform.position + Quaternion.Euler(0, angle, 0) * Vector3.forward * 40);
-	}
-
 	// Aims along the angle (degrees clockwise from up the table) and shoots with that share of the stick's pull.
 	static void Shoot(float angle, float share)
 	{
-		Aim(Quaternion.Euler(0, angle, 0) * Vector3.forward);
+		Launch.Aim(Quaternion.Euler(0, angle, 0) * Vector3.forward);
 		Launch.Shoot(share);
 	}
 
@@ -63,7 +40,7 @@ public class GameplayTests
 	{
 		Vector3 cue = Launch.One<CueBall>().transform.position;
 		Vector3 ball = Object.FindObjectsOfType<Ball>().First(b => b.BallNumber == number).transform.position;
-		Aim(Enumerable.Range(0, 6).Select(i => (GameObject.Find("Pocket" + i).transform.position - ball).normalized)
+		Launch.Aim(Enumerable.Range(0, 6).Select(i => (GameObject.Find("Pocket" + i).transform.position - ball).normalized)
 			.Select(way => (aim: ball - way * 5 - cue, way)).OrderBy(a => Vector3.Angle(a.aim, a.way)).First().aim);
 	}
 
@@ -86,7 +63,7 @@ public class GameplayTests
 		PlayLevel(4);
 		float power = -1;
 		GlobalEventManager.AddListener<float>(GlobalEvent.POWER_CONTROL, p => power = p);
-		Aim(NeededDirection());
+		Launch.Aim(NeededDirection());
 		Launch.Shoot(0.55f);
 		Assert.Equal(0.55f, power, 2);
 		// Close to the level's power 0.45 and direction on the first hit: both snap to them.
@@ -105,7 +82,7 @@ public class GameplayTests
 	{
 		// Level 3's hinted shot knocks both balls in: 1000, then 2000 for the second.
 		PlayLevel(2);
-		Aim(NeededDirection());
+		Launch.Aim(NeededDirection());
 		Launch.Shoot(0.7f);
 		HashSet<string> scores = new HashSet<string>();
 		Until(() => { scores.Add(Launch.Text(Score)); return finished != null; });

@@ -43,6 +43,29 @@ public static class Launch
 		return found;
 	}
 
+	// Presses on the table and turns the pointer around the cue ball until the cue points along dir.
+	public static void Aim(Vector3 dir)
+	{
+		CueBall cue = One<CueBall>();
+		Vector3 d = cue.GetCurrentDirection();
+		float angle = Mathf.Atan2(d.x, d.z) * Mathf.Rad2Deg;
+		Input.SetMouse(Pointer(cue, angle), pressed: true);
+		Engine.Step();
+		for (int i = 0; i < 3000 && Vector3.Angle(cue.GetCurrentDirection(), dir) > 0.1f; i++)
+		{
+			angle += Mathf.Sign(Vector3.Cross(cue.GetCurrentDirection(), dir).y) * Mathf.Clamp(Vector3.Angle(cue.GetCurrentDirection(), dir), 0.15f, 0.5f);
+			Input.SetMouse(Pointer(cue, angle));
+			Engine.Step();
+		}
+		Input.SetMouse(Input.mousePosition, released: true);
+		Engine.Step();
+	}
+
+	static Vector3 Pointer(CueBall cue, float angle)
+	{
+		return Camera.main.WorldToScreenPoint(cue.transform.position + Quaternion.Euler(0, angle, 0) * Vector3.forward * 40);
+	}
+
 	// Drags the power stick down by a share of its full travel and lets it go, as the host's drag input does.
 	public static void Shoot(float share)
 	{

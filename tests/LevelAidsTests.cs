@@ -38,24 +38,10 @@ public class LevelAidsTests
 		return counter.gameObject.activeSelf ? counter.Find("Text").GetComponent<Text>().text : "free";
 	}
 
-	// Drags on the table as a player watching the cue line does, until the cue points along the level's direction.
+	// Aims as a player watching the cue line does, until the cue points along the level's direction.
 	static void Aim()
 	{
-		CueBall cue = Launch.One<CueBall>();
-		Vector3 needed = new Vector3(LevelGameObject.Level.Metadata["dirx"].AsFloat, 0, LevelGameObject.Level.Metadata["dirz"].AsFloat);
-		float mouse = 0;
-		Input.SetMouse(Camera.main.WorldToScreenPoint(cue.transform.position + Vector3.forward * 40), true);
-		Engine.Step();
-		for (int i = 0; i < 1000 && Vector3.Angle(cue.GetCurrentDirection(), needed) > 0.3f; i++)
-		{
-			Vector3 d = cue.GetCurrentDirection();
-			mouse += ((Mathf.Atan2(needed.x, needed.z) - Mathf.Atan2(d.x, d.z)) * Mathf.Rad2Deg + 540) % 360 > 180 ? 0.5f : -0.5f;
-			Vector3 at = Quaternion.Euler(0, mouse, 0) * Vector3.forward * 40;
-			Input.SetMouse(Camera.main.WorldToScreenPoint(cue.transform.position + at));
-			Engine.Step();
-		}
-		Input.SetMouse(Input.mousePosition, false, true);
-		Engine.Step();
+		Launch.Aim(new Vector3(LevelGameObject.Level.Metadata["dirx"].AsFloat, 0, LevelGameObject.Level.Metadata["dirz"].AsFloat));
 	}
 
 	// A returning player whose levels before id are finished starts level id from the map (on the device's data
