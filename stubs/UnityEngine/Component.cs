@@ -43,7 +43,6 @@ namespace UnityEngine
 			}
 		}
 
-
 		internal override bool Enabled { get { return m_Enabled; } }
 	}
 

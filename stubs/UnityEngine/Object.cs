@@ -20,7 +20,6 @@ namespace UnityEngine
 			set { if (this is Component c) c.gameObject.name = value; else m_Name = value; }
 		}
 
-
 		public override string ToString() { return (destroyed ? "null" : name) + " (" + GetType().FullName + ")"; }
 		public override bool Equals(object other) { return other is Object o ? this == o : other == null && destroyed; }
 		public override int GetHashCode() { return id; }
@@ -177,7 +176,7 @@ namespace UnityEngine
 				object target;
 				return call != null && call.Target != null && map.TryGetValue(call.Target, out target) ? Delegate.CreateDelegate(type, target, call.Method) : v;
 			}
-			if (type.IsClass && !type.IsAbstract && (type.Attributes & TypeAttributes.Serializable) != 0 && !typeof(Delegate).IsAssignableFrom(type))
+			if (type.IsClass && !type.IsAbstract && (type.Attributes & TypeAttributes.Serializable) != 0)
 			{
 				if (v == null) return null;
 				Type t = v.GetType();
