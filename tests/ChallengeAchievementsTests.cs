@@ -244,6 +244,12 @@ public class ChallengeAchievementsTests : IDisposable
 		Environment.SetEnvironmentVariable("HOST_PLATFORM", "IPhonePlayer");
 		Map();
 		Peer.OpenBox("gc");
+		Engine.Step(5);
+		Launch.Tap("GameCenterInvite/Decline");
+		Engine.Step(5);
+		Assert.Equal(new[] { "declined" }, Peer.Got());
+
+		Peer.OpenBox("gc");
 		Launch.Tap("Canvas/MainHud/MapButtons/ChallengeButton");
 		Engine.Step(5);
 		Assert.StartsWith("wantedtostartlevel_", Peer.Got().Last());

@@ -1,11 +1,13 @@
 // Stand-in for the iOS Native plug-in's Game Center (GameCenterManager, GameCenter_RTM, GameCenterInvitations): the player is the
 // device's signed-in user; achievements and scores are kept like Google Play's (GameRecords, service "gc") and the screens print
-// them; the matchmaker pairs this device with another iPhone host run through the server folder (RealTimeRooms, pool "gc").
+// them; the matchmaker pairs this device with another iPhone host run through the server folder (RealTimeRooms, pool "gc"), or invites
+// an idle one, whose system prompt (GameCenterInvite, logged) the host's input answers.
 using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Text.Json.Nodes;
 using UnityEngine;
+using UnityEngine.UI;
 
 public static class GameCenterManager
 {
@@ -25,6 +27,7 @@ public static class GameCenterManager
 		string[] user = Facebook.Unity.FB.DeviceUser();
 		Player = new GK_Player("G:" + user[0], user[1]);
 		_ = GameCenter_RTM.Instance;
+		RealTimeRooms.Listen("gc");
 	}
 
 	public static void SubmitAchievement(float percent, string achievementId)
@@ -117,7 +120,33 @@ public class GameCenter_RTM : ISN_Singleton<GameCenter_RTM>
 				case "left":
 					if (ActionPlayerStateChanged != null) ActionPlayerStateChanged(from, GK_PlayerConnectionState.Disconnected, match);
 					break;
+				case "declined":
+					if (GameCenterInvitations.ActionInviteeResponse != null) GameCenterInvitations.ActionInviteeResponse(from, GK_InviteRecipientResponse.Declined);
+					break;
+				case "invite":
+					Prompt(from.DisplayName, (string)e["id"]);
+					break;
 			}
+		}
+	}
+
+	// The system's invitation prompt: Accept starts the match with the invite, Decline tells the inviter.
+	static void Prompt(string name, string inviter)
+	{
+		Debug.Log("Game Center: invitation from " + name + " [Accept] [Decline]");
+		GameObject shown = new GameObject("GameCenterInvite");
+		UnityEngine.Object.DontDestroyOnLoad(shown);
+		foreach (bool accept in new[] { true, false })
+		{
+			GameObject button = new GameObject(accept ? "Accept" : "Decline");
+			button.transform.SetParent(shown.transform);
+			button.AddComponent<Button>().onClick.AddListener(() =>
+			{
+				UnityEngine.Object.Destroy(shown);
+				if (!accept) RealTimeRooms.Answer("gc", inviter, false);
+				else if (GameCenterInvitations.ActionPlayerAcceptedInvitation != null)
+					GameCenterInvitations.ActionPlayerAcceptedInvitation(GK_MatchType.RealTime, new GK_Invite { Id = inviter });
+			});
 		}
 	}
 }

@@ -34,7 +34,8 @@ public enum GK_PlayerConnectionState
 
 public enum GK_InviteRecipientResponse
 {
-	Accepted
+	Accepted,
+	Declined
 }
 
 public enum GK_MatchSendDataMode
