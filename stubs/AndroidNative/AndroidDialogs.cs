@@ -20,20 +20,32 @@ public class AndroidDialog
 	{
 		Debug.Log("AndroidDialog: " + title + ": " + message + " [" + yes + "] [" + no + "]");
 		AndroidDialog dialog = new AndroidDialog();
-		GameObject shown = new GameObject("AndroidDialog");
+		Prompt.Show("AndroidDialog", new[] { yes, no }, label =>
+		{
+			if (dialog.OnComplete != null) dialog.OnComplete(label == yes ? AndroidDialogResult.YES : AndroidDialogResult.NO);
+		});
+		return dialog;
+	}
+}
+
+// A system prompt as the host sees it (also Game Center's invitation): an object kept over scene loads with a button per answer,
+// named by its label; a click removes it and gives the label.
+internal static class Prompt
+{
+	public static void Show(string name, string[] labels, Action<string> answered)
+	{
+		GameObject shown = new GameObject(name);
 		UnityEngine.Object.DontDestroyOnLoad(shown);
-		foreach (string label in new[] { yes, no })
+		foreach (string label in labels)
 		{
 			GameObject button = new GameObject(label);
 			button.transform.SetParent(shown.transform);
-			AndroidDialogResult result = label == yes ? AndroidDialogResult.YES : AndroidDialogResult.NO;
 			button.AddComponent<Button>().onClick.AddListener(() =>
 			{
 				UnityEngine.Object.Destroy(shown);
-				if (dialog.OnComplete != null) dialog.OnComplete(result);
+				answered(label);
 			});
 		}
-		return dialog;
 	}
 }
 

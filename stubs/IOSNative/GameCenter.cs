@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Text.Json.Nodes;
 using UnityEngine;
-using UnityEngine.UI;
 
 public static class GameCenterManager
 {
@@ -124,29 +123,21 @@ public class GameCenter_RTM : ISN_Singleton<GameCenter_RTM>
 					if (GameCenterInvitations.ActionInviteeResponse != null) GameCenterInvitations.ActionInviteeResponse(from, GK_InviteRecipientResponse.Declined);
 					break;
 				case "invite":
-					Prompt(from.DisplayName, (string)e["id"]);
+					Invited(from.DisplayName, (string)e["id"]);
 					break;
 			}
 		}
 	}
 
 	// The system's invitation prompt: Accept starts the match with the invite, Decline tells the inviter.
-	static void Prompt(string name, string inviter)
+	static void Invited(string name, string inviter)
 	{
 		Debug.Log("Game Center: invitation from " + name + " [Accept] [Decline]");
-		GameObject shown = new GameObject("GameCenterInvite");
-		UnityEngine.Object.DontDestroyOnLoad(shown);
-		foreach (bool accept in new[] { true, false })
+		Prompt.Show("GameCenterInvite", new[] { "Accept", "Decline" }, answer =>
 		{
-			GameObject button = new GameObject(accept ? "Accept" : "Decline");
-			button.transform.SetParent(shown.transform);
-			button.AddComponent<Button>().onClick.AddListener(() =>
-			{
-				UnityEngine.Object.Destroy(shown);
-				if (!accept) RealTimeRooms.Answer("gc", inviter, false);
-				else if (GameCenterInvitations.ActionPlayerAcceptedInvitation != null)
-					GameCenterInvitations.ActionPlayerAcceptedInvitation(GK_MatchType.RealTime, new GK_Invite { Id = inviter });
-			});
-		}
+			if (answer == "Decline") RealTimeRooms.Answer("gc", inviter, false);
+			else if (GameCenterInvitations.ActionPlayerAcceptedInvitation != null)
+				GameCenterInvitations.ActionPlayerAcceptedInvitation(GK_MatchType.RealTime, new GK_Invite { Id = inviter });
+		});
 	}
 }
