@@ -93,11 +93,12 @@ public class ChallengeAchievementsTests : IDisposable
 		}
 	}
 
-	// A shot that sends every object ball, and the cue ball too when `foul`, into a pocket; the scoring runs out.
+	// A shot toward the middle of the table (not into a near pocket) that sends every object ball, and the cue ball too when `foul`, into a pocket; the scoring runs out.
 	internal static void Clear(bool foul = false)
 	{
 		Ball[] balls = Object.FindObjectsOfType<Ball>().Where(b => foul || b.BallNumber != 0).ToArray();
 		CueBall cue = Launch.One<CueBall>();
+		Launch.Aim(-cue.transform.position);
 		Shoot();
 		foreach (Ball ball in balls)
 			ball.GetComponent<Rigidbody>().velocity = Vector3.forward;
