@@ -36,8 +36,7 @@ public static class Program
 				shown = Application.loadedLevelName;
 				Debug.Log("Host: scene " + shown + (shown == GameSetup.LevelScene && LevelGameObject.Level != null ? ", " + LevelGameObject.Level.GetDisplayNumber() : ""));
 			}
-			ApplyInput();
-			Engine.Step();
+			Engine.Step(ApplyInput);
 			Thread.Sleep(20);
 		}
 		string popup = BasePopup.OpenedPopup != null ? ", " + BasePopup.OpenedPopup.name + " open" : "";

@@ -34,6 +34,7 @@ public static partial class GameSetup
 		for (int i = 0; i < 3; i++)
 			stars.FX.Add(Effect(stars.transform, "FX_Star" + i));
 		stars.anim = stars.gameObject.AddComponent<Animator>();
+		stars.anim.runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>("Animations/StarsPanel");
 		UI<Text>(c, "LevelNumber");
 		UI<Text>(c, "UserProfilePanel/SimpleProfilePanel/Text");
 

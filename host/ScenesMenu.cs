@@ -158,7 +158,7 @@ public static partial class GameSetup
 	static void BuildFriendsPanel(Transform root)
 	{
 		GameObject panel = UI(root, "SocialFriendsPanel", 720, 250);
-		panel.AddComponent<Animator>();
+		panel.AddComponent<Animator>().runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>("Animations/SocialFriendsPanel");
 		GameObject actions = UI(panel.transform, "Container/ActionsObject", 600, 200);
 		RectTransform content;
 		ScrollRectEnsureVisible scroll = ScrollArea(actions, out content);
@@ -171,7 +171,6 @@ public static partial class GameSetup
 		MakeButton(panel.transform, "Container/MeButton", list.MeButtonClicked);
 		Button login = MakeButton(panel.transform, "LoginFB");
 		login.onClick.AddListener(panel.AddComponent<SocialFriendsPanel>().ConnectToSocial);
-		panel.AddComponent<PanelHideEvent>();
 	}
 
 	static void BuildMenuPopups(Transform root)
@@ -259,14 +258,5 @@ public static partial class GameSetup
 		MakeButton(c, "SpinButton", wheel.SpinWheel);
 		wheel.FX_WOF_Collect_Prize = Effect(wheel.transform, "FX_WOF_Collect_Prize");
 		wheel.FX_WOF_Spin = Effect(wheel.transform, "FX_WOF_Spin");
-	}
-}
-
-// Stands in for the friends panel's hide animation, whose end event calls HidePanel: the panel is off once started.
-public class PanelHideEvent : MonoBehaviour
-{
-	void Start()
-	{
-		gameObject.SendMessage("HidePanel");
 	}
 }

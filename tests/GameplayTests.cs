@@ -127,6 +127,9 @@ public class GameplayTests
 		Assert.Equal("Score " + finished.Score, popup.transform.Find("Container/UserProfilePanel/SimpleProfilePanel/Text").GetComponent<Text>().text);
 		Assert.True(popup.transform.Find("Container/StarsPanel/Star1").gameObject.activeSelf);
 		Assert.False(popup.transform.Find("Container/StarsPanel/Star2").gameObject.activeSelf);
+		// The stars' animation hides the empty star behind each earned one, in turn.
+		Engine.RunSeconds(1);
+		Assert.Equal(new[] { false, false, true }, Enumerable.Range(0, 3).Select(i => popup.transform.Find("Container/StarsPanel/EmptyStar" + i).gameObject.activeSelf));
 		JSONNode saved = SPersistanceManager.Instance.GetPersistedJSONValue(PersistanceConstants.LEVELS_PACKAGES, null);
 		Assert.Equal(finished.Score, saved["0"]["4"]["score"].AsInt);
 		Assert.True(saved["0"]["4"]["status"].AsBool);

@@ -92,13 +92,13 @@ public class LevelAidsTests
 		return (RectTransform)Spin.transform.Find("Container/CueBG/" + name);
 	}
 
-	// Drags the spin dot to a point given in the cue ball image's units from its centre, and lets go.
+	// Drags the spin dot to a point given in the cue ball image's units from its centre, and lets go: the panel shows in the
+	// middle of the screen, 1.5 pixels a unit (a canvas 1280 units high on 1920 pixels).
 	static void DragSpin(float x, float y)
 	{
-		Transform centre = SpinPart("CenteredSpinDot");
 		DragArea dot = SpinPart("SpinDot").GetComponent<DragArea>();
 		dot.begin.Invoke();
-		Input.SetMouse(Camera.main.WorldToScreenPoint(centre.parent.TransformPoint(centre.localPosition + new Vector3(x, y))));
+		Input.SetMouse(new Vector3(Screen.width / 2 + x * 1.5f, Screen.height / 2 + y * 1.5f));
 		dot.drag.Invoke();
 		dot.end.Invoke();
 	}

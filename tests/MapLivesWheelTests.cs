@@ -256,6 +256,7 @@ public class MapLivesWheelTests
 		Input.PressKey(KeyCode.Escape);
 		Engine.Step();
 		Assert.Null(Popup());
+		Assert.Null(GameObject.Find("Canvas/NeedMoreSpinsPopup/Container/FreeSpin"));
 		Assert.False(Engine.QuitRequested);
 
 		// The device's clock passed the due time and one more interval.

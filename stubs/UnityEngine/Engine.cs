@@ -48,18 +48,21 @@ namespace UnityEngine
 
 		public static void Step(int frames = 1)
 		{
-			for (int i = 0; i < frames; i++) Frame();
+			for (int i = 0; i < frames; i++) Frame(null);
 		}
+
+		// One frame with the player's input applied where Unity's event system takes it: in Update, after the frame's physics.
+		public static void Step(Action input) { Frame(input); }
 
 		public static void RunSeconds(float seconds)
 		{
 			double end = Time.now + seconds - 1e-6;
-			while (Time.now < end && !QuitRequested) Frame();
+			while (Time.now < end && !QuitRequested) Frame(null);
 		}
 
 		public static void Pause(bool paused) { SendToAll("OnApplicationPause", paused); }
 
-		private static void Frame()
+		private static void Frame(Action input)
 		{
 			inFrame = true;
 			try
@@ -71,8 +74,10 @@ namespace UnityEngine
 				RunCoroutines(0);
 				RunCoroutines(1);
 				RunStarts();
+				input?.Invoke();
 				SendToStarted("Update");
 				RunInvokes();
+				RunAnimators();
 				SendToStarted("LateUpdate");
 				RunCoroutines(2);
 				List<Object> due = new List<Object>(destroyQueue);
@@ -104,6 +109,12 @@ namespace UnityEngine
 			foreach (Component c in awake.ToArray())
 				if (c.started && !c.destroyed && c.Enabled && c.gameObject.activeInHierarchy)
 					Send(c, message, null, false);
+		}
+
+		private static void RunAnimators()
+		{
+			foreach (Component c in awake.ToArray())
+				if (c is Animator a && !c.destroyed && c.Enabled && c.gameObject.activeInHierarchy) a.Advance();
 		}
 
 		private static void SendToAll(string message, object arg)

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Resources and TextAsset (UnityEngine): registered prefabs, text files from Assets/Resources, blank art placeholders.
+// Stand-in for Unity's Resources and TextAsset (UnityEngine): registered prefabs, text files and animator controllers from Assets/Resources, blank art placeholders.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -47,6 +47,8 @@ namespace UnityEngine
 			}
 			if (type == typeof(TextAsset))
 				return file == null ? null : Cached(path, type, () => new TextAsset { bytes = File.ReadAllBytes(file) });
+			if (type == typeof(RuntimeAnimatorController) && file != null)
+				return Cached(path, type, () => RuntimeAnimatorController.Parse(File.ReadAllText(file)));
 			if (typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject)) return null;
 			return Cached(path, type, () => (Object)Activator.CreateInstance(type, true));
 		}

@@ -1,4 +1,4 @@
-// Stand-in for Unity's asset types (UnityEngine): Texture, Texture2D, Sprite, Material, AudioClip, RuntimeAnimatorController as blank placeholders.
+// Stand-in for Unity's asset types (UnityEngine): Texture, Texture2D, Sprite, Material, AudioClip as blank placeholders.
 namespace UnityEngine
 {
 	public class Texture : Object
@@ -38,9 +38,5 @@ namespace UnityEngine
 	public class AudioClip : Object
 	{
 		public float length { get { return 1f; } }
-	}
-
-	public class RuntimeAnimatorController : Object
-	{
 	}
 }
