@@ -25,6 +25,7 @@ public static partial class GameSetup
 		BuildMainHud(root);
 		BuildLoadingHuds(root);
 		BuildLevelHud(root);
+		canvas.gameObject.AddComponent<LevelHudShown>().hud = root.Find("LevelHud").gameObject;
 		BuildSpinPanel(root);
 		BuildFriendsPanel(root);
 		BuildMenuPopups(root);
@@ -108,7 +109,8 @@ public static partial class GameSetup
 		help.VSHelpColor = Color.red;
 	}
 
-	// The level HUD hears LOAD_LEVEL and the power-up counts, both sent before LevelScene loads, so it is kept too.
+	// The level HUD hears LOAD_LEVEL and the power-up counts, both sent before LevelScene loads, so it is kept too (shown only
+	// in LevelScene).
 	static void BuildLevelHud(Transform root)
 	{
 		GameObject hud = UI(root, "LevelHud", 720, 1280);
@@ -258,5 +260,17 @@ public static partial class GameSetup
 		MakeButton(c, "SpinButton", wheel.SpinWheel);
 		wheel.FX_WOF_Collect_Prize = Effect(wheel.transform, "FX_WOF_Collect_Prize");
 		wheel.FX_WOF_Spin = Effect(wheel.transform, "FX_WOF_Spin");
+	}
+}
+
+// Stands in for LevelScene owning its HUD: the HUD, awake from the start to hear what comes before the level loads, shows
+// only while LevelScene is loaded.
+public class LevelHudShown : MonoBehaviour
+{
+	public GameObject hud;
+
+	void OnLevelWasLoaded(int level)
+	{
+		hud.SetActive(Application.loadedLevelName == GameSetup.LevelScene);
 	}
 }

@@ -18,6 +18,8 @@ public class StartTests
 		Launch.Game(beforeLoad: () => PlayerPrefs.SetInt(PersistanceConstants.LEVELS_PLAYED_COUNT, 1));
 		Assert.Equal(GameSetup.HomeScene, Application.loadedLevelName);
 		Assert.Equal(60, Object.FindObjectsOfType<MapPoint>().Length);
+		// The level HUD shows only in a level.
+		Assert.Null(GameObject.Find("Canvas/LevelHud"));
 		Launch.NoErrors();
 	}
 }
