@@ -7,7 +7,12 @@ public static partial class GameSetup
 	static void BuildEditorScene()
 	{
 		Camera3D();
+		Table();
+		// A screen overlay canvas: its units are 1.5 pixels from the middle of the 1080x1920 screen, so the spin dot's position is
+		// its pixel point.
 		Transform root = UI<Canvas>(null, "Canvas", 720, 1280).transform;
+		root.position = new Vector3(540, 960, 0);
+		root.localScale = Vector3.one * 1.5f;
 		EditorSpinPanel spin = UI<EditorSpinPanel>(root, "SpinPanel", 200, 200);
 		UI<Image>(spin.transform, "SpinDot", 30, 30);
 
@@ -30,8 +35,10 @@ public static partial class GameSetup
 	{
 		Camera3D();
 		Transform root = UI<Canvas>(null, "Canvas", 720, 1280).transform;
-		foreach (string name in new[] { "sx", "sy", "PowerSlider" })
-			UI<Slider>(root, name);
+		// The spin sliders span a spin's range, -1..1.
+		foreach (string name in new[] { "sx", "sy" })
+			UI<Slider>(root, name).minValue = -1;
+		UI<Slider>(root, "PowerSlider");
 		Slider angle = UI<Slider>(root, "RSlider");
 		angle.maxValue = 360;
 		UI<Image>(root, "SpinPanel/SpinDot", 30, 30);

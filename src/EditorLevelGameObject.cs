@@ -156,6 +156,7 @@ public class EditorLevelGameObject : MonoBehaviour {
 				newRack.transform.eulerAngles = new Vector3(newRack.transform.eulerAngles.x, rot, newRack.transform.eulerAngles.z);
 			}
 		}
+		GlobalEventManager.Broadcast(GlobalEvent.PLAYING_STATUS_CHANGED, LevelGameObject.PLAYING_STATUS_WAITING_PLAYER);
 
 		
 	}

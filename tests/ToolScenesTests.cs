@@ -15,28 +15,39 @@ public class ToolScenesTests
 		Launch.Game(GameSetup.EditorScene, 1);
 		EditorLevelGameObject editor = Launch.One<EditorLevelGameObject>();
 		Type("Canvas/LevelInput", "18");
-		Launch.Tap("Canvas/Load");
-		Engine.Step();
+		Tap("Canvas/Load");
 		Assert.Equal(new[] { 4, 1, 1 }, new[] { "Ball", "Stick", "Rack" }.Select(t => GameObject.FindGameObjectsWithTag(t).Length));
-		Type("Canvas/LevelInput", "0");
-		Launch.Tap("Canvas/Load");
+		// Level 18's stick and rack are gone before the next physics step: nothing pushes level 33's cue.
+		Type("Canvas/LevelInput", "33");
+		Tap("Canvas/Load");
 		Engine.Step();
-		Assert.Equal(new[] { 1, 0, 0 }, new[] { "Ball", "Stick", "Rack" }.Select(t => GameObject.FindGameObjectsWithTag(t).Length));
 		Transform cue = editor.cue.transform;
+		Assert.Equal(new Vector3(-22.79f, 0, 12.85f), cue.position);
+		Type("Canvas/LevelInput", "0");
+		Tap("Canvas/Load");
+		Assert.Equal(new[] { 1, 0, 0 }, new[] { "Ball", "Stick", "Rack" }.Select(t => GameObject.FindGameObjectsWithTag(t).Length));
 		Assert.Equal(new Vector3(-10, 0, -20), cue.position);
 
+		// Aimed at the moved ball, with draw and left spin: the dot dragged left of and below its place on the screen (the
+		// middle).
 		GameObject.FindGameObjectWithTag("Ball").transform.position = new Vector3(-30, 0, 50);
-		DragArea dot = Launch.Find("Canvas/SpinPanel/SpinDot").GetComponent<DragArea>();
-		dot.begin.Invoke();
-		Input.SetMouse(new Vector3(50, 30, 0));
-		dot.drag.Invoke();
-		dot.end.Invoke();
+		Vector3 aim = new Vector3(-20, 0, 70).normalized;
+		Launch.Aim(aim);
+		Transform dot = Launch.Find("Canvas/SpinPanel/SpinDot").transform;
+		dot.GetComponent<DragArea>().begin.Invoke();
+		Input.SetMouse(new Vector3(490, 930, 0));
+		dot.GetComponent<DragArea>().drag.Invoke();
+		dot.GetComponent<DragArea>().end.Invoke();
 		editor.powerSlider.value = 0.9f;
-		Launch.Tap("Canvas/Hit");
-		Assert.Equal(40 + 0.9f * 860, editor.cue.GetComponent<Rigidbody>().velocity.z, 1);
+		Tap("Canvas/Hit");
+		Vector3 velocity = editor.cue.GetComponent<Rigidbody>().velocity;
+		Assert.Equal(40 + 0.9f * 860, velocity.magnitude, 1);
+		Assert.True(Vector3.Angle(aim, velocity) < 0.2f);
 		Engine.RunSeconds(1);
-		Launch.Tap("Canvas/LoadState");
-		Engine.Step();
+		// The table's rails keep the balls on it.
+		Assert.All(new[] { cue, GameObject.FindGameObjectWithTag("Ball").transform },
+			b => Assert.True(Mathf.Abs(b.position.x) < 36 && Mathf.Abs(b.position.z) < 76, "off the table at " + b.position));
+		Tap("Canvas/LoadState");
 		Assert.Equal(new Vector3(-10, 0, -20), cue.position);
 		Assert.Equal(new Vector3(-30, 0, 50), GameObject.FindGameObjectWithTag("Ball").transform.position);
 
@@ -54,8 +65,9 @@ public class ToolScenesTests
 			string saved = File.ReadAllText(Path.Combine(work, "Assets/Resources/Configs/LevelsMetadata.txt"));
 			JSONArray levels = JSONNode.Parse(saved).AsArray;
 			Assert.Equal(60, levels.Count);
-			Assert.Equal(new[] { 0f, 1f, 0.5f, 0.3f, 0.9f, -30f, 50f }, new[] { "dirx", "dirz", "spinx", "spiny", "power" }
+			Assert.Equal(new[] { -0.5f, -0.3f, 0.9f, -30f, 50f }, new[] { "spinx", "spiny", "power" }
 				.Select(k => levels[0][k].AsFloat).Concat(new[] { levels[0]["balls"][1]["x"].AsFloat, levels[0]["balls"][1]["z"].AsFloat }));
+			Assert.True(Vector3.Angle(aim, new Vector3(levels[0]["dirx"].AsFloat, 0, levels[0]["dirz"].AsFloat)) < 0.2f);
 			Assert.Equal(JSONNode.Parse(original)[17].ToString(), levels[17].ToString());
 
 			// The edited data as a rebuild would copy it next to the game: a first start plays the edited level 1.
@@ -101,7 +113,7 @@ public class ToolScenesTests
 		Launch.Tap("Canvas/HideSpin");
 		Assert.False(spinPanel.activeSelf);
 
-		Slider("sx").value = 0.4f;
+		Slider("sx").value = -0.4f;
 		Slider("sy").value = 0;
 		Slider("RSlider").value = 90;
 		Slider("PowerSlider").value = 0.5f;
@@ -111,11 +123,11 @@ public class ToolScenesTests
 		GameObject cue = Launch.Find("Cue"), ball = Launch.Find("Ball");
 		Rigidbody cueBody = cue.GetComponent<Rigidbody>();
 		Launch.Tap("Canvas/Push");
-		Assert.Equal(new[] { 0f, 470f, -24f }, new[] { cueBody.velocity.x, cueBody.velocity.z, cueBody.angularVelocity.y }.Select(v => (float)Math.Round(v, 2)));
+		Assert.Equal(new[] { 0f, 470f, 24f }, new[] { cueBody.velocity.x, cueBody.velocity.z, cueBody.angularVelocity.y }.Select(v => (float)Math.Round(v, 2)));
 		Assert.False(cue.transform.GetChild(0).gameObject.activeSelf);
 		Engine.RunSeconds(1);
 		// The ball took the cue's side spin, reversed (TransferSpin); the hole took the ball.
-		Assert.True(ball.GetComponent<Rigidbody>().angularVelocity.y > 0);
+		Assert.True(ball.GetComponent<Rigidbody>().angularVelocity.y < 0);
 		Assert.False(ball.activeSelf);
 
 		// The cue sent on into the hole stays: the hole takes only balls. The marker shows once it stops.
@@ -176,6 +188,12 @@ public class ToolScenesTests
 		Assert.Equal(Enumerable.Range(0, 4).Select(i => "Cell: " + i), now.Select(c => c.cellLabel.text));
 		Assert.Subset(first.ToHashSet(), now.ToHashSet());
 		Launch.NoErrors();
+	}
+
+	// A tap as the host gives it: in the frame's Update, after its physics.
+	static void Tap(string path)
+	{
+		Engine.Step(() => Launch.Tap(path));
 	}
 
 	// Types the number of cells and taps the create button.
