@@ -138,7 +138,7 @@ public static class Program
 		return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 	}
 
-	// What the screen holds: the open popup, the balls on the table, then the pictures and texts shown, those whose path holds name, else those
+	// What the screen holds: the open popup, the buttons on it, the balls on the table, then the pictures and texts shown, those whose path holds name, else those
 	// on the open popup (else all texts); the texts at one path on one line.
 	static void Show(string name)
 	{
@@ -149,10 +149,14 @@ public static class Program
 		if (under != null)
 			Debug.Log("Host:   pictures: " + string.Join(" ", UnityEngine.Object.FindObjectsOfType<Image>()
 				.Where(i => i.enabled && i.GetComponent<Selectable>() == null && PathOf(i.transform).Contains(under)).Select(i => i.name)));
-		// The table: the balls on it, where they are.
+		// The buttons a user can tap: on the open popup, else on the landing view while it is up.
+		GameObject over = open ? popup.gameObject : GameObject.FindGameObjectWithTag("LandingView");
+		if (over != null)
+			Debug.Log("Host:   buttons: " + string.Join(" ", over.GetComponentsInChildren<Selectable>().Select(b => b.name)));
+		// The table: the balls on it, where they are and how they spin.
 		GameObject[] balls = GameObject.FindGameObjectsWithTag("Cue").Concat(GameObject.FindGameObjectsWithTag("Ball")).ToArray();
 		if (balls.Length > 0)
-			Debug.Log("Host:   balls: " + string.Join(" ", balls.Select(b => b.name + " " + b.transform.position)));
+			Debug.Log("Host:   balls: " + string.Join(" ", balls.Select(b => b.name + " " + b.transform.position + " spin " + b.GetComponent<Rigidbody>().angularVelocity)));
 		foreach (IGrouping<string, Text> texts in UnityEngine.Object.FindObjectsOfType<Text>()
 			.Where(t => t.enabled && t.text.Length > 0 && PathOf(t.transform).Contains(under ?? "")).GroupBy(t => PathOf(t.transform)))
 			Debug.Log("Host:   " + texts.Key + ": " + string.Join(", ", texts.Select(t => t.text)));
