@@ -1,4 +1,5 @@
-// Stand-in for Unity's AudioSource (UnityEngine): plays nothing but keeps its clip, settings and playing state on game time.
+// Stand-in for Unity's AudioSource (UnityEngine): plays nothing but keeps its clip, settings and playing state on game time,
+// and logs each clip it starts and each loop it stops.
 namespace UnityEngine
 {
 	public class AudioSource : Behaviour
@@ -25,9 +26,16 @@ namespace UnityEngine
 		{
 			playing = true;
 			startTime = Time.time;
+			Debug.Log("Audio: play " + ClipName + (loop ? " (loop)" : ""));
 		}
 
-		public void Stop() { playing = false; }
+		public void Stop()
+		{
+			if (isPlaying && loop) Debug.Log("Audio: stop " + ClipName);
+			playing = false;
+		}
+
+		private string ClipName { get { return clip != null ? clip.name : "no clip"; } }
 
 		// Makes a "One shot audio" object at the point with a source playing the clip, removed when the clip ends.
 		public static void PlayClipAtPoint(AudioClip clip, Vector3 position)

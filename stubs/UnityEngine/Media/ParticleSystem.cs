@@ -1,4 +1,5 @@
-// Stand-in for Unity's ParticleSystem (UnityEngine): emits nothing; Play makes it "playing" for its duration of game time.
+// Stand-in for Unity's ParticleSystem (UnityEngine): emits nothing; Play makes it "playing" for its duration of game time and
+// logs the effect's name.
 namespace UnityEngine
 {
 	public class ParticleSystem : Component
@@ -16,6 +17,7 @@ namespace UnityEngine
 		{
 			playing = true;
 			startTime = Time.time;
+			Debug.Log("Effect: play " + name);
 		}
 
 		public void Stop() { playing = false; }
