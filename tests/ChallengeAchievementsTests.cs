@@ -18,6 +18,7 @@ public class ChallengeAchievementsTests : IDisposable
 	{
 		Environment.SetEnvironmentVariable("HOST_SERVER", null);
 		Environment.SetEnvironmentVariable("HOST_PLATFORM", null);
+		Environment.SetEnvironmentVariable("HOST_GAME_CENTER", null);
 	}
 
 	// The other device, played by the test as its stand-in would in the server folder's rtm.json: its box opens, it sends and leaves.
@@ -270,6 +271,22 @@ public class ChallengeAchievementsTests : IDisposable
 		Launch.Tap("Canvas/MainHud/MapButtons/AchievementsButton");
 		Assert.Contains(Debug.Lines, l => l.Contains("Game Center leaderboard") && l.Contains("me.quaridex.billiradsmaster.leaderboard: User 1 "));
 		Assert.Contains(Debug.Lines, l => l.Contains("Game Center achievements of User 1: ") && l.Contains(Id(AchievementsManager.AchievementEnum.WORTHY_ADVERSARY, true)));
+		Launch.NoErrors();
+	}
+
+	[Fact]
+	public void SignedOutOfGameCenterTheButtonsAskToLogIn()
+	{
+		Environment.SetEnvironmentVariable("HOST_PLATFORM", "IPhonePlayer");
+		Environment.SetEnvironmentVariable("HOST_GAME_CENTER", "signed-out");
+		Map();
+		foreach (string[] tap in new[] { new[] { "Challenge", "enable multiplayer mode" }, new[] { "Achievements", "view achievements" }, new[] { "Leaderboard", "view leaderboards" } })
+		{
+			Launch.Tap("Canvas/MainHud/MapButtons/" + tap[0] + "Button");
+			Assert.True(Shown<MessagePopup>());
+			Assert.Equal("Login to Game Centre to " + tap[1], Launch.Text("Canvas/MessagePopup/Container/Body"));
+			BasePopup.OpenedPopup.Close(false);
+		}
 		Launch.NoErrors();
 	}
 

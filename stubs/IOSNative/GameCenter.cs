@@ -18,11 +18,12 @@ public static class GameCenterManager
 
 	public static List<string> FriendsList { get { return friendsList ?? (friendsList = new List<string>()); } }
 
-	// Signs in, and the match component polls from now on.
+	// Signs in, and the match component polls from now on; HOST_GAME_CENTER=signed-out: the device is not signed in to Game Center.
 	public static void Init()
 	{
 		IsInitialized = true;
-		IsPlayerAuthenticated = true;
+		IsPlayerAuthenticated = Environment.GetEnvironmentVariable("HOST_GAME_CENTER") != "signed-out";
+		if (!IsPlayerAuthenticated) return;
 		string[] user = Facebook.Unity.FB.DeviceUser();
 		Player = new GK_Player("G:" + user[0], user[1]);
 		_ = GameCenter_RTM.Instance;
