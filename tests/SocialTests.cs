@@ -118,6 +118,14 @@ public class SocialTests : IDisposable
 		Assert.Equal(500, SocialGlobalData.Player.GetLevelScore(0));
 		Assert.False(Launch.One<UILandingView>().socialPanel.activeSelf);
 
+		// A new server folder: the user the device remembers is added to its users.
+		string server = Path.Combine(Path.GetTempPath(), "billiards-server-" + Guid.NewGuid().ToString("N"));
+		Environment.SetEnvironmentVariable("HOST_SERVER", server);
+		Returning(data);
+		Assert.Equal(GameSetup.HomeScene, Application.loadedLevelName);
+		Assert.Contains("\"User 1\"", File.ReadAllText(Path.Combine(server, "facebook.json")));
+		Launch.NoErrors();
+
 		GlobalEventManager.AddListener<string, bool, bool>(GlobalEvent.SOCIAL_NETWORK_CONNECTED, (n, m, ok) => connected = ok);
 		Logout();
 		Assert.False(Facebook.Unity.FB.IsLoggedIn);
