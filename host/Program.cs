@@ -151,7 +151,7 @@ public static class Program
 				.Where(i => i.enabled && i.GetComponent<Selectable>() == null && PathOf(i.transform).Contains(under)).Select(i => i.name)));
 		// The buttons a user can tap: on the open popup, else on the landing view while it is up.
 		GameObject over = open ? popup.gameObject : GameObject.FindGameObjectWithTag("LandingView");
-		if (over != null)
+		if (over != null && over.GetComponentsInChildren<Selectable>().Length > 0)
 			Debug.Log("Host:   buttons: " + string.Join(" ", over.GetComponentsInChildren<Selectable>().Select(b => b.name)));
 		// The table: the balls on it, where they are and how they spin.
 		GameObject[] balls = GameObject.FindGameObjectsWithTag("Cue").Concat(GameObject.FindGameObjectsWithTag("Ball")).ToArray();
