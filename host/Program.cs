@@ -151,8 +151,9 @@ public static class Program
 				.Where(i => i.enabled && i.GetComponent<Selectable>() == null && PathOf(i.transform).Contains(under)).Select(i => i.name)));
 		// The buttons a user can tap: on the open popup, else on the landing view while it is up.
 		GameObject over = open ? popup.gameObject : GameObject.FindGameObjectWithTag("LandingView");
-		if (over != null && over.GetComponentsInChildren<Selectable>().Length > 0)
-			Debug.Log("Host:   buttons: " + string.Join(" ", over.GetComponentsInChildren<Selectable>().Select(b => b.name)));
+		Selectable[] buttons = over != null ? over.GetComponentsInChildren<Selectable>() : new Selectable[0];
+		if (buttons.Length > 0)
+			Debug.Log("Host:   buttons: " + string.Join(" ", buttons.Select(b => b.name)));
 		// The table: the balls on it, where they are and how they spin.
 		GameObject[] balls = GameObject.FindGameObjectsWithTag("Cue").Concat(GameObject.FindGameObjectsWithTag("Ball")).ToArray();
 		if (balls.Length > 0)
