@@ -138,7 +138,7 @@ public static class Program
 		return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 	}
 
-	// What the screen holds: the open popup, the buttons on it, the balls on the table, then the pictures and texts shown, those whose path holds name, else those
+	// What the screen holds: the open popup, the buttons on it, the balls on the table, then the pictures, texts and scroll lists shown, those whose path holds name, else those
 	// on the open popup (else all texts); the texts at one path on one line.
 	static void Show(string name)
 	{
@@ -161,6 +161,9 @@ public static class Program
 		foreach (IGrouping<string, Text> texts in UnityEngine.Object.FindObjectsOfType<Text>()
 			.Where(t => t.enabled && t.text.Length > 0 && PathOf(t.transform).Contains(under ?? "")).GroupBy(t => PathOf(t.transform)))
 			Debug.Log("Host:   " + texts.Key + ": " + string.Join(", ", texts.Select(t => t.text)));
+		// Where each scroll list is scrolled to: its content's position.
+		foreach (ScrollRect scroll in UnityEngine.Object.FindObjectsOfType<ScrollRect>().Where(s => PathOf(s.transform).Contains(under ?? "")))
+			Debug.Log("Host:   " + PathOf(scroll.content) + " at " + scroll.content.anchoredPosition);
 	}
 
 	static float Number(string text)

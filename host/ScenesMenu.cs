@@ -163,7 +163,7 @@ public static partial class GameSetup
 		panel.AddComponent<Animator>().runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>("Animations/SocialFriendsPanel");
 		GameObject actions = UI(panel.transform, "Container/ActionsObject", 600, 200);
 		RectTransform content;
-		ScrollRectEnsureVisible scroll = ScrollArea(actions, out content);
+		ScrollRectEnsureVisible scroll = ScrollArea(actions, true, out content);
 		FriendsList list = actions.AddComponent<FriendsList>();
 		list.container = content;
 		list.zoomOnToScrollableItem = scroll;
@@ -230,7 +230,7 @@ public static partial class GameSetup
 		UI<Text>(c, "Select/None");
 		GameObject actions = UI(c, "ActionsObject", 600, 600);
 		RectTransform content;
-		ScrollArea(actions, out content);
+		ScrollArea(actions, false, out content);
 		GiftsRequestsList list = actions.AddComponent<GiftsRequestsList>();
 		list.container = content;
 		list.cellHeight = 100;

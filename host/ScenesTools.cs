@@ -79,7 +79,7 @@ public static partial class GameSetup
 		Transform root = UI<Canvas>(null, "Canvas", 720, 1280).transform;
 		GameObject listObject = UI(root, "List", 400, 800);
 		RectTransform content;
-		ScrollArea(listObject, out content);
+		ScrollArea(listObject, false, out content);
 		ScrollListTest list = listObject.AddComponent<ScrollListTest>();
 		list.container = content;
 		list.cellHeight = 80;

@@ -151,6 +151,16 @@ public class SocialTests : IDisposable
 		Assert.Equal("Alex", Point(1).GetComponentInChildren<FriendMapCell>().NameLabel.text);
 		Assert.True(SocialGlobalData.CachedImages.ContainsKey("2"));
 		Assert.True(cells[0].FriendImage.GetComponent<Image>().enabled);
+
+		// The list scrolls the player's cell (second) to the left edge, then the best one's (first).
+		RectTransform content = Launch.One<FriendsList>().container.GetComponent<RectTransform>();
+		Assert.Equal(Vector2.zero, content.anchoredPosition);
+		Launch.Tap("Canvas/SocialFriendsPanel/Container/MeButton");
+		Engine.RunSeconds(1);
+		Assert.Equal(new Vector2(-150, 0), content.anchoredPosition);
+		Launch.Tap("Canvas/SocialFriendsPanel/Container/NoOneButton");
+		Engine.RunSeconds(1);
+		Assert.Equal(Vector2.zero, content.anchoredPosition);
 		Launch.NoErrors();
 	}
 
