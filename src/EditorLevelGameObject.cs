@@ -123,6 +123,7 @@ public class EditorLevelGameObject : MonoBehaviour {
 			}
 			newBall.GetComponent<Ball>().BallNumber = num;
 			newBall.transform.position = new Vector3(x, 0, z);
+			newBall.SetActive(true);
 		}
 
 		//create loadsticks

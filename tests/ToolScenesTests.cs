@@ -23,10 +23,17 @@ public class ToolScenesTests
 		Engine.Step();
 		Transform cue = editor.cue.transform;
 		Assert.Equal(new Vector3(-22.79f, 0, 12.85f), cue.position);
+		// Shot into the left middle pocket, the cue is back on the table with the next level.
+		Launch.Aim(new Vector3(-36, 0, 0) - cue.position);
+		editor.powerSlider.value = 0.3f;
+		Tap("Canvas/Hit");
+		Engine.RunSeconds(2);
+		Assert.False(cue.gameObject.activeSelf);
 		Type("Canvas/LevelInput", "0");
 		Tap("Canvas/Load");
 		Assert.Equal(new[] { 1, 0, 0 }, new[] { "Ball", "Stick", "Rack" }.Select(t => GameObject.FindGameObjectsWithTag(t).Length));
 		Assert.Equal(new Vector3(-10, 0, -20), cue.position);
+		Assert.True(cue.gameObject.activeSelf);
 
 		// Aimed at the moved ball, with draw and left spin: the dot dragged left of and below its place on the screen (the
 		// middle).
