@@ -56,6 +56,7 @@ public class ChallengeAchievementsTests : IDisposable
 
 		public static void Send(string text) { Push("data", text); }
 		public static void Leave() { Push("left"); }
+		public static void Accept() { Push("accepted"); }
 
 		// What reached the other device: "data" events as their text, others by kind.
 		public static string[] Got()
@@ -250,6 +251,10 @@ public class ChallengeAchievementsTests : IDisposable
 		Launch.Tap("GameCenterInvite/Decline");
 		Engine.Step(5);
 		Assert.Equal(new[] { "declined" }, Peer.Got());
+		// This iPhone's open matchmaker invited the other, which accepts.
+		Launch.Tap("Canvas/MainHud/MapButtons/ChallengeButton");
+		Peer.Accept();
+		Assert.Contains(Debug.Lines, l => l.Contains("Amplitude event RTG_CHALLANGE_ACCEPTED"));
 
 		Peer.OpenBox("gc");
 		Launch.Tap("Canvas/MainHud/MapButtons/ChallengeButton");

@@ -1,8 +1,8 @@
 // The real-time rooms behind the Google Play and Game Center stand-ins: devices on this machine meet in the server folder's rtm.json,
 // {"devices": {data folder: {pool, player, name, seen, listening, box, invitee, peer, inbox: [events]}}}. A device whose box (matchmaker)
 // is open pairs with the next one that opens its box in the same pool ("gp" or "gc"), or invites an idle listening device; data goes
-// to the peer's inbox; leaving tells the peer. Events: {"e": "room"|"data"|"left"|"invite"|"declined", "status", "from", "name", "text"}.
-// A device not seen for 10 seconds is gone.
+// to the peer's inbox; leaving tells the peer. Events: {"e": "room"|"data"|"left"|"invite"|"accepted"|"declined", "status", "from",
+// "name", "text"}. A device not seen for 10 seconds is gone.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -77,19 +77,16 @@ internal static class RealTimeRooms
 
 	public static void CloseBox(string pool) { Change(pool, (devices, me) => me["box"] = false); }
 
-	// Answers the invitation of the device whose box invited this one.
+	// Answers the invitation of the device whose box invited this one; the inviter hears the answer.
 	public static void Answer(string pool, string inviter, bool accept)
 	{
 		Change(pool, (devices, me) =>
 		{
 			if (!(devices[inviter] is JsonObject from) || (string)from["invitee"] != Me || (bool?)from["box"] != true) return;
 			from["invitee"] = null;
+			Push(devices, inviter, me, accept ? "accepted" : "declined");
 			if (accept) Pair(devices, me, inviter, "ROOM_STATUS_ACTIVE");
-			else
-			{
-				from["box"] = false;
-				Push(devices, inviter, me, "declined");
-			}
+			else from["box"] = false;
 		});
 	}
 

@@ -120,8 +120,10 @@ public class GameCenter_RTM : ISN_Singleton<GameCenter_RTM>
 				case "left":
 					if (ActionPlayerStateChanged != null) ActionPlayerStateChanged(from, GK_PlayerConnectionState.Disconnected, match);
 					break;
+				case "accepted":
 				case "declined":
-					if (GameCenterInvitations.ActionInviteeResponse != null) GameCenterInvitations.ActionInviteeResponse(from, GK_InviteRecipientResponse.Declined);
+					if (GameCenterInvitations.ActionInviteeResponse != null)
+						GameCenterInvitations.ActionInviteeResponse(from, (string)e["e"] == "accepted" ? GK_InviteRecipientResponse.Accepted : GK_InviteRecipientResponse.Declined);
 					break;
 				case "invite":
 					Invited(from.DisplayName, (string)e["id"]);
