@@ -40,11 +40,11 @@ public class ToolScenesTests
 		GameObject.FindGameObjectWithTag("Ball").transform.position = new Vector3(-30, 0, 50);
 		Vector3 aim = new Vector3(-20, 0, 70).normalized;
 		Launch.Aim(aim);
-		Transform dot = Launch.Find("Canvas/SpinPanel/SpinDot").transform;
-		dot.GetComponent<DragArea>().begin.Invoke();
+		DragArea dot = Launch.Find("Canvas/SpinPanel/SpinDot").GetComponent<DragArea>();
+		dot.begin.Invoke();
 		Input.SetMouse(new Vector3(490, 930, 0));
-		dot.GetComponent<DragArea>().drag.Invoke();
-		dot.GetComponent<DragArea>().end.Invoke();
+		dot.drag.Invoke();
+		dot.end.Invoke();
 		editor.powerSlider.value = 0.9f;
 		Tap("Canvas/Hit");
 		Vector3 velocity = editor.cue.GetComponent<Rigidbody>().velocity;
