@@ -1,6 +1,7 @@
 using GameSparks.Api.Responses;
 using GameSparks.Api.Requests;
 using GameSparks.Core;
+using Facebook.Unity;
 using System;
 using System.Collections.Generic;
 
@@ -29,9 +30,8 @@ public class SGameSparkManagr {
 	}
 
 	private void SendAuthenticationRequest(Action<string> successHandler, Action failHandler) {
-		AuthenticationRequest authenticationRequest = new AuthenticationRequest ();
-		authenticationRequest.SetUserName ("FB_" + SocialGlobalData.Player.UserId);
-		authenticationRequest.SetPassword (SocialGlobalData.Player.Email);
+		FacebookConnectRequest authenticationRequest = new FacebookConnectRequest ();
+		authenticationRequest.SetAccessToken (AccessToken.CurrentAccessToken.TokenString);
 		authenticationRequest.Send ((AuthenticationResponse response)=> {
 			if(response.HasErrors) {
 				GSData errorData = response.JSONData["error"] as GSData;

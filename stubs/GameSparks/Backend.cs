@@ -1,5 +1,6 @@
 // Stand-in for the GameSparks game server: a backend for players, sign-in and the game's logged events, kept in the server folder's
 // gamesparks.json ({"players": {id: {userName, displayName, password, progress, competition}}}) so every device and later start sees it.
+// A Facebook sign-in, its access token checked with the Facebook stand-in, is the player named FB_<Facebook id>, made at its first one.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,6 +39,14 @@ namespace GameSparks.Core
 				case "AuthenticationRequest":
 					myId = FindByName(players, userName);
 					if (myId == null || (string)players[myId]["password"] != request.GetString("password")) return new[] { "DETAILS", "UNRECOGNISED" };
+					break;
+				case "FacebookConnectRequest":
+					string[] fbUser = Facebook.Unity.FB.TokenUser(request.GetString("accessToken"));
+					if (fbUser == null) return new[] { "accessToken", "NOTAUTHORIZED" };
+					myId = FindByName(players, "FB_" + fbUser[0]);
+					if (myId != null) break;
+					myId = (players.Count + 1).ToString("x24");
+					players[myId] = new JsonObject { ["userName"] = "FB_" + fbUser[0], ["displayName"] = fbUser[1] };
 					break;
 				case "AccountDetailsRequest":
 					break;

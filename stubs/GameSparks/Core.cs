@@ -107,6 +107,13 @@ namespace GameSparks.Api.Requests
 		public AuthenticationRequest SetPassword(string password) { request.AddString("password", password); return this; }
 	}
 
+	public class FacebookConnectRequest : GSTypedRequest<FacebookConnectRequest, AuthenticationResponse>
+	{
+		public FacebookConnectRequest() : base("FacebookConnectRequest") { }
+		protected override GSTypedResponse BuildResponse(GSObject response) { return new AuthenticationResponse(response); }
+		public FacebookConnectRequest SetAccessToken(string accessToken) { request.AddString("accessToken", accessToken); return this; }
+	}
+
 	public class RegistrationRequest : GSTypedRequest<RegistrationRequest, RegistrationResponse>
 	{
 		public RegistrationRequest() : base("RegistrationRequest") { }
