@@ -375,7 +375,7 @@ public class AndroidGameCenterManager : AbstractGameCenterManager
                     if (challangeWinner)
                     {
                         numScore = challangeManager.GetPlayerScore(GooglePlayManager.instance.player.playerId);
-                        BroadCastChallangeWonToMe(playerName, numScore, playerId);
+                        BroadCastChallangeWonToMe(GooglePlayManager.instance.player.name, numScore, GooglePlayManager.instance.player.playerId);
                     }
                     else
                     {

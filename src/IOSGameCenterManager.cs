@@ -272,7 +272,7 @@ public class IOSGameCenterManager : AbstractGameCenterManager
                 if (!tie) {
                     if (winner) {
                         score = challangeManager.GetPlayerScore(GetPlayerId());
-                        BroadCastChallangeWonToMe(playerName, score, playerId);
+                        BroadCastChallangeWonToMe(GetPlayerName(), score, GetPlayerId());
                     } else {
                         BroadCastChallangeLostToMe();
                     }    

@@ -1,5 +1,6 @@
 // Jobs 17-19: the two-player challenge (Google Play, Game Center), achievements and leaderboard, analytics.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -117,17 +118,21 @@ public class ChallengeAchievementsTests : IDisposable
 		Launch.Tap("AndroidDialog/" + label);
 	}
 
-	// Invited by the other device, which then picks level 10.
-	static void AcceptInvite()
+	// Invited by the other device, which then picks level 10 (an iPhone, through Game Center, when `ios`: the higher of the two
+	// levels drawn is played, and 58 is the highest).
+	static void AcceptInvite(bool ios = false)
 	{
+		if (ios)
+			Environment.SetEnvironmentVariable("HOST_PLATFORM", "IPhonePlayer");
 		Map();
-		Peer.OpenBox();
+		Peer.OpenBox(ios ? "gc" : "gp");
 		Engine.Step(5);
-		Answer("Accept");
+		Launch.Tap(ios ? "GameCenterInvite/Accept" : "AndroidDialog/Accept");
 		Engine.RunSeconds(1);
-		Peer.Send("sl_10");
+		int level = ios ? 58 : 10;
+		Peer.Send((ios ? "wantedtostartlevel_" : "sl_") + level);
 		Engine.RunSeconds(3);
-		Assert.Equal(10, LevelGameObject.Level.Id);
+		Assert.Equal(level, LevelGameObject.Level.Id);
 	}
 
 	static int MyScore()
@@ -191,23 +196,27 @@ public class ChallengeAchievementsTests : IDisposable
 		Launch.NoErrors();
 	}
 
-	// The other's score: added to mine when I finish first, as given when the other does.
+	// The other's score: added to mine when I finish first, as given when the other does. Winning, I am the winner named.
 	[Theory]
 	[InlineData(true, true, -1, typeof(ChallangeWonPopup))]
+	[InlineData(true, true, -1, typeof(ChallangeWonPopup), true)]
 	[InlineData(true, true, 1, typeof(ChallangeLostPopup))]
 	[InlineData(true, true, 0, typeof(TieChallange))]
 	[InlineData(false, true, 100000000, typeof(ChallangeLostPopup))]
 	[InlineData(false, false, 100, typeof(ChallangeLostPopup))]
 	[InlineData(false, false, 0, typeof(TieChallange))]
-	public void ChallengeResultWhicheverSideFinishesFirst(bool meFirst, bool clear, int other, System.Type result)
+	public void ChallengeResultWhicheverSideFinishesFirst(bool meFirst, bool clear, int other, System.Type result, bool ios = false)
 	{
-		AcceptInvite();
+		AcceptInvite(ios);
+		string winner = null;
+		GlobalEventManager.AddListener<LevelEntity, ChallangeStatus, List<ChallangePlayerEntry>>(GlobalEvent.RTG_CHALLANGE_WON, (level, status, players) => winner = status.PlayerId);
 		if (!meFirst)
-			Peer.Send("p2$*pj_Other_" + other);
+			Peer.Send(Peer.Id + "$*pj_Other_" + other);
 		Clear(!clear);
 		if (meFirst)
-			Peer.Send("p2$*pj_Other_" + (MyScore() + other));
+			Peer.Send(Peer.Id + "$*pj_Other_" + (MyScore() + other));
 		Assert.IsType(result, BasePopup.OpenedPopup);
+		Assert.Equal(result == typeof(ChallangeWonPopup) ? (ios ? GameCenterManager.Player.Id : GooglePlayManager.instance.player.playerId) : null, winner);
 		Launch.NoErrors();
 	}
 
