@@ -106,7 +106,6 @@ public class AndroidGameCenterManager : AbstractGameCenterManager
             case AndroidDialogResult.NO:
                 GooglePlayRTM.instance.DeclineInvitation(inviteId);
                 inviteId = null;
-                currentMatchingLevel = null;
                 break;
 
             default:

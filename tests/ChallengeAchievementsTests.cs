@@ -59,6 +59,13 @@ public class ChallengeAchievementsTests : IDisposable
 		public static void Leave() { Push("left"); }
 		public static void Accept() { Push("accepted"); }
 
+		// A third device's invitation; Google Play brings it during a match as well.
+		public static void ThirdInvites()
+		{
+			Change(d => ((JsonArray)d[Application.persistentDataPath]["inbox"]).Add(new JsonObject { ["e"] = "invite", ["from"] = "p3", ["name"] = "Third", ["id"] = "third" }));
+			Engine.Step(5);
+		}
+
 		// What reached the other device: "data" events as their text, others by kind.
 		public static string[] Got()
 		{
@@ -173,6 +180,9 @@ public class ChallengeAchievementsTests : IDisposable
 		Assert.Equal(GameSetup.LevelScene, Application.loadedLevelName);
 		Assert.True(LevelGameObject.ChallangeLevel);
 		Assert.Equal(picked, LevelGameObject.Level.Id);
+		// Another invitation, denied: the match goes on and is left at its end.
+		Peer.ThirdInvites();
+		Answer("Deny");
 
 		Peer.Send("p2$*pj_Other_100");
 		Assert.True(GameObject.Find("ChallangeTimer").activeSelf);
