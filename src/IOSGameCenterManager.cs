@@ -110,7 +110,7 @@ public class IOSGameCenterManager : AbstractGameCenterManager
 				message = "Lets play some Billiards ";
 			}
 			
-			ISN_Singleton<GameCenter_RTM>.Instance.FindMatch(recepientIds.Length, recepientIds.Length, message, recepientIds);
+			ISN_Singleton<GameCenter_RTM>.Instance.FindMatch(recepientIds.Length + 1, recepientIds.Length + 1, message, recepientIds);
 		}
 	}
 	
