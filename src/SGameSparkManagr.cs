@@ -52,7 +52,10 @@ public class SGameSparkManagr {
 		LogEventRequest_findPlayer findPlayerRequest = new LogEventRequest_findPlayer();
 		findPlayerRequest.Set_displayName (displayName);
 		findPlayerRequest.Send (delegate (LogEventResponse friendsRequest) {
-			List<object> data = friendsRequest.ScriptData.GetObjectList("player");
+			List<object> data = friendsRequest.ScriptData == null ? null : friendsRequest.ScriptData.GetObjectList("player");
+			if (data == null) {
+				return;
+			}
 			for (int index = 0; index < data.Count; index ++) {
 				object temp = data[index];
 				if( temp is Dictionary<string, object> ) {
@@ -89,14 +92,13 @@ public class SGameSparkManagr {
 			if(response.HasErrors) {
 				GSData errorData = response.JSONData["error"] as GSData;
 				if(errorData.ContainsKey("USERNAME")) {
-					successHandler(errorData.GetString("USERNAME"));
-
 					AccountDetailsRequest acRequest = new AccountDetailsRequest();
 					acRequest.Send ((AccountDetailsResponse responseTwo) => {
 						if(responseTwo.HasErrors) {
+							failHandler();
 						} else {
 							SocialGlobalData.Player.ExtraId = responseTwo.UserId;
-							successHandler(response.UserId);
+							successHandler(responseTwo.UserId);
 						}
 					});
 				} else {
@@ -211,7 +213,7 @@ public class SGameSparkManagr {
 
 		float score = -1;
 		try {
-			score = System.Convert.ToInt64(rawScore);
+			score = System.Convert.ToSingle(rawScore);
 			GlobalEventManager.Broadcast<float>(GlobalEvent.COMPETITION_SCORE_RECIEVED, score);
 		} catch (Exception e) {
 			PPLogger.e("Error happened while parsing the value of the competition score " + e.ToString());
