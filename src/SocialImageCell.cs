@@ -32,7 +32,7 @@ public class SocialImageCell : MonoBehaviour {
     private void PictureLoaded(Texture texture, string facebookId){
 		// A null texture leaves the image hidden. Otherwise the sprite covers the whole texture
 		// with a centered pivot.
-		if(texture != null){
+		if(texture != null && facebookId == fbId){
 			userImage.enabled = true;
 			userImage.sprite = Sprite.Create((Texture2D)texture, new Rect(0,0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 		}

@@ -45,5 +45,6 @@ public class SocialKeyCell : MonoBehaviour {
 
         this.socialImg.sprite = Sprite.Create((Texture2D)texture, new Rect(0.0f, 0.0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 		this.socialImg.gameObject.SetActive(true);
+		button.interactable = true;
     }
 }

@@ -72,6 +72,7 @@ public class SocialManager : MonoBehaviour
 			if (socialUser.GetLevelScore(entry.Key) > -1)
 			{
 				List<SocialUser> friendsLevelsData = SocialGlobalData.UsersLevelsMap[entry.Key];
+				friendsLevelsData.Remove(socialUser);
 				friendsLevelsData.Add(socialUser);
 			
 				// Best score first, and on a tie the player goes ahead. Other ties return 0, and
@@ -631,11 +632,13 @@ public class SocialManager : MonoBehaviour
 
 		// Two loads of the same friend can overlap. The first texture stored wins, but each
 		// callback gets its own download.
-		if(!SocialGlobalData.CachedImages.ContainsKey(friendId))
+		Texture2D texture = www.texture;
+		if(string.IsNullOrEmpty(www.error) && !SocialGlobalData.CachedImages.ContainsKey(friendId))
 		{
-			SocialGlobalData.CachedImages.Add(friendId, www.texture);
+			SocialGlobalData.CachedImages.Add(friendId, texture);
 		}
-		callback(www.texture, friendId);
+		www.Dispose();
+		callback(texture, friendId);
 	}
 	
 	/// <summary>

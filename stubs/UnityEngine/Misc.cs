@@ -90,7 +90,7 @@ namespace UnityEngine
 	}
 
 	// Real HTTP(S) GET/POST through HttpClient, file:// read from disk; texture is a blank Texture2D.
-	public class WWW : CustomYieldInstruction
+	public class WWW : CustomYieldInstruction, IDisposable
 	{
 		private static readonly HttpClient http = new HttpClient();
 		private readonly Task<byte[]> task;
@@ -111,6 +111,7 @@ namespace UnityEngine
 		public byte[] bytes { get { return isDone ? task.Result : new byte[0]; } }
 		public string text { get { return Encoding.UTF8.GetString(bytes); } }
 		public Texture2D texture { get { return new Texture2D(); } }
+		public void Dispose() { }
 
 		private async Task<byte[]> Fetch(string url, byte[] postData)
 		{
