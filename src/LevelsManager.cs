@@ -6,6 +6,7 @@ using SimpleJSON;
 using GameSparks.Api.Requests;
 using GameSparks.Api.Responses;
 using System;
+using System.Globalization;
 
 public class LevelsManager : MonoBehaviour {
 
@@ -125,9 +126,9 @@ public class LevelsManager : MonoBehaviour {
 		if(string.IsNullOrEmpty(keys_timer))
 		{
 			target = DateTime.Now.AddDays(nextPackage.DaysToUnlock);
-			SPersistanceManager.Instance.Persist(PersistanceConstants.KEYS_TIMER, target.ToString());
+			SPersistanceManager.Instance.Persist(PersistanceConstants.KEYS_TIMER, target.ToString(CultureInfo.InvariantCulture));
 		}else{
-			target = DateTime.Parse(keys_timer);
+			target = DateTime.Parse(keys_timer, CultureInfo.InvariantCulture);
 		}
 		
 		if(target >= DateTime.Now)
@@ -591,7 +592,7 @@ public class LevelsManager : MonoBehaviour {
 			string keys_timer = SPersistanceManager.Instance.GetPersistedStringValue(PersistanceConstants.KEYS_TIMER, string.Empty);
 			if(!string.IsNullOrEmpty(keys_timer))
 			{
-				DateTime target = DateTime.Parse(keys_timer);
+				DateTime target = DateTime.Parse(keys_timer, CultureInfo.InvariantCulture);
 				TimeSpan remainingTime = target - DateTime.Now;
 				SNotificationManager.SetNotification(GameProperties.PACKAGE_UNLOCKED_TITLE, GameProperties.PACKAGE_UNLOCKED_REMINDER, (int)remainingTime.TotalSeconds);
 			}

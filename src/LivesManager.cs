@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Permanate storage of lifes number
@@ -79,7 +80,7 @@ public class LivesManager : MonoBehaviour
             // If lives number was full and new count is not so set the timer
             if(livesCount == GameProperties.MAX_LIVES && count < livesCount){
                 DateTime timerFinish = DateTime.Now.AddSeconds(GameProperties.LIVES_UPDATE_TIME);
-                SPersistanceManager.Instance.Persist(PersistanceConstants.LIVES_TIMER, timerFinish.ToString());
+                SPersistanceManager.Instance.Persist(PersistanceConstants.LIVES_TIMER, timerFinish.ToString(CultureInfo.InvariantCulture));
             }
             livesCount = Math.Max(count,0);
         }
@@ -108,7 +109,7 @@ public class LivesManager : MonoBehaviour
         if (!string.IsNullOrEmpty(lastAwardTimeStamp))
         {
             DateTime now = DateTime.Now;
-            DateTime lastAwardTime = DateTime.Parse(lastAwardTimeStamp);
+            DateTime lastAwardTime = DateTime.Parse(lastAwardTimeStamp, CultureInfo.InvariantCulture);
 
             while (now >= lastAwardTime)
             {
@@ -119,7 +120,7 @@ public class LivesManager : MonoBehaviour
             // There is new live to award, update last choosen time
             if (newLivesToAward > 0)
             {
-                SPersistanceManager.Instance.Persist(PersistanceConstants.LIVES_TIMER, lastAwardTime.ToString());
+                SPersistanceManager.Instance.Persist(PersistanceConstants.LIVES_TIMER, lastAwardTime.ToString(CultureInfo.InvariantCulture));
             }
         }
 
@@ -145,7 +146,7 @@ public class LivesManager : MonoBehaviour
             }
             else
             {
-                return DateTime.Parse(lastAwardTimeStamp);
+                return DateTime.Parse(lastAwardTimeStamp, CultureInfo.InvariantCulture);
             }
         }
     }    

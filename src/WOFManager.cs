@@ -86,7 +86,7 @@ public class WOFManager : MonoBehaviour
 			if(spinsCount == GameProperties.MAX_SPINS && count < spinsCount)
 			{
 				System.DateTime date = System.DateTime.Now.AddSeconds(GameProperties.SPINS_UPDATE_TIME);
-				SPersistanceManager.Instance.Persist(PersistanceConstants.SPINS_TIMER, date.ToString());
+				SPersistanceManager.Instance.Persist(PersistanceConstants.SPINS_TIMER, date.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			}
 
 			spinsCount = System.Math.Max(count, 0);
@@ -110,7 +110,7 @@ public class WOFManager : MonoBehaviour
 		if(!string.IsNullOrEmpty(dateString))
 		{
 			System.DateTime now = System.DateTime.Now;
-			System.DateTime awardTime = System.DateTime.Parse(dateString);
+			System.DateTime awardTime = System.DateTime.Parse(dateString, System.Globalization.CultureInfo.InvariantCulture);
 			// Count every interval already passed. E.g. due 10:00, interval 300 s, now 10:12 gives
 			// 3 spins and next due 10:15.
 			while(now >= awardTime)
@@ -121,7 +121,7 @@ public class WOFManager : MonoBehaviour
 
 			if(award>0)
 			{
-				SPersistanceManager.Instance.Persist(PersistanceConstants.SPINS_TIMER, awardTime.ToString());
+				SPersistanceManager.Instance.Persist(PersistanceConstants.SPINS_TIMER, awardTime.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			}
 		}
 
@@ -141,7 +141,7 @@ public class WOFManager : MonoBehaviour
 			return null;
 		}
 
-		return System.DateTime.Parse(dateString);
+		return System.DateTime.Parse(dateString, System.Globalization.CultureInfo.InvariantCulture);
 	}
 
 	private void OnApplicationPause(bool paused)

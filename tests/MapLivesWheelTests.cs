@@ -1,5 +1,6 @@
 // Jobs 9 to 11: map and packages, lives (chalks), wheel of fortune; timers run on the device clock (DateTime.Now).
 using System;
+using System.Globalization;
 using System.Linq;
 using SimpleJSON;
 using UnityEngine;
@@ -42,13 +43,13 @@ public class MapLivesWheelTests
 		{
 			if (countKey != null)
 				PlayerPrefs.SetInt(countKey, count);
-			PlayerPrefs.SetString(timerKey, DateTime.Now.AddSeconds(seconds).ToString());
+			PlayerPrefs.SetString(timerKey, DateTime.Now.AddSeconds(seconds).ToString(CultureInfo.InvariantCulture));
 		};
 	}
 
 	static double Until(string key)
 	{
-		return (DateTime.Parse(PlayerPrefs.GetString(key)) - DateTime.Now).TotalSeconds;
+		return (DateTime.Parse(PlayerPrefs.GetString(key), CultureInfo.InvariantCulture) - DateTime.Now).TotalSeconds;
 	}
 
 	static MapPoint Point(int id)
@@ -148,6 +149,34 @@ public class MapLivesWheelTests
 		Launch.Tap(Bridge(1));
 		Assert.Equal("NeedKeysPopup", Popup());
 		Launch.NoErrors();
+	}
+
+	[Fact]
+	public void TimersSavedInOneRegionRunOnInAnother()
+	{
+		CultureInfo region = CultureInfo.CurrentCulture;
+		try
+		{
+			// Thai dates put the day first and count Buddhist years: the key, spins and chalks timers start there.
+			CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+			string data = Home(before: Won(15));
+			Launch.Tap("Canvas/MainHud/MapButtons/WOFButton");
+			Launch.Tap("Canvas/WOFPopup/Container/SpinButton");
+			PlayFirstHit(3);
+
+			// The device is moved to the US region and the app starts again.
+			CultureInfo.CurrentCulture = new CultureInfo("en-US");
+			Home(data);
+			Assert.InRange(Until(PersistanceConstants.KEYS_TIMER), 86300, 86400);
+			Assert.Equal("4", Hud("MapButtons/WOFButton/Text").text);
+			Assert.Equal("14", Hud("LivesPanel/Count/Text").text);
+			Assert.Matches("^29:5[0-9]$", Hud("LivesPanel/Timer/Text").text);
+			Launch.NoErrors();
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = region;
+		}
 	}
 
 	// Job 23: the error popup, here after the last level.
