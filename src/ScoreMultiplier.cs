@@ -164,8 +164,8 @@ public class ScoreMultiplier : MonoBehaviour
     private void AddToScore(int value)
     {
         // The display catches up in steps of a fiftieth of the last amount added, so about 50
-        // ticks; adding 1000 gives steps of 20.
-        scoreIncrement = value / 50;
+        // ticks; adding 1000 gives steps of 20, and an amount under 50 steps of 1.
+        scoreIncrement = Mathf.Max(1, value / 50);
         score += value;
     }
 

@@ -143,6 +143,22 @@ public class GameplayTests
 	}
 
 	[Fact]
+	public void AWinWithAFewSecondsLeftFinishesCounting()
+	{
+		// Level 5 gives 180 seconds for its balls; the player takes nearly all of them over the second shot.
+		PlayLevel(4);
+		Shoot(339, 0.45f);
+		Until(() => status == LevelGameObject.PLAYING_STATUS_WAITING_PLAYER);
+		AimToPot(2);
+		Engine.RunSeconds(142);
+		Launch.Shoot(0.5f);
+		Until(() => finished != null);
+		// 2000 for the balls, 1000 for the hit left, 5 for each second left.
+		Assert.InRange(finished.Score, 3005, 3045);
+		Launch.NoErrors();
+	}
+
+	[Fact]
 	public void OutOfHitsFailsAndRestartsTheLevel()
 	{
 		PlayLevel(4);
