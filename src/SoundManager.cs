@@ -348,7 +348,8 @@ public class SoundManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Attached sounds add a new AudioSource to the target object on every call.
+    /// Attached sounds add a new AudioSource to the target object on every call, removed when its
+    /// clip ends.
     /// </summary>
     private void PlaySound(AudioClip clip, Transform objectToAttachTheAudioSourceTo) {
         if (objectToAttachTheAudioSourceTo != null) {
@@ -360,6 +361,7 @@ public class SoundManager : MonoBehaviour {
             source.minDistance = 20000f;
             source.maxDistance = 20001f;
             source.Play();
+            Destroy(source, clip.length);
         } else {
             //Play sound that is not attached to specific point, means an overlay type sound
             AudioSource.PlayClipAtPoint(clip, Camera.main.transform.position);
@@ -367,10 +369,11 @@ public class SoundManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Requires InitializeAudioSources to have run first, or the sources are null. The level scene
-    /// gets the in-game track and any other scene gets the menu track.
+    /// Creates the sources if no scene load has yet. The level scene gets the in-game track and
+    /// any other scene gets the menu track.
     /// </summary>
     public void PlayAmbientMusic() {
+        InitializeAudioSources();
         string loadedlevelname = Application.loadedLevelName;
         if (loadedlevelname != GameProperties.LEVEL_SCENE) {
             ambientAudioSource.Stop();

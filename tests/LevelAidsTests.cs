@@ -273,6 +273,9 @@ public class LevelAidsTests
 			Engine.Step();
 		Assert.True(Played("sx_ball_scores") && Played("sx_ball_fireworks"));
 		Assert.Equal(1, Effects("FX_Goal"));
+		// Once the balls have stopped, the sources their sounds played on are gone.
+		Engine.RunSeconds(15);
+		Assert.All(Object.FindObjectsOfType<Ball>(), b => Assert.Empty(b.GetComponents<AudioSource>()));
 		Launch.NoErrors();
 	}
 

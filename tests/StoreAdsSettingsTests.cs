@@ -363,4 +363,22 @@ public class StoreAdsSettingsTests
 		Assert.True(Engine.QuitRequested);
 		Launch.NoErrors();
 	}
+
+	[Fact]
+	public void MusicTurnedOnBeforeTheMapLoadsPlaysAndIsSaved()
+	{
+		// A returning player with music off turns it on in the settings as soon as the app opens.
+		Launch.Game(seconds: 0.02f, beforeLoad: () =>
+		{
+			PlayerPrefs.SetInt(LEVELS_PLAYED_COUNT, 1);
+			PlayerPrefs.SetInt(MUSICS_ON_OFF_KEY, 0);
+		});
+		Tap("SettingsButton");
+		Launch.Tap("Canvas/SettingsPopup/Container/Music");
+		Assert.Equal(GameSetup.EntryScene, Application.loadedLevelName);
+		AudioClip menu = Launch.One<SoundManager>().mx_amb_mainmenu;
+		Assert.Contains(UnityEngine.Object.FindObjectsOfType<AudioSource>(), a => a.clip == menu && a.isPlaying);
+		Assert.Equal(1, Pref(MUSICS_ON_OFF_KEY));
+		Launch.NoErrors();
+	}
 }
