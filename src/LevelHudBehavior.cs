@@ -313,6 +313,7 @@ public class LevelHudBehavior : MonoBehaviour {
         GlobalEventManager.RemoveListener<float>(GlobalEvent.POWER_CONTROL, HitPowered);
         GlobalEventManager.RemoveListener<Vector2>(GlobalEvent.SPIN_VECTOR_UPDATED, UpdateSpinVector);
         GlobalEventManager.RemoveListener(GlobalEvent.NOT_ENOUGH_POWER, UpdatePowerHint);
+        ResetHints();
     }
 
 }

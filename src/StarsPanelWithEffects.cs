@@ -49,7 +49,8 @@ public class StarsPanelWithEffects : StarsPanel
     //To be called from the animation event.
     public void FirstStarShown()
     {
-        DeacrtiveStars[0].gameObject.SetActive(false);
+        if(activeStarsNumber > 0)
+            DeacrtiveStars[0].gameObject.SetActive(false);
         // Scale is reset so the star ends at normal size wherever the animation left it.
         ActiveStars[0].transform.localScale = Vector3.one;
 

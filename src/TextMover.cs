@@ -55,6 +55,7 @@ public class TextMover : MonoBehaviour
 
     void OnDestroy() {
         GlobalEventManager.RemoveListener(GlobalEvent.UI_SCORING_STOPPED, new System.Action(ScoringStopped));
+        pooledText.Remove(this);
     }
 
     private void Setup(Vector3 position, string value) {
