@@ -27,7 +27,8 @@ public class BasePopup : MonoBehaviour {
 
 	void OnDestroy()
 	{
-		BasePopup.OpenedPopup = null;
+		if (BasePopup.OpenedPopup == this)
+			BasePopup.OpenedPopup = null;
 		this.DoExtraDestroy();
 	}
 

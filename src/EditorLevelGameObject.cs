@@ -240,7 +240,8 @@ public class EditorLevelGameObject : MonoBehaviour {
 	
 	public void loadState()
 	{
-		loadBalls(ballsState, sticksState, racksState);
+		if(ballsState != null)
+			loadBalls(ballsState, sticksState, racksState);
 	}
 
 	private JSONNode getBallJSON(Ball b)

@@ -108,8 +108,10 @@ public abstract partial class UIList<TCell> : MonoBehaviour where TCell : Compon
 	public void ClearAllCells()
 	{
 
-		// Both lists are emptied before the children are destroyed, so no list keeps a reference
-		// to a destroyed cell.
+		// Both lists are emptied before the children and the pooled cells, which sit outside the
+		// container, are destroyed, so no list keeps a reference to a destroyed cell.
+		foreach (TCell cell in pooledCells)
+			Destroy(cell.gameObject);
 		cells.Clear();
 		pooledCells.Clear();
 
