@@ -187,9 +187,17 @@ public class LevelAidsTests
 		Assert.Equal(3, PlayerPrefs.GetInt(GameProperties.IN_GAME_P3_ID, 3));
 		Play(3, data);
 		Click(Aids.IP3);
+		Click(Aids.IP2);
 		Assert.Equal(2, PlayerPrefs.GetInt(GameProperties.IN_GAME_P3_ID));
 		Play(3, data);
 		Assert.Equal("free", Count(Aids.IP3));
+		// Level 2's hints are kept under its id, though the records now hold more entries than that.
+		Play(2, data);
+		Click(Aids.IP3);
+		Click(Aids.IP2);
+		Play(2, data);
+		Assert.Equal("free", Count(Aids.IP3));
+		Assert.Equal("free", Count(Aids.IP2));
 		Launch.NoErrors();
 	}
 
