@@ -272,6 +272,8 @@ public class EditorLevelGameObject : MonoBehaviour {
 
 	public void saveLvl()
 	{
+		if(ballsState == null)
+			saveState();
 		JSONNode metaData = Level.Metadata;
 		metaData.Add("balls", ballsState);
 		if(sticksState != null)

@@ -94,6 +94,30 @@ public class ToolScenesTests
 	}
 
 	[Fact]
+	public void SaveRightAfterLoadKeepsTheLevelsTable()
+	{
+		Launch.Game(GameSetup.EditorScene, 1);
+		Type("Canvas/LevelInput", "18");
+		Tap("Canvas/Load");
+		string work = Path.Combine(Path.GetTempPath(), "billiards-editor-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(Path.Combine(work, "Assets/Resources/Configs"));
+		string cwd = Directory.GetCurrentDirectory();
+		try
+		{
+			Directory.SetCurrentDirectory(work);
+			Tap("Canvas/Save");
+		}
+		finally
+		{
+			Directory.SetCurrentDirectory(cwd);
+		}
+		JSONNode level = JSONNode.Parse(File.ReadAllText(Path.Combine(work, "Assets/Resources/Configs/LevelsMetadata.txt")))[18];
+		Directory.Delete(work, true);
+		Assert.Equal(new[] { 5, 1, 1 }, new[] { "balls", "sticks", "racks" }.Select(k => level[k].Count));
+		Launch.NoErrors();
+	}
+
+	[Fact]
 	public void LevelInputThatIsNoNumberFallsBackToLevelZeroWithAWarning()
 	{
 		Launch.Game(GameSetup.EditorScene, 1);
