@@ -33,8 +33,7 @@ namespace GameSparks.Core
 			{
 				case "RegistrationRequest":
 					if (FindByName(players, userName) != null) return new[] { "USERNAME", "TAKEN" };
-					myId = (players.Count + 1).ToString("x24");
-					players[myId] = new JsonObject { ["userName"] = userName, ["displayName"] = request.GetString("displayName"), ["password"] = request.GetString("password") };
+					myId = Add(players, new JsonObject { ["userName"] = userName, ["displayName"] = request.GetString("displayName"), ["password"] = request.GetString("password") });
 					break;
 				case "AuthenticationRequest":
 					myId = FindByName(players, userName);
@@ -43,10 +42,7 @@ namespace GameSparks.Core
 				case "FacebookConnectRequest":
 					string[] fbUser = Facebook.Unity.FB.TokenUser(request.GetString("accessToken"));
 					if (fbUser == null) return new[] { "accessToken", "NOTAUTHORIZED" };
-					myId = FindByName(players, "FB_" + fbUser[0]);
-					if (myId != null) break;
-					myId = (players.Count + 1).ToString("x24");
-					players[myId] = new JsonObject { ["userName"] = "FB_" + fbUser[0], ["displayName"] = fbUser[1] };
+					myId = FindByName(players, "FB_" + fbUser[0]) ?? Add(players, new JsonObject { ["userName"] = "FB_" + fbUser[0], ["displayName"] = fbUser[1] });
 					break;
 				case "AccountDetailsRequest":
 					break;
@@ -98,6 +94,14 @@ namespace GameSparks.Core
 		}
 
 		private static bool Same(string a, string b) { return string.Equals(a, b, StringComparison.OrdinalIgnoreCase); }
+
+		// A new player under the next id.
+		private static string Add(JsonObject players, JsonObject player)
+		{
+			string id = (players.Count + 1).ToString("x24");
+			players[id] = player;
+			return id;
+		}
 
 		private static string FindByName(JsonObject players, string userName)
 		{
