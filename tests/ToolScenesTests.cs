@@ -58,18 +58,11 @@ public class ToolScenesTests
 		Assert.Equal(new Vector3(-10, 0, -20), cue.position);
 		Assert.Equal(new Vector3(-30, 0, 50), GameObject.FindGameObjectWithTag("Ball").transform.position);
 
-		// The editor writes Assets/Resources/Configs/LevelsMetadata.txt under the working directory: a temp one here.
-		string work = Path.Combine(Path.GetTempPath(), "billiards-editor-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(Path.Combine(work, "Assets/Resources/Configs"));
-		string cwd = Directory.GetCurrentDirectory();
 		string gameData = Path.Combine(AppContext.BaseDirectory, "Assets/Resources/Configs/LevelsMetadata.txt");
 		string original = File.ReadAllText(gameData);
 		try
 		{
-			Directory.SetCurrentDirectory(work);
-			Launch.Tap("Canvas/Save");
-			Directory.SetCurrentDirectory(cwd);
-			string saved = File.ReadAllText(Path.Combine(work, "Assets/Resources/Configs/LevelsMetadata.txt"));
+			string saved = Save();
 			JSONArray levels = JSONNode.Parse(saved).AsArray;
 			Assert.Equal(60, levels.Count);
 			Assert.Equal(new[] { -0.5f, -0.3f, 0.9f, -30f, 50f }, new[] { "spinx", "spiny", "power" }
@@ -87,9 +80,7 @@ public class ToolScenesTests
 		}
 		finally
 		{
-			Directory.SetCurrentDirectory(cwd);
 			File.WriteAllText(gameData, original);
-			Directory.Delete(work, true);
 		}
 	}
 
@@ -99,20 +90,7 @@ public class ToolScenesTests
 		Launch.Game(GameSetup.EditorScene, 1);
 		Type("Canvas/LevelInput", "18");
 		Tap("Canvas/Load");
-		string work = Path.Combine(Path.GetTempPath(), "billiards-editor-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(Path.Combine(work, "Assets/Resources/Configs"));
-		string cwd = Directory.GetCurrentDirectory();
-		try
-		{
-			Directory.SetCurrentDirectory(work);
-			Tap("Canvas/Save");
-		}
-		finally
-		{
-			Directory.SetCurrentDirectory(cwd);
-		}
-		JSONNode level = JSONNode.Parse(File.ReadAllText(Path.Combine(work, "Assets/Resources/Configs/LevelsMetadata.txt")))[18];
-		Directory.Delete(work, true);
+		JSONNode level = JSONNode.Parse(Save())[18];
 		Assert.Equal(new[] { 5, 1, 1 }, new[] { "balls", "sticks", "racks" }.Select(k => level[k].Count));
 		Launch.NoErrors();
 	}
@@ -225,6 +203,25 @@ public class ToolScenesTests
 	static void Tap(string path)
 	{
 		Engine.Step(() => Launch.Tap(path));
+	}
+
+	// Taps Save and returns what the editor wrote: Assets/Resources/Configs/LevelsMetadata.txt under the working directory, a temp one here.
+	static string Save()
+	{
+		string work = Path.Combine(Path.GetTempPath(), "billiards-editor-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(Path.Combine(work, "Assets/Resources/Configs"));
+		string cwd = Directory.GetCurrentDirectory();
+		try
+		{
+			Directory.SetCurrentDirectory(work);
+			Launch.Tap("Canvas/Save");
+			return File.ReadAllText(Path.Combine(work, "Assets/Resources/Configs/LevelsMetadata.txt"));
+		}
+		finally
+		{
+			Directory.SetCurrentDirectory(cwd);
+			Directory.Delete(work, true);
+		}
 	}
 
 	// Types the number of cells and taps the create button.
