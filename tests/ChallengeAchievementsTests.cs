@@ -1,4 +1,4 @@
-// Jobs 17-19: the two-player challenge (Google Play, Game Center), achievements and leaderboard, analytics.
+// The two-player challenge (Google Play, Game Center), achievements and leaderboard, analytics.
 using System;
 using System.Collections.Generic;
 using System.IO;

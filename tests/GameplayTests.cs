@@ -1,4 +1,4 @@
-// Jobs 2-5: aim and shoot, pocketing and score, winning and losing a level; then the rules they rest on.
+// Aim and shoot, pocketing and score, winning and losing a level; then the rules they rest on.
 using System.Collections.Generic;
 using System.Linq;
 using SimpleJSON;

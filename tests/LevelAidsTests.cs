@@ -1,4 +1,4 @@
-// Jobs 6-8 and 22-24: in-level power-ups, tutorial hints, spin panel, sound and effects, error popup, loading screens.
+// In-level power-ups, tutorial hints, spin panel, sound and effects, error popup, loading screens.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

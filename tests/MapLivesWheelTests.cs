@@ -1,4 +1,4 @@
-// Jobs 9 to 11: map and packages, lives (chalks), wheel of fortune; timers run on the device clock (DateTime.Now).
+// Map and packages, lives (chalks), wheel of fortune; timers run on the device clock (DateTime.Now).
 using System;
 using System.Globalization;
 using System.Linq;
@@ -179,7 +179,7 @@ public class MapLivesWheelTests
 		}
 	}
 
-	// Job 23: the error popup, here after the last level.
+	// The error popup, here after the last level.
 	[Fact]
 	public void AfterTheLastLevelNextShowsTheNoMoreLevelsError()
 	{

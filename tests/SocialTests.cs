@@ -1,4 +1,4 @@
-// Jobs 14 to 16: Facebook login and progress sync, friends' scores, social requests; devices share one server folder.
+// Facebook login and progress sync, friends' scores, social requests; devices share one server folder.
 using System;
 using System.Collections.Generic;
 using System.IO;

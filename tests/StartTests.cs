@@ -1,4 +1,4 @@
-// Job 1: the start.
+// The start.
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;

@@ -1,4 +1,4 @@
-// Jobs 12, 13, 20, 21: purchases, ads, local notifications, settings/pause/credits/back key; then their rules.
+// Purchases, ads, local notifications, settings/pause/credits/back key; then their rules.
 using System;
 using System.IO;
 using System.Linq;

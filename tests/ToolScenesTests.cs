@@ -1,4 +1,4 @@
-// Jobs 25-27: the level editor, the physics test scene and the scroll list test.
+// The level editor, the physics test scene and the scroll list test.
 using System;
 using System.IO;
 using System.Linq;
