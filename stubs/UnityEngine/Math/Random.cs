@@ -21,7 +21,7 @@ namespace UnityEngine
 
 		public static int seed
 		{
-			get { System.Random r = Rng; return currentSeed; }
+			get { _ = Rng; return currentSeed; }
 			set { currentSeed = value; rng = new System.Random(value); }
 		}
 
