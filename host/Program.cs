@@ -29,7 +29,7 @@ public static class Program
 		new Thread(() => { string line; while ((line = Console.ReadLine()) != null) commands.Enqueue(line); }) { IsBackground = true }.Start();
 		Application.LoadLevel(scene);
 		string shown = null;
-		for (int frame = 0; frame < Mathf.RoundToInt(seconds / 0.02f) && !Engine.QuitRequested; frame++)
+		for (int frame = 0; frame < Mathf.RoundToInt(seconds / Time.deltaTime) && !Engine.QuitRequested; frame++)
 		{
 			if (shown != Application.loadedLevelName)
 			{
@@ -67,7 +67,7 @@ public static class Program
 		try
 		{
 			if (a[0] == "wait")
-				waitFrames = Mathf.RoundToInt(Number(a[1]) / 0.02f);
+				waitFrames = Mathf.RoundToInt(Number(a[1]) / Time.deltaTime);
 			else if (a[0] == "mouse" && a.Length > 3)
 				Input.SetMouse(new Vector3(Number(a[1]), Number(a[2])), a[3] == "down", a[3] == "up");
 			else if (a[0] == "mouse")
