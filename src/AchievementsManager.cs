@@ -115,15 +115,15 @@ public class AchievementsManager : MonoBehaviour {
 		if (ball.BallNumber == 0) {
 			if (hasFell) {
 				SGameCenterManager.Instance.SubmitAchievement (GetAchievement (AchievementEnum.CUE_LOVER));
-			} else if ((collisionsQuality & 1) == 0) {
+			} else if ((collisionsQuality & Ball.BALL_COLLISION_FLAG) == 0) {
 				SGameCenterManager.Instance.SubmitAchievement (GetAchievement (AchievementEnum.WONDERING_CUE));
 			}
 		} else {
 			if (hasFell) {
 
-				if ((collisionsQuality & 4) != 0) {
+				if ((collisionsQuality & Ball.CUE_RAIL_COLLISION_FLAG) != 0) {
 					SGameCenterManager.Instance.SubmitAchievement (GetAchievement (AchievementEnum.KICKER));
-				} else if ((collisionsQuality & 2) != 0) {
+				} else if ((collisionsQuality & Ball.RAIL_COLLISION_FLAG) != 0) {
 					SGameCenterManager.Instance.SubmitAchievement (GetAchievement (AchievementEnum.BANKER));
 				} else {
 					SGameCenterManager.Instance.SubmitAchievement (GetAchievement (AchievementEnum.BEGINNER));

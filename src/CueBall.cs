@@ -232,16 +232,16 @@ public class CueBall : Ball {
 	}
 
 	private void OnPlayingStatusChanged(int status) {
-		if (status == 0) {
+		if (status == LevelGameObject.PLAYING_STATUS_WAITING_PLAYER) {
 			VectorLine.canvas.gameObject.SetActive (true);
 			DrawHelperLines ();
 		}
 
-		interactionAllowed = status <= 0;
+		interactionAllowed = status <= LevelGameObject.PLAYING_STATUS_WAITING_PLAYER;
 	}
 
 	private void OnHelpStatusChanged(int status) {
-		interactionAllowed = status == 1;
+		interactionAllowed = status == LevelHudBehavior.HELP_STATUS_SET_DIRECTION;
 	}
 
 	private void HitPowered(float powerPercent) {

@@ -56,7 +56,7 @@ public class FXManager : MonoBehaviour
 
     private void OnLevelStatusChanged(int status)
     {
-        if (status == 3)
+        if (status == LevelGameObject.PLAYING_STATUS_WON)
         {
             if (winPool == null)
             {
