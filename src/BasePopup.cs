@@ -15,7 +15,7 @@ public class BasePopup : MonoBehaviour {
 	void Awake()
 	{
 		this.height = this.GetComponent<RectTransform>().rect.height;
-		this.containerTransform = this.transform.FindChild("Container").GetComponent<RectTransform>() as RectTransform;
+		this.containerTransform = this.transform.FindChild("Container").GetComponent<RectTransform>();
 		this.anim = this.gameObject.AddComponent<Animator>();
         if (animController == null)
         {

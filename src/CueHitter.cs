@@ -58,7 +58,6 @@ public class CueHitter : MonoBehaviour {
             float spinMag = spin.magnitude;
             print ("Spin Vector " + spin + "  mag:" + spinMag);
             float angularV = spinMag * MAX_AV;
-            float V = power;
                      
             Vector3 angularV2 = Vector3.zero;  
             // Side spin turns about world up, with its sign flipped from the sx slider.
@@ -79,7 +78,7 @@ public class CueHitter : MonoBehaviour {
             print ("Global angularVelocity " + rb.angularVelocity);
             ticks = 0;
             st = Time.time;
-            rb.velocity = direction * V;
+            rb.velocity = direction * power;
             capture = true;
             // Child 0 stays hidden until FixedUpdate sees the ball stop.
             transform.GetChild (0).gameObject.SetActive (false);

@@ -118,7 +118,7 @@ public class EditorLevelGameObject : MonoBehaviour {
 				newBall = cue.gameObject;
 			else
 			{
-				newBall = Instantiate(ballPrefab) as GameObject;
+				newBall = Instantiate(ballPrefab);
 				newBall.GetComponent<Renderer>().material = Resources.Load("Materials/CoreGame/Ball" + num) as Material;
 			}
 			newBall.GetComponent<Ball>().BallNumber = num;
@@ -136,7 +136,7 @@ public class EditorLevelGameObject : MonoBehaviour {
 				float x = stick["x"].AsFloat;
 				float z = stick["z"].AsFloat;
 				float rot = stick["rot"].AsFloat;
-				GameObject newStick = Instantiate(stickPrefab) as GameObject;
+				GameObject newStick = Instantiate(stickPrefab);
 				newStick.transform.position = new Vector3(x, 0, z);
 				newStick.transform.eulerAngles = new Vector3(newStick.transform.eulerAngles.x, rot, newStick.transform.eulerAngles.z);
 			}
@@ -152,7 +152,7 @@ public class EditorLevelGameObject : MonoBehaviour {
 				float x = rack["x"].AsFloat;
 				float z = rack["z"].AsFloat;
 				float rot = rack["rot"].AsFloat;
-				GameObject newRack = Instantiate(rackPrefab) as GameObject;
+				GameObject newRack = Instantiate(rackPrefab);
 				newRack.transform.position = new Vector3(x, 0, z);
 				newRack.transform.eulerAngles = new Vector3(newRack.transform.eulerAngles.x, rot, newRack.transform.eulerAngles.z);
 			}

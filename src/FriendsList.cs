@@ -61,7 +61,7 @@ public class FriendsList : UIList<FriendListCell> {
 		else{
 			// A new cell gets the same parenting and transform reset that PopPooledCell applies to
 			// a pooled one.
-			cell = GameObject.Instantiate(cellPrefab) as FriendListCell;
+			cell = GameObject.Instantiate(cellPrefab);
 			this.cells.Add(cell);
 			cell.transform.SetParent(container, false);
 			cell.transform.localScale = Vector3.one;

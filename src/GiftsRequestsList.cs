@@ -145,7 +145,7 @@ public class GiftsRequestsList : UIList<GiftRequestCell> {
 			cell = PopPooledCell();
 		}
 		else{
-			cell = GameObject.Instantiate(cellPrefab) as GiftRequestCell;
+			cell = GameObject.Instantiate(cellPrefab);
             // Added only when a cell is created; pooled cells already have it, so reuse never adds
             // it a second time.
             cell.button.onClick.AddListener(() =>
