@@ -15,7 +15,7 @@ public class ChallangeManager
     private List<ChallangePlayerEntry> contenders = new List<ChallangePlayerEntry>();
     
     public void AddContender(string playerId, string playerName, int score){
-        ChallangePlayerEntry contender = GetContenderFromName(playerId);
+        ChallangePlayerEntry contender = GetContenderById(playerId);
         if (contender == null)
         {
             contender = new ChallangePlayerEntry();
@@ -31,7 +31,7 @@ public class ChallangeManager
     }
     public int GetPlayerScore(string playerId)
     {
-        ChallangePlayerEntry contender = GetContenderFromName(playerId);
+        ChallangePlayerEntry contender = GetContenderById(playerId);
         if (contender != null)
         {
             return contender.userScore;
@@ -39,7 +39,7 @@ public class ChallangeManager
         return 0;
     }
 
-    private ChallangePlayerEntry GetContenderFromName(string playerId)
+    private ChallangePlayerEntry GetContenderById(string playerId)
     {
         for (int i = 0; i < contenders.Count; i++)
         {

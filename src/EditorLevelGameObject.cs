@@ -69,8 +69,8 @@ public class EditorLevelGameObject : MonoBehaviour {
 	{
 		LevelsPackage = packages[pkgNum];
 		print("Package " + LevelsPackage.Levels.Count);
-		int num = pkgNum * 15 + lvlNum;
-		Level = LevelsPackage.GetLevelFromId(num);
+		int levelId = pkgNum * 15 + lvlNum;
+		Level = LevelsPackage.GetLevelFromId(levelId);
 		print("Level " + Level);
 		JSONNode lvlMD = Level.Metadata ;
 		print("Level MD" + lvlMD.ToString());

@@ -114,7 +114,7 @@ public class FriendsList : UIList<FriendListCell> {
 		zoomOnToScrollableItem.UpdateBounds();
 	}
 
-    IEnumerator insureItems(FriendListCell cell)
+    IEnumerator ShowCellAtLeftBound(FriendListCell cell)
     {
         // Positions are read 0.1 seconds after the click rather than in the same frame.
         yield return new WaitForSeconds(0.1f);
@@ -129,7 +129,7 @@ public class FriendsList : UIList<FriendListCell> {
         FriendListCell cell = GetHighScoreCell();
         if (cell != null)
         {
-            StartCoroutine(insureItems(cell));
+            StartCoroutine(ShowCellAtLeftBound(cell));
         }
     }
 
@@ -138,7 +138,7 @@ public class FriendsList : UIList<FriendListCell> {
         FriendListCell cell = GetLoggedInUserCell();
         if (cell != null)
         {
-            StartCoroutine(insureItems(cell));
+            StartCoroutine(ShowCellAtLeftBound(cell));
         }
     }
 }

@@ -167,11 +167,11 @@ public class GiftsRequestsList : UIList<GiftRequestCell> {
     /// <summary>
     /// Returns the cell whose Request.ID equals the argument, or null.
     /// </summary>
-    private GiftRequestCell GetCellWithRequest(string ObjectID)
+    private GiftRequestCell GetCellWithRequest(string requestId)
     {
         for (int i = 0; i < cells.Count; i++)
         {
-			if (cells[i].Request.ID == ObjectID)
+			if (cells[i].Request.ID == requestId)
             {
                 return cells[i];
             } 
