@@ -55,7 +55,7 @@ public class SPersistanceManager {
 				instance = new SPersistanceManager();
 			}
 
-			return instance as SPersistanceManager;
+			return instance;
 		}
 	}
 	
@@ -95,8 +95,7 @@ public class SPersistanceManager {
 
     public void Persist(string key, JSONNode value)
     {
-        string stringValue =  value.SaveToCompressedBase64();
-        PlayerPrefs.SetString(key, stringValue);
+        PlayerPrefs.SetString(key, value.SaveToCompressedBase64());
     }
 
     /// <summary>
@@ -147,8 +146,7 @@ public class SPersistanceManager {
         }
         else
         {
-            SimpleJSON.JSONNode node = SimpleJSON.JSONNode.LoadFromCompressedBase64(data);
-            return node;
+            return SimpleJSON.JSONNode.LoadFromCompressedBase64(data);
         }
         
     }

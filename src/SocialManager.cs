@@ -711,7 +711,7 @@ public class SocialUser
 	/// <summary>
 	/// Text before the first space, or the whole name when there is none.
 	/// </summary>
-	public string FirstName{get{string[] split = Name.Split(' '); return split[0];}}
+	public string FirstName{get{return Name.Split(' ')[0];}}
 	public string Email {get; set;}
 	public int LatestLevelId{get; private set;}
 	public string ExtraId {get; set;}
@@ -755,8 +755,7 @@ public class SocialUser
 	/// </summary>
 	public void PraseLevel(string levelName, Dictionary<string, object> itemData)
 	{
-		string temp = levelName.Substring(levelName.IndexOf('_') + 1);
-		int levelNumber = System.Convert.ToInt32(temp);
+		int levelNumber = System.Convert.ToInt32(levelName.Substring(levelName.IndexOf('_') + 1));
 		if(levelNumber > LatestLevelId)
 		{
 			LatestLevelId = levelNumber;

@@ -50,11 +50,11 @@ public class TextMover : MonoBehaviour
     void Awake() {
         rectTransformation = this.GetComponent<RectTransform>();
         text = this.GetComponent<Text>();
-        GlobalEventManager.AddListener(GlobalEvent.UI_SCORING_STOPPED, new System.Action(ScoringStopped));
+        GlobalEventManager.AddListener(GlobalEvent.UI_SCORING_STOPPED, ScoringStopped);
     }
 
     void OnDestroy() {
-        GlobalEventManager.RemoveListener(GlobalEvent.UI_SCORING_STOPPED, new System.Action(ScoringStopped));
+        GlobalEventManager.RemoveListener(GlobalEvent.UI_SCORING_STOPPED, ScoringStopped);
         pooledText.Remove(this);
     }
 

@@ -14,7 +14,7 @@ public class TieChallange : BasePopup {
 	protected override void InstallContents()
 	{
 		Transform contenentsTran = transform.FindChild("Container");
-        this.scoreText = contenentsTran.FindChild("ScoreValueLabel").GetComponent<Text>() as Text;
+        this.scoreText = contenentsTran.FindChild("ScoreValueLabel").GetComponent<Text>();
 	}
 
 	public override void DoExtraDestroy()
