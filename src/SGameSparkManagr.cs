@@ -51,8 +51,8 @@ public class SGameSparkManagr {
 	public void QueryPlayerFromSocial(string displayName, SocialUser socialUser) {
 		LogEventRequest_findPlayer findPlayerRequest = new LogEventRequest_findPlayer();
 		findPlayerRequest.Set_displayName (displayName);
-		findPlayerRequest.Send (delegate (LogEventResponse friendsRequest) {
-			List<object> data = friendsRequest.ScriptData == null ? null : friendsRequest.ScriptData.GetObjectList("player");
+		findPlayerRequest.Send (delegate (LogEventResponse response) {
+			List<object> data = response.ScriptData == null ? null : response.ScriptData.GetObjectList("player");
 			if (data == null) {
 				return;
 			}

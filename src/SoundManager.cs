@@ -166,7 +166,7 @@ public class SoundManager : MonoBehaviour {
     /// rand.Next(0, 3) yields 0, 1 or 2, so the result is always a valid index into a three-clip
     /// list.
     /// </summary>
-    private int GetRandome123() {
+    private int GetRandomIndex() {
         int res = rand.Next(0, 3);
 
         if (res > 2) {
@@ -222,7 +222,7 @@ public class SoundManager : MonoBehaviour {
             return;
         }
 
-        PlayEffectSound(toUse[GetRandome123()], ball.transform);
+        PlayEffectSound(toUse[GetRandomIndex()], ball.transform);
     }
 
     private void HandleBallsCollisions(float force, Ball ball, ContactPoint contactPoint) {
@@ -236,7 +236,7 @@ public class SoundManager : MonoBehaviour {
         }
 
         if (toUse != null) {
-            PlayEffectSound(toUse[GetRandome123()], ball.transform);
+            PlayEffectSound(toUse[GetRandomIndex()], ball.transform);
         }
     }
 
@@ -245,7 +245,7 @@ public class SoundManager : MonoBehaviour {
         // does not change this sound.
         List<AudioClip> from = GetBallsThreasholdList(velocity);
         if (from != null) {
-            PlayEffectSound(from[GetRandome123()], targetTransform);
+            PlayEffectSound(from[GetRandomIndex()], targetTransform);
         }
     }
 
@@ -285,9 +285,9 @@ public class SoundManager : MonoBehaviour {
     private void HandleBallFell(Ball ball, Vector3 location, Transform hole) {
         // The scored sound plays for every pocketed ball. Fireworks play only for balls other than
         // number 0.
-        PlayEffectSound(sx_ball_scores[GetRandome123()], null);
+        PlayEffectSound(sx_ball_scores[GetRandomIndex()], null);
         if (ball.BallNumber != 0) {
-            PlayEffectSound(sx_ball_fireworks[GetRandome123()], null);
+            PlayEffectSound(sx_ball_fireworks[GetRandomIndex()], null);
         }
     }
 

@@ -13,8 +13,8 @@ public class TieChallange : BasePopup {
 
 	protected override void InstallContents()
 	{
-		Transform contenentsTran = transform.FindChild("Container");
-        this.scoreText = contenentsTran.FindChild("ScoreValueLabel").GetComponent<Text>();
+		Transform container = transform.FindChild("Container");
+        this.scoreText = container.FindChild("ScoreValueLabel").GetComponent<Text>();
 	}
 
 	public override void DoExtraDestroy()

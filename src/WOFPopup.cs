@@ -19,7 +19,7 @@ public class WOFPopup : BasePopup
     private Button spinButton;
 
 	private int currentNumberOfSpins;	// current number of spins - received from spin manager and updated with global events
-	private DateTime? time = null;		// The current time
+	private DateTime? nextSpinTime = null;		// When the next free spin comes
 
     private SystemPrize prize;                     // The structure of the received prize - with index, name and prize type
     private float animDuration;         // rotation duration
@@ -58,7 +58,7 @@ public class WOFPopup : BasePopup
             return;
         }
 
-        if (time != null)
+        if (nextSpinTime != null)
         {
             InvokeRepeating("UpdateTimerText", 0.0f, 0.5f);
         }
@@ -99,9 +99,9 @@ public class WOFPopup : BasePopup
         currentNumberOfSpins = count;
         spinsLeft.text = count.ToString();
         CancelInvoke("UpdateTimerText");
-        time = nextTime;
+        nextSpinTime = nextTime;
 
-        if (time == null)
+        if (nextSpinTime == null)
         {
             timerText.gameObject.SetActive(false);
         }
@@ -121,9 +121,9 @@ public class WOFPopup : BasePopup
     // Updates timer text
     private void UpdateTimerText()
     {
-        if (time != null)
+        if (nextSpinTime != null)
         {
-            TimeSpan dateTimeDifference = time.Value - DateTime.Now;
+            TimeSpan dateTimeDifference = nextSpinTime.Value - DateTime.Now;
             if (dateTimeDifference.Ticks <= 0)
             {
                 timerText.text = "00:00:00";

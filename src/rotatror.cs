@@ -18,11 +18,11 @@ public class rotatror : MonoBehaviour {
         // The slider value is read as yaw in degrees about world up.
         float angle = slidr.GetComponent<Slider>().value;
         
-        Quaternion orot = Quaternion.identity;
-        orot.eulerAngles = Vector3.up * angle;
+        Quaternion rotation = Quaternion.identity;
+        rotation.eulerAngles = Vector3.up * angle;
 
         // The whole rotation is replaced, so any tilt or earlier turn is discarded.
-        transform.rotation = orot;
+        transform.rotation = rotation;
 
     }
 }
