@@ -472,7 +472,7 @@ public class SoundManager : MonoBehaviour {
     }
 
     private void OnLevelStatusChanged(int status) {
-        if (status == 3) {
+        if (status == LevelGameObject.PLAYING_STATUS_WON) {
             PlayEffectSound(sx_win_fireworks_01, null);
         }
     }

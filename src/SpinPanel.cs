@@ -119,7 +119,7 @@ public class SpinPanel : BasePopup {
 
         // In help status 3 the panel stays open and nothing is broadcast until the chosen spin is
         // close to the suggestion.
-        if (helpStatus == 3) {
+        if (helpStatus == LevelHudBehavior.HELP_STATUS_SET_SPIN) {
             if (!CueBall.AreSpinVectorsClose(spinVector, spinHelp))
                 return;
         } 
