@@ -44,9 +44,9 @@ public class Initializer : MonoBehaviour
 	private IEnumerator Initialize()
 	{
 		GameObject soundManagerPrefab = Resources.Load("Prefabs/Managers/SoundManager") as GameObject;
-		(Instantiate(soundManagerPrefab) as GameObject).transform.parent = transform;
+		Instantiate(soundManagerPrefab).transform.parent = transform;
 		GameObject fxManagerPrefab = Resources.Load("Prefabs/Managers/FXManager") as GameObject;
-		(Instantiate(fxManagerPrefab) as GameObject).transform.parent = transform;
+		Instantiate(fxManagerPrefab).transform.parent = transform;
 		
 		gameObject.AddComponent<AttributionManager>();
 		

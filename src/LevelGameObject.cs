@@ -69,11 +69,11 @@ public class LevelGameObject : MonoBehaviour
 
             if (number == 0)
             {
-                ballObject = (GameObject)Instantiate(cuePrefab);
+                ballObject = Instantiate(cuePrefab);
                 cueBall = ballObject.GetComponent<CueBall>();
             } else
             {
-                ballObject = (GameObject)Instantiate(ballPrefab);
+                ballObject = Instantiate(ballPrefab);
                 ballObject.GetComponent<Renderer>().material = Resources.Load("Materials/CoreGame/Ball" + number) as Material;
             }
 
@@ -95,7 +95,7 @@ public class LevelGameObject : MonoBehaviour
                 float z = stick["z"].AsFloat;
                 float rotation = stick["rot"].AsFloat;
 
-                GameObject stickObject = (GameObject)Instantiate(stickPrefab);
+                GameObject stickObject = Instantiate(stickPrefab);
                 stickObject.transform.position = new Vector3(x, 0, z);
                 stickObject.transform.eulerAngles = new Vector3(stickObject.transform.eulerAngles.x, rotation, stickObject.transform.eulerAngles.z);
             }
@@ -113,7 +113,7 @@ public class LevelGameObject : MonoBehaviour
                 float z = rack["z"].AsFloat;
                 float rotation = rack["rot"].AsFloat;
 
-                GameObject rackObject = (GameObject)Instantiate(rackPrefab);
+                GameObject rackObject = Instantiate(rackPrefab);
                 rackObject.transform.position = new Vector3(x, 0, z);
                 rackObject.transform.eulerAngles = new Vector3(rackObject.transform.eulerAngles.x, rotation, rackObject.transform.eulerAngles.z);
 

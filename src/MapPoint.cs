@@ -21,14 +21,14 @@ public class MapPoint : MonoBehaviour {
 
 	void Awake()
 	{
-		this.friendsContainer = transform.FindChild("UsersContainer").GetComponent<MapUsersContainer>() as MapUsersContainer;
+		this.friendsContainer = transform.FindChild("UsersContainer").GetComponent<MapUsersContainer>();
 		this.enabledState = transform.FindChild("EnabledState");
 		this.disabledState = transform.FindChild("DisabledState");
-		this.enabledImage = this.enabledState.FindChild("Button").GetComponent<Image> () as Image;
-		this.levelNumber = transform.FindChild("LevelNumber").GetComponent<Text> () as Text;
+		this.enabledImage = this.enabledState.FindChild("Button").GetComponent<Image> ();
+		this.levelNumber = transform.FindChild("LevelNumber").GetComponent<Text> ();
 		this.currentLevelIndicator = enabledState.FindChild ("CurrentLevelIndicator");
         Transform starsTransform = enabledState.FindChild("StarsPanel");
-        this.starsPanel = starsTransform.GetComponent<StarsPanel>() as StarsPanel;
+        this.starsPanel = starsTransform.GetComponent<StarsPanel>();
 
 
         if (levelSprites == null)

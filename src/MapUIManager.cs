@@ -16,8 +16,8 @@ public class MapUIManager : MonoBehaviour {
 		GameObject wofButtonObject = this.transform.FindChild("WOFButton").gameObject;
 		this.adsButtonTransform = this.transform.FindChild("RemoveAdsButton");
 
-        this.giftsButtonText = giftsButtonObject.transform.GetChild(0).GetComponent<Text>() as Text;
-		this.wofText = wofButtonObject.transform.GetChild(0).GetComponent<Text>() as Text;
+        this.giftsButtonText = giftsButtonObject.transform.GetChild(0).GetComponent<Text>();
+		this.wofText = wofButtonObject.transform.GetChild(0).GetComponent<Text>();
 		
 		
 		this.OnGiftsCount(0);

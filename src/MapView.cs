@@ -32,7 +32,7 @@ public class MapView : MonoBehaviour
 		this.bridgeItemPrefab = Resources.Load("Prefabs/GUI/MapBridge") as GameObject;
 		this.mapImageContainer = transform.FindChild ("MapContainer");
 
-		this.scrollRectEnsureVisible = this.gameObject.GetComponent<ScrollRectEnsureVisible>() as ScrollRectEnsureVisible;
+		this.scrollRectEnsureVisible = this.gameObject.GetComponent<ScrollRectEnsureVisible>();
 		this.scrollRectEnsureVisible.clampValues = true;
 	}
 
@@ -70,7 +70,7 @@ public class MapView : MonoBehaviour
 
 			foreach (LevelEntity level in levels)
 			{
-				GameObject itemObject = (GameObject) GameObject.Instantiate(this.mapItemButtonPrefab);
+				GameObject itemObject = GameObject.Instantiate(this.mapItemButtonPrefab);
 				MapPoint item = itemObject.GetComponent<MapPoint>();
 				item.PackageIn = package;
 				item.LevelToPlay = level;
@@ -94,7 +94,7 @@ public class MapView : MonoBehaviour
 			}
 
 			// bridge point
-			GameObject bridgeItemObject = (GameObject)GameObject.Instantiate(this.bridgeItemPrefab);
+			GameObject bridgeItemObject = GameObject.Instantiate(this.bridgeItemPrefab);
 			BridgePoint bridgeItem = bridgeItemObject.GetComponent<BridgePoint>();
 			bridgeItem.Package = package;
 			bridgeItem.previousPackage = prevPackage;
