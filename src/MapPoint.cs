@@ -27,8 +27,7 @@ public class MapPoint : MonoBehaviour {
 		this.enabledImage = this.enabledState.FindChild("Button").GetComponent<Image> ();
 		this.levelNumber = transform.FindChild("LevelNumber").GetComponent<Text> ();
 		this.currentLevelIndicator = enabledState.FindChild ("CurrentLevelIndicator");
-        Transform starsTransform = enabledState.FindChild("StarsPanel");
-        this.starsPanel = starsTransform.GetComponent<StarsPanel>();
+        this.starsPanel = enabledState.FindChild("StarsPanel").GetComponent<StarsPanel>();
 
 
         if (levelSprites == null)

@@ -47,8 +47,7 @@ public class Package
 
         foreach (JSONNode level in levels.Children)
         {
-            LevelEntity l = new LevelEntity(level, metadata, Id, Levels.Count);
-            Levels.Add(l);
+            Levels.Add(new LevelEntity(level, metadata, Id, Levels.Count));
         }
     }
 
