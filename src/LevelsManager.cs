@@ -153,7 +153,7 @@ public class LevelsManager : MonoBehaviour {
     {
 		jsonData = new JSONClass();
 		
-		int secondsLeft = SocialGlobalData.Player.LevelData.Count;
+		int socialLevelsLeft = SocialGlobalData.Player.LevelData.Count;
 
 		foreach (Package package in packages)
         {
@@ -166,7 +166,7 @@ public class LevelsManager : MonoBehaviour {
 				level.Reset();
 				if (SocialGlobalData.Player.LevelData.ContainsKey(level.Id))
 				{
-					--secondsLeft;
+					--socialLevelsLeft;
 					
 					int score = SocialGlobalData.Player.LevelData[level.Id];
 
@@ -181,7 +181,7 @@ public class LevelsManager : MonoBehaviour {
 					
 					changed = true;
 				}else
-				if(secondsLeft > 0)
+				if(socialLevelsLeft > 0)
 				{
 					level.Status = true;
 					level.Score = level.Target1Star;
@@ -211,7 +211,7 @@ public class LevelsManager : MonoBehaviour {
 	
 	private void SyncHigherValues(){
 		jsonData = new JSONClass();
-		int secondsLeft = SocialGlobalData.Player.LevelData.Count;
+		int socialLevelsLeft = SocialGlobalData.Player.LevelData.Count;
 		foreach (Package package in packages)
         {
 			bool changed = false;
@@ -220,7 +220,7 @@ public class LevelsManager : MonoBehaviour {
 			{
 				if (SocialGlobalData.Player.LevelData.ContainsKey(level.Id))
 				{
-					--secondsLeft;
+					--socialLevelsLeft;
 					int score = SocialGlobalData.Player.LevelData[level.Id];
 
 					if (score > level.Score)
@@ -244,7 +244,7 @@ public class LevelsManager : MonoBehaviour {
 					SocialGlobalData.Player.AddLevelData(level.Id, level.Score);
 					changed = true;
 				}else
-				if(secondsLeft > 0){
+				if(socialLevelsLeft > 0){
 					level.Status = true;
 					level.Score = level.Target1Star;
 					package.ApplyLevelChanges(level);
@@ -305,25 +305,25 @@ public class LevelsManager : MonoBehaviour {
 		string levelsFileContent = FileReader.ReadFile(LEVELS_METADATA_FILE_NAME);
         JSONArray levels_md = JSONNode.Parse(levelsFileContent).AsArray;
 
-        bool flag = true;
+        bool unlocked = true;
 
         foreach (JSONNode package_md in packages_md.Children)
         {
 			Package package = new Package(package_md, levels_md);
 			package.Update(jsonData[package.Id.ToString()]);
 
-            flag = flag && (package.Unlocked || !package.NeedsKeys());
-            if (flag)
+            unlocked = unlocked && (package.Unlocked || !package.NeedsKeys());
+            if (unlocked)
             {
                 currentPackage = package;
 				jsonData[package.Id.ToString()] = package.JsonData;
             }
 
-           package.Unlocked = flag;
+           package.Unlocked = unlocked;
 
             packages.Add(package);
 
-            flag = flag && package.IsFinished();
+            unlocked = unlocked && package.IsFinished();
         }
 	}
 
