@@ -86,7 +86,7 @@ public class LevelHudBehavior : MonoBehaviour {
 
     public void PauseClicked()
     {
-        if (playingStatus <= 1)
+        if (playingStatus <= LevelGameObject.PLAYING_STATUS_BALLS_MOVING)
         {
             GlobalEventManager.Broadcast(GlobalEvent.UI_PAUSE);
         }
@@ -94,7 +94,7 @@ public class LevelHudBehavior : MonoBehaviour {
 
     public void SpinButtonClicked()
     {
-        if (playingStatus <= 0)
+        if (playingStatus <= LevelGameObject.PLAYING_STATUS_WAITING_PLAYER)
         {
             GlobalEventManager.Broadcast(GlobalEvent.UI_SHOW_SPIN_PANEL);
         }
@@ -132,7 +132,7 @@ public class LevelHudBehavior : MonoBehaviour {
 
     private void BroadcastHelpStatus()
     {
-        GlobalEventManager.Broadcast<int>(GlobalEvent.HELP_STATUS_CHANGED, 0);
+        GlobalEventManager.Broadcast<int>(GlobalEvent.HELP_STATUS_CHANGED, LevelHudBehavior.HELP_STATUS_POWERUP);
     }
 
     private void OnApplyHitsScore(int remainingHits)

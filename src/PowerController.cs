@@ -68,7 +68,7 @@ public class PowerController : MonoBehaviour {
         if (dist > minDrag) {
             float powerPercent = dist / maxDrag;
 
-            if (helpStatus != 2 || CueBall.ArePowersClose(powerPercent, neededPower))
+            if (helpStatus != LevelHudBehavior.HELP_STATUS_SHOOT || CueBall.ArePowersClose(powerPercent, neededPower))
 			    GlobalEventManager.Broadcast<float>(GlobalEvent.POWER_CONTROL, powerPercent);
             else 
                 GlobalEventManager.Broadcast(GlobalEvent.NOT_ENOUGH_POWER);
@@ -79,14 +79,14 @@ public class PowerController : MonoBehaviour {
     }
 
     private void OnPlayingStatusChanged(int status) {
-		interactionAllowed = status <= 0;
+		interactionAllowed = status <= LevelGameObject.PLAYING_STATUS_WAITING_PLAYER;
 		helpStatus = -1;
 	}
 
 	// set the interaction allowed depending on the help status
 	private void OnHelpStatusChanged(int status) {
 		// if help in progress, then controlling is enabled
-		interactionAllowed = status == 2;
+		interactionAllowed = status == LevelHudBehavior.HELP_STATUS_SHOOT;
 		helpStatus = status;
 	}
 
