@@ -319,9 +319,9 @@ public class IOSGameCenterManager : AbstractGameCenterManager
 	}
 	
 	private void SendDataToIOSPlayCenter(LevelEntity level, bool done, int actualScore) {
-		string levelNumberString = GetPlayerName() + "_" + actualScore.ToString () + string.Empty;
+		string message = GetPlayerName() + "_" + actualScore.ToString () + string.Empty;
 		UTF8Encoding encoding = new UTF8Encoding ();
-		byte[] bytes = encoding.GetBytes (levelNumberString);
+		byte[] bytes = encoding.GetBytes (message);
 		ISN_Singleton<GameCenter_RTM>.Instance.SendDataToAll(bytes, GK_MatchSendDataMode.RELIABLE);         
 	}
 	
@@ -334,10 +334,10 @@ public class IOSGameCenterManager : AbstractGameCenterManager
 	}
 	
 	private void SendIamConnectedData() {
-		string levelNumberString = "*pj_" + GetPlayerDisplayName();
+		string message = "*pj_" + GetPlayerDisplayName();
 		
 		UTF8Encoding encoding = new UTF8Encoding ();
-		byte[] bytes = encoding.GetBytes (levelNumberString);
+		byte[] bytes = encoding.GetBytes (message);
 		ISN_Singleton<GameCenter_RTM>.Instance.SendDataToAll(bytes, GK_MatchSendDataMode.RELIABLE);  
 	}
 	

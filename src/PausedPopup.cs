@@ -102,8 +102,8 @@ public class PausedPopup : BasePopup
 	/// <summary>
 	/// Close the popup and request state change from Play to Menu
 	/// </summary>
-	/// <param name="widthAnimation"> No animation for now</param>
-	public override void CloseRemotely(bool widthAnimation)
+	/// <param name="withAnimation"> No animation for now</param>
+	public override void CloseRemotely(bool withAnimation)
 	{
 		HidePopup();
 		GlobalEventManager.Broadcast(GlobalEvent.TERMINATE_LEVEL);
